@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Useful for test items that can never appear in a release build.
+/// </summary>
+public class DestroyIfRelease : MonoBehaviour
+{
+    void Awake()
+    {
+        Destroy(this.gameObject);
+    }
+}

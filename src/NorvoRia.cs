@@ -1,0 +1,7 @@
+using UnityEngine;
+using EvbeDex;
+using UnityEngine.Purchasing;
+
+public class NorvoRia : MonoBehaviour
+{
+}

@@ -1,0 +1,4 @@
+namespace PlaygroundSplines {
+    public enum BezierControlPointMode { Aligned, Mirrored, Free }
+    public enum SplineMode { Vector3, Transform }
+}

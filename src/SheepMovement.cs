@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SheepMovement : MonoBehaviour {
+
+	void Start ()
+    {
+	}
+	
+	void Update ()
+    {
+	}
+}

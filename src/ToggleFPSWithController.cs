@@ -1,0 +1,5 @@
+using EvbeDex;
+using UnityEngine;
+
+public class ToggleFPSWithController : MonoBehaviour {
+}
