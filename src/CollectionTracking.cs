@@ -5,7 +5,7 @@
  * reports completion with that item if one is stored, and an abort otherwise.
  */
 using EvbeDex;
-using EvbeDex.Tracking;
+using static EvbeDex.Tracking;
 using UnityEngine;
 
 public class CollectionTracking : SingletonBehavior<CollectionTracking>

@@ -2,7 +2,7 @@
  * Registers itself with Tracking on Awake and answers every Track call with a new DummyEvent.
  */
 using EvbeDex;
-using EvbeDex.Tracking;
+using static EvbeDex.Tracking;
 using UnityEngine;
 
 // This class exists mostly to make starting quick tests in Unity easier, without having to setup the Firebase tracking

@@ -5,7 +5,7 @@
  * CreateGameEvent. Durations are the real time since GameStarted or LevelStarted, and Abort sends
  * a level abort and then a game abort.
  */
-using EvbeDex.Tracking;
+using static EvbeDex.Tracking;
 using UnityEngine;
 using EvbeDex;
 

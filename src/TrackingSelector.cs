@@ -2,7 +2,7 @@
  * On Awake, creates a child GameObject, adds a FirebaseTracking component to it as the tracker and
  * logs that component's type.
  */
-using EvbeDex.Tracking;
+using static EvbeDex.Tracking;
 using UnityEngine;
 
 public class TrackingSelector : MonoBehaviour {

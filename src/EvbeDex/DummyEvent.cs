@@ -2,7 +2,7 @@
  * A tracking event that records and sends nothing; every AddParameter returns this same instance,
  * so chained calls on it still work and Submit can safely end the chain.
  */
-using Tracking;
+using static EvbeDex.Tracking;
 
 namespace EvbeDex {
 	public class DummyEvent : TrackingEvent {

@@ -4,7 +4,7 @@
  * events are then wrapped in a MultiEvent, which repeats each AddParameter and Submit call on
  * every inner event, in list order.
  */
-using Tracking;
+using static EvbeDex.Tracking;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,25 +1,75 @@
-// Shared test setup: the engine stand-in is static, so tests run one at a time, each from a
-// fresh engine and its own PlayerPrefs file.
+// Shared test setup. The game keeps much of its state in statics (signals, singletons, the boot
+// flag), so every test reruns itself in a fresh load context of the game, the stand-ins and this
+// assembly, with a fresh engine and its own PlayerPrefs file.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class GameTest : IDisposable
+public abstract class GameTest
 {
-    protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid() + ".txt");
+    protected static string prefsPath;
 
-    protected GameTest()
+    /// <summary>
+    /// Call first in a test: outside isolation it runs the calling test in a fresh context and
+    /// returns true (the caller returns); inside it sets up the engine and returns false.
+    /// </summary>
+    protected bool Isolate([CallerMemberName] string test = null)
     {
-        PlayerPrefs.path = prefsPath;
-        Engine.Reset();
+        if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default)
+        {
+            prefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".txt");
+            PlayerPrefs.path = prefsPath;
+            Engine.Reset();
+            return false;
+        }
+        var context = new Fresh();
+        try
+        {
+            var type = context.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+            type.GetMethod(test).Invoke(Activator.CreateInstance(type), null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            var path = (string)context.LoadFromAssemblyPath(typeof(GameTest).Assembly.Location)
+                .GetType(nameof(GameTest)).GetField(nameof(prefsPath), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (path != null) File.Delete(path);
+            context.Unload();
+        }
+        return true;
     }
 
-    public void Dispose()
+    /// <summary>Loads the game, the host, the stand-ins and the tests anew; the rest is shared.</summary>
+    class Fresh : AssemblyLoadContext
     {
-        Engine.Reset();
-        File.Delete(prefsPath);
+        public Fresh() : base(true)
+        {
+        }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+            bool own = name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host" || name.Name == "Game.Tests";
+            return own ? LoadFromAssemblyPath(path) : null;
+        }
+    }
+
+    /// <summary>Presses the controller's click for one frame.</summary>
+    protected static void Click()
+    {
+        GvrControllerInput.SetClickButton(true);
+        Engine.Step();
+        GvrControllerInput.SetClickButton(false);
+        Engine.Step();
     }
 }

@@ -57,7 +57,7 @@ namespace UnityEngine
             if (owner.activeCached) Deactivated();
             Destroyed();
             base.DestroyNow();
-            if (!owner.destroyed) owner.components.Remove(this);
+            if (!owner.destroying) owner.components.Remove(this);
         }
 
         public bool CompareTag(string tag)

@@ -19,6 +19,7 @@ namespace UnityEngine
         internal bool isAsset;
         bool activeSelfValue = true;
         internal bool activeCached;
+        internal bool destroying;
 
         public string tag = "Untagged";
         public int layer;
@@ -373,7 +374,8 @@ namespace UnityEngine
 
         internal override void DestroyNow()
         {
-            if (destroyed) return;
+            if (destroying) return;
+            destroying = true;
             foreach (Transform child in transform.Children().ToArray())
             {
                 child.gameObject.DestroyNow();

@@ -52,8 +52,9 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
+            if (ReferenceEquals(this, other)) return true;
             var o = other as Object;
-            return (other == null || o != null) && this == o;
+            return (other == null || !ReferenceEquals(o, null)) && this == o;
         }
 
         public override int GetHashCode()
