@@ -12,6 +12,10 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0].StartsWith("--"))
+        {
+            return Relay.Run(args);
+        }
         string initialScene = args.Length > 0 ? args[0] : "Intro";
         Boot.Prepare();
         if (args.Length > 0)
