@@ -5,7 +5,6 @@
  * and OnDestroy removes the handler. The handler is a plain event and stays attached while the
  * object is hidden, so a later update can show it again.
  */
-using Progression;
 using UnityEngine;
 
 public class AvailableInProgression : MonoBehaviour
@@ -25,10 +24,10 @@ public class AvailableInProgression : MonoBehaviour
 	private Op op;
 
 	[SerializeField]
-	private GameState state;
+	private Progression.GameState state;
 
 	[SerializeField]
-	private GameState state2;
+	private Progression.GameState state2;
 
 	private void Start()
 	{
@@ -54,21 +53,21 @@ public class AvailableInProgression : MonoBehaviour
 		switch (op)
 		{
 		case Op.Equal:
-			flag = (EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState == state);
+			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
 			break;
 		case Op.NotEqual:
-			flag = !(EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState == state);
+			flag = !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
 			break;
 		case Op.Greater:
-			flag = (EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState > state);
+			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state);
 			break;
 		case Op.Less:
-			flag = (EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState < state);
+			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState < state);
 			break;
 		// The range is inclusive at both ends: with state 2 and state2 4, current states 2, 3 and
 		// 4 enable the object and 5 hides it.
 		case Op.InRange:
-			flag = (EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState >= state && !(EvbeDex.SingletonBehavior<Progression.Progression>.Instance.currentState > state2));
+			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState >= state && !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state2));
 			break;
 		}
 		base.gameObject.SetActive(flag);

@@ -2,7 +2,6 @@
  * Shows its object when pass-and-play attraction picking begins and hides it when picking is
  * cancelled. The Hammer attraction shows only once it is unlocked.
  */
-using Progression;
 using UnityEngine;
 
 public class AvailableOnPickAttraction : MonoBehaviour
@@ -32,7 +31,7 @@ public class AvailableOnPickAttraction : MonoBehaviour
 	{
 		if (attractionName == Minigame.Name.Hammer)
 		{
-			base.gameObject.SetActive(EvbeDex.SingletonBehavior<Progression.Progression>.Instance.IsHammerGameUnlocked());
+			base.gameObject.SetActive(EvbeDex.SingletonBehavior<Progression>.Instance.IsHammerGameUnlocked());
 		}
 		else
 		{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public abstract class ClickInteraction : MonoBehaviour
 {
-    protected const SpeechBubble.TutorialID NOINTERACTION = SpeechBubble.TutorialID.Hidden;
+    public const SpeechBubble.TutorialID NOINTERACTION = SpeechBubble.TutorialID.Hidden;
 
     public SpeechBubble.TutorialID tutorialID;
     public Transform interactionTargetTransform;

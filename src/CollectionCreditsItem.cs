@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using EvbeDex;
-using Signals = GlobalSignals;
 
 public class CollectionCreditsItem : SelectableItem
 {

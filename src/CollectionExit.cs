@@ -6,7 +6,6 @@ using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using EvbeDex;
 
-using Signals = GlobalSignals;
 
 public class CollectionExit : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using DarkTonic.MasterAudio;
 
 using EvbeDex;
-using Signals = GlobalSignals;
 
 public class CollectionItemMenuItem : SelectableItem
 {

@@ -330,7 +330,7 @@ public class ControllerPointer : EvbeDex.SingleInstanceBehavior<ControllerPointe
         for (int i = 0; i < hashCount; i++)
         {
             var c = raycastHits[i].transform.GetComponent<ClickInteraction>();
-            if (c != null && raycastHits[i].distance < closestDistance && Progression.Instance.IsClickInteractionAllowed(c) && c.CanInteract() != ClickInteraction.Interactability.NO)
+            if (c != null && raycastHits[i].distance < closestDistance && Progression.Instance.IsClickInteractionAllowed(c) && c.CanInteract() != ClickInteraction.NOINTERACTION)
             {
                 pointedAt = c;
                 closestDistance = raycastHits[i].distance;

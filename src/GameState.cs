@@ -539,10 +539,10 @@ public class GameState : SingleInstanceBehavior<GameState>
         var challengeIndexOrDefault = challengeIndex;
 
         MinigameTracking.Instance.GameCompleted(Minigame.Name.Pidgey, trackIndex,
-                                                challengeIndex: challengeIndexOrDefault,
-                                                result: finalScore,
-                                                passedChallenge: playerWonChallenge,
-                                                wonByDeltaInSeconds: checkpointWinDelta);
+                                                sublevel: challengeIndexOrDefault,
+                                                score: finalScore,
+                                                playerWon: playerWonChallenge,
+                                                winDelta: checkpointWinDelta);
 
         // Signal logic goes after metrics (we need to have the win condition before resetting flags)
         PidgeySignals.GameFinished.Dispatch();

@@ -35,13 +35,13 @@ public class GlobalFading : SingletonBehavior<GlobalFading> {
 		fadeMaterial.color = color;
 	}
 
-	public void FadeOut(Action onDone, bool fadeAudio) {
+	public void FadeOut(Action onDone, bool fadeAudio = false) {
 		// This completion handler replaces the one set in FadeTo, so onDone runs only after the
 		// extra frames have been skipped.
 		FadeTo(1f, fadeAudio).setOnComplete(()=> { StartCoroutine(SkipFramesAfterFadeOut(onDone)); });
 	}
 
-	public void FadeIn(Action onDone, bool fadeAudio) {
+	public void FadeIn(Action onDone, bool fadeAudio = false) {
 		if (fadeAudio)
 		{
 			// Audio returns to full volume at once; the visual fade-in does not fade audio.

@@ -94,7 +94,7 @@ public class HammerGame : SingleInstanceBehavior<HammerGame>
         chefController = ChefController.Instance;
         currentState = State.Setup;
 
-        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, (int)GarteTro.Player.Any, OnClickButtonPressed);
+        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
 
         hammerController.gameObject.SetActive(false);
 
@@ -255,7 +255,7 @@ public class HammerGame : SingleInstanceBehavior<HammerGame>
         HammerSignals.OnNewTableSpawned.Dispatched -= OnNewTableSpawned;
         HammerSignals.OnItemRemovedFromTable.Dispatched -= OnItemRemovedFromTable;
 
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, (int)GarteTro.Player.Any, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
 
         LeanTween.cancel(this.gameObject);
         StopAllCoroutines();

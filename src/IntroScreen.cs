@@ -129,7 +129,7 @@ public class IntroScreen : MonoBehaviour
         loadSceneOperation.allowSceneActivation = false;
         state = State.LoadingScene;
 
-        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, GarteTro.CallCount.AFTER_EIGHT_CALLS, OnClickButtonPressed);
+        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.introScreen, OnClickButtonPressed);
     }
 
     void Update()
@@ -304,6 +304,6 @@ public class IntroScreen : MonoBehaviour
 
     void OnDestroy()
     {
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, GarteTro.CallCount.AFTER_EIGHT_CALLS, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.introScreen, OnClickButtonPressed);
     }
 }

@@ -38,7 +38,7 @@ public class Inventory {
 		}
 	}
 
-	public void AddItem(InventoryCatalogue.ItemID itemID, int quantity){
+	public void AddItem(InventoryCatalogue.ItemID itemID, int quantity = 1){
 		PersistentItemData itemData = items[itemID];
 		itemData.newInCollection |= ShouldBeMarkedAsNew(itemID);
 		itemData.freeQuantity += quantity;

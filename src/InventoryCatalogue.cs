@@ -2,6 +2,7 @@ using System;
 
 public class InventoryCatalogue {
 	public enum ItemID {
+		None=-1,
 		UniverseCurrencyA=0,                //Do NOT change this value.
 		UniverseTicketFrenzy=1,				//Do NOT change this value.
 

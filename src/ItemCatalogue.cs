@@ -52,6 +52,7 @@ public static class ItemCatalogue {
 
 	static ItemCatalogue() {
 		itemInfoDict = new Dictionary<InventoryCatalogue.ItemID, ItemInfo>() {
+			{InventoryCatalogue.ItemID.None, new ItemInfo()},
 			//UNIVERSE
 			{InventoryCatalogue.ItemID.UniverseCurrencyA, new ItemInfo(){
 				category = ItemCategory.Currency,

@@ -46,7 +46,7 @@ public class ItemInspector : EvbeDex.SingleInstanceBehavior<ItemInspector>
 		EvbeDex.SingleInstanceBehavior<MinigameUI>.Instance.isBackButtonEnabled += IsMinigameUIBackButtonEnabled;
 
 		Signals.InventoryItemChanged.Dispatched += OnInventoryItemChanged;
-		EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.App, GarteTro.ButtonEvent.Press, OnAppButtonPressed);
+		EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.App, InputPriorities.itemInspectorBack, OnAppButtonPressed);
 	}
 
 	public override void OnDestroy()
@@ -59,7 +59,7 @@ public class ItemInspector : EvbeDex.SingleInstanceBehavior<ItemInspector>
 			minigameUI.isBackButtonEnabled -= IsMinigameUIBackButtonEnabled;
 		}
 
-		GarteTro.RemoveInputEventListener(GarteTro.Button.App, GarteTro.ButtonEvent.Press, OnAppButtonPressed);
+		GarteTro.RemoveInputEventListener(GarteTro.Button.App, InputPriorities.itemInspectorBack, OnAppButtonPressed);
 
 		base.OnDestroy();
 	}

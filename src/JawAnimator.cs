@@ -1,5 +1,5 @@
 using UnityEngine;
-using SpeechPlayback;
+using AudioVisualizer = SpeechPlayback.AudioVisualizer;
 
 /**
  * Animates the jaw of a character based on the loudness of the current audio

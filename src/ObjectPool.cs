@@ -43,7 +43,7 @@ public class ObjectPool : MonoBehaviour {
     }
   }
 
-  public GameObject GetObjectForType(string objectName, bool onlyPooled) {
+  public GameObject GetObjectForType(string objectName, bool onlyPooled = false) {
     // A name that was never registered makes this dictionary lookup throw rather than return null.
     List<GameObject> objList = pooledObjects[objectName];
 

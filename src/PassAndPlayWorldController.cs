@@ -93,8 +93,8 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
 
         passAndPlay = EvbeDex.SingletonBehavior<PassAndPlay>.Instance;
 
-        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.App, GarteTro.PressType.Press, OnAppButtonPressed);
-        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, GarteTro.PressType.Release, OnClickButtonPressed);
+        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.App, InputPriorities.worldPassAndPlayBack, OnAppButtonPressed);
+        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.worldPassAndPlay, OnClickButtonPressed);
 
         availableRoot = EvbeDex.Find.ChildByName(this, "AvailableRoot");
         unavailableRoot = EvbeDex.Find.ChildByName(this, "UnavailableRoot");
@@ -399,8 +399,8 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
 
     public override void OnDestroy()
     {
-        GarteTro.RemoveInputEventListener(GarteTro.Button.App, GarteTro.PressType.Press, OnAppButtonPressed);
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, GarteTro.PressType.Release, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.App, InputPriorities.worldPassAndPlayBack, OnAppButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.worldPassAndPlay, OnClickButtonPressed);
         Signals.PlayerProgressStateUpdated.Dispatched -= OnPlayerProgressUpdate;
         LeanTween.cancel(gameObject);
         base.OnDestroy();

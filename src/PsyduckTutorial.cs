@@ -32,7 +32,7 @@ public class PsyduckTutorial : SingleInstanceBehavior<PsyduckTutorial>
     {
         controllerPointer = SingleInstanceBehavior<ControllerPointer>.Instance;
 
-        SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, GarteTro.HandButton.hand, OnClickButtonPressed);
+        SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
     }
 
     #endregion
@@ -96,7 +96,7 @@ public class PsyduckTutorial : SingleInstanceBehavior<PsyduckTutorial>
     public override void OnDestroy()
     {
         LeanTween.cancel(gameObject);
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, GarteTro.HandButton.hand, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
 
         base.OnDestroy();
     }

@@ -38,6 +38,13 @@ public class RotatingTimer : MonoBehaviour {
 		progressionMaterial.SetFloat("_Progress", angle / fullAngle);
 	}
 
+	/// <summary>
+	/// Flashes the timer face when bonus time is added.
+	/// </summary>
+	public void PlayHighlight () {
+		LeanTween.value(gameObject, 1f, 0f, 0.5f).setOnUpdate((float highlight) => progressionMaterial.SetFloat("_Highlight", highlight));
+	}
+
 	void OnDestroy () {
 		progressionMaterial.SetFloat("_Progress", 0f);
 	}

@@ -94,7 +94,7 @@ public class SlowpokeGame : SingleInstanceBehavior<SlowpokeGame>
         SpawnWand();
         UpdateWandHandedness();
         Signals.handednessSettingsUpdated.Dispatched += UpdateWandHandedness;
-        SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, GarteTro.EventType.Down, OnClickButtonPressed);
+        SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
         
         // Await player ready if we're in pass-n-play mode
         if (passAndPlay.PassAndPlayModeActive)
@@ -601,7 +601,7 @@ public class SlowpokeGame : SingleInstanceBehavior<SlowpokeGame>
         LeanTween.cancel(gameObject);
         
         Signals.handednessSettingsUpdated.Dispatched -= UpdateWandHandedness;
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, GarteTro.EventType.Down, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
         base.OnDestroy();
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using EvbeDex;
-using Signals = GlobalSignals;
 using DarkTonic.MasterAudio;
 
 public class ThrowBallController : MonoBehaviour

@@ -73,10 +73,15 @@ namespace EvbeDex
 
 		public static T ComponentInChildren<T>(Object caller)
 		{
-			var found = GameObjectOf(caller).GetComponentInChildren<T>(true);
+			return ComponentInChildren<T>(caller, caller);
+		}
+
+		public static T ComponentInChildren<T>(Object caller, Object root)
+		{
+			var found = GameObjectOf(root).GetComponentInChildren<T>(true);
 			if (found == null)
 			{
-				Debug.LogErrorFormat("{0}: no {1} in its children", caller, typeof(T).Name);
+				Debug.LogErrorFormat("{0}: no {1} below {2}", caller, typeof(T).Name, root);
 			}
 			return found;
 		}

@@ -24,16 +24,32 @@ public abstract class GameTest
     {
         if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default)
         {
-            prefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".txt");
+            if (prefsPath == null) prefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".txt");
             PlayerPrefs.path = prefsPath;
             Engine.Reset();
             return false;
         }
+        RunFresh(test, null);
+        return true;
+    }
+
+    /// <summary>Runs a method of this class as the game started again, on the saved PlayerPrefs.</summary>
+    protected void Restart(string method)
+    {
+        PlayerPrefs.Save();
+        RunFresh(method, prefsPath);
+    }
+
+    void RunFresh(string method, string prefs)
+    {
         var context = new Fresh();
+        var tests = context.LoadFromAssemblyPath(GetType().Assembly.Location);
+        var prefsField = tests.GetType(nameof(GameTest)).GetField(nameof(prefsPath), BindingFlags.NonPublic | BindingFlags.Static);
+        prefsField.SetValue(null, prefs);
         try
         {
-            var type = context.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
-            type.GetMethod(test).Invoke(Activator.CreateInstance(type), null);
+            var type = tests.GetType(GetType().FullName);
+            type.GetMethod(method).Invoke(Activator.CreateInstance(type), null);
         }
         catch (TargetInvocationException e)
         {
@@ -41,12 +57,10 @@ public abstract class GameTest
         }
         finally
         {
-            var path = (string)context.LoadFromAssemblyPath(typeof(GameTest).Assembly.Location)
-                .GetType(nameof(GameTest)).GetField(nameof(prefsPath), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            if (path != null) File.Delete(path);
+            var path = (string)prefsField.GetValue(null);
+            if (prefs == null && path != null) File.Delete(path);
             context.Unload();
         }
-        return true;
     }
 
     /// <summary>Loads the game, the host, the stand-ins and the tests anew; the rest is shared.</summary>

@@ -175,3 +175,13 @@ namespace UnityEngine
         public static int vSyncCount { get; set; }
     }
 }
+
+namespace UnityEngine
+{
+    public class UnityException : System.Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
+    }
+}
