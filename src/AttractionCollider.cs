@@ -14,7 +14,7 @@ public class AttractionCollider : MonoBehaviour
         PlayerAvatar playerAvatar = other.GetComponent<PlayerAvatar>();
         if (playerAvatar != null && attraction.PlayerCanEnter())
         {
-            playerAvatar.EnterAttraction(attraction);
+            playerAvatar.StartCoroutine(playerAvatar.EnterAttraction(attraction));
         }
     }
 
