@@ -25,6 +25,10 @@ public class HTTPTracking : MonoBehaviour, EvbeDex.Tracking.Tracker, EvbeDex.Tra
   /// </summary>
   StringBuilder eventURL;
   Queue<string> outgoingURLs = new Queue<string>();
+  /// <summary>
+  /// Where the events go; a setting, so that runs and tests can point it at this machine.
+  /// </summary>
+  public string eventsURL = "http://203.0.113.10/events/";
 
   #region Tracking.Event
 
@@ -64,7 +68,7 @@ public class HTTPTracking : MonoBehaviour, EvbeDex.Tracking.Tracker, EvbeDex.Tra
 
   public EvbeDex.Tracking.TrackingEvent Track(string eventName) {
     // A new GUID path segment gives every request its own URL.
-    eventURL = new StringBuilder("http://203.0.113.10/events/");
+    eventURL = new StringBuilder(eventsURL);
     eventURL.Append(System.Guid.NewGuid());
     eventURL.Append('?');
     eventURL.Append("event_name=");
