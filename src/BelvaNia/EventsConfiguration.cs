@@ -33,6 +33,7 @@ namespace BelvaNia {
     public static Signal eventSystemReady = new Signal(65002, eventSystemQueue);
     public static Signal<ServerInfo> serverDiscovered = new Signal<ServerInfo>(65003, eventSystemQueue);
 
+    [System.Serializable]
     public struct ServerInfo {
       public string host;
       public int port;

@@ -66,6 +66,7 @@ namespace BelvaNia {
             serverInfo.description = Encoding.UTF8.GetString(buffer, 0, messageSize);
 
             Debug.LogFormat("Got server {0} port {1} info {2}", serverInfo.host, serverInfo.port, serverInfo.description);
+            EventsConfiguration.serverDiscovered.Dispatch(serverInfo);
             #endregion
         }
     }
