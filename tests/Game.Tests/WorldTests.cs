@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using State = Progression.GameState;
 
@@ -178,5 +179,54 @@ public class WorldTests : GameTest
         if (Isolate()) return;
         Obj("Progression").AddComponent<Progression>();
         Assert.Equal(State.SlowpokeEnterExplain, Now);
+    }
+
+    [Fact]
+    public void A_picked_up_ticket_shows_on_the_sign_and_its_flight_opens_the_Psyduck_door()
+    {
+        if (Isolate()) return;
+        var events = Obj("Events").AddComponent<BelvaNia.EventsConfiguration>();
+        events.SetQueues(Signals.localQueue, Signals.remoteQueue);
+        events.StartLocal();
+        PlayerPrefs.SetInt("ProgressionState", (int)State.PassAndPlayAvailable);
+        Obj("Progression").AddComponent<Progression>();
+        Obj("TweakData").AddComponent<TweakData>();
+        Obj("PassAndPlay").AddComponent<PassAndPlay>();
+        Inventory.Instance.TryRemoveItem(InventoryCatalogue.ItemID.UniverseCurrencyA, 1);
+        var sign = Obj("Sign");
+        var count = Obj("TicketCount", Obj("Canvas", sign)).AddComponent<Text>();
+        sign.AddComponent<WorldSignTickets>();
+
+        var psyduck = Obj("Psyduck", null, 0, 0, 10);
+        psyduck.SetActive(false);
+        var available = Obj("AvailableRoot", psyduck);
+        Obj("Exit", available);
+        Obj("Entrance", available);
+        Obj("UnavailableRoot", psyduck);
+        var door = psyduck.AddComponent<Animator>();
+        var renderer = psyduck.AddComponent<MeshRenderer>();
+        renderer.sharedMaterial = new Material(Shader.Find("Wheel"));
+        var flight = Add<ParticleMover>(Obj("Flight", psyduck), "target", psyduck.transform, "targetParticleSystem", Obj("Tickets", psyduck).AddComponent<ParticleSystem>());
+        Add<PsyduckAttraction>(psyduck, "sceneToLoad", Minigame.Name.Psyduck, "animator", door, "progressionRenderer", renderer,
+            "ticketAmountText", Obj("Amount", psyduck).AddComponent<Text>(), "getSpinEffect", Obj("Spin", psyduck), "particleMover", flight);
+        psyduck.SetActive(true);
+
+        var ticket = Obj("Ticket", null, 5, 0, 5);
+        var visuals = ticket.AddComponent<Animator>();
+        Box(ticket, 1, true);
+        ticket.AddComponent<TicketPickup>();
+        Obj("Spawner").AddComponent<WorldPickupSpawner>();
+        Assert.True(Engine.StepUntil(() => visuals.GetBool("Visible"), 60 * 40));
+        Assert.Equal("29", count.text);
+        Assert.False(door.GetBool("Open"));
+
+        var player = Obj("PlayerAvatar", null, 5, 0, 5);
+        player.tag = "Player";
+        Box(player, 0.5f);
+        player.AddComponent<Rigidbody>().isKinematic = true;
+        Engine.StepFrames(3);
+        Assert.False(visuals.GetBool("Visible"));
+        Assert.Equal("30", count.text);
+        Assert.True(Engine.StepUntil(() => door.GetBool("Open"), 600));
     }
 }
