@@ -97,6 +97,9 @@ public class WorldTests : GameTest
         Obj("SpeechBubbleRoot", avatar, 0, 2);
         Box(avatar, 0.5f);
         avatar.AddComponent<Rigidbody>().isKinematic = true;
+        var body = Obj("Body", avatar);
+        body.AddComponent<Animator>();
+        body.AddComponent<AvatarAnimationController>();
         avatar.AddComponent<PlayerAvatar>();
         var bubble = Obj("SpeechBubble");
         Obj("SwipeToMove", bubble);
@@ -156,8 +159,11 @@ public class WorldTests : GameTest
 
         PointAt(new Vector3(2, 0, 6));
         Click();
+        var walk = avatar.GetComponentInChildren<AvatarAnimationController>();
+        Assert.Equal(1f, walk.animationSpeedPercentage);
         Assert.True(Engine.StepUntil(() => Now == State.SlowpokeUnlockAwaitPlayer, 3000));
         Assert.InRange((avatar.position - new Vector3(2, 0, 6)).magnitude, 0, 0.5f);
+        Assert.Equal(0f, walk.animationSpeedPercentage);
         Assert.False(Slowpoke("AvailableRoot").gameObject.activeSelf);
 
         PointAt(Slowpoke("UnavailableRoot/Sign").position);
@@ -228,5 +234,14 @@ public class WorldTests : GameTest
         Assert.False(visuals.GetBool("Visible"));
         Assert.Equal("30", count.text);
         Assert.True(Engine.StepUntil(() => door.GetBool("Open"), 600));
+    }
+
+    [Fact]
+    public void A_finished_V1_save_reads_back_as_the_final_state()
+    {
+        if (Isolate()) return;
+        PlayerPrefs.SetInt("ProgressionState", 8020);
+        Obj("Progression").AddComponent<Progression>();
+        Assert.Equal(State.PassAndPlayAvailable, Now);
     }
 }
