@@ -57,6 +57,10 @@ public class PennyTests : GameTest
         Set(clips.GetValue(0), "clip", new AnimationClip("PennyIdle01", 2f));
         Set(body, "allClipsInformation", clips);
         Set(body, "animator", penny.AddComponent<Animator>());
+        var head = penny.AddComponent<HeadAnimator>();
+        head.leftEye = Child(penny, "LeftEye", new Vector3(-0.1f, 1.5f, 0)).transform;
+        head.rightEye = Child(penny, "RightEye", new Vector3(0.1f, 1.5f, 0)).transform;
+        head.targets = new List<Transform>();
         var jaw = penny.AddComponent<JawAnimator>();
         Set(jaw, "jawJoint", Child(penny, "Jaw").transform);
         var speech = penny.AddComponent<SpeechPlayback>();
@@ -107,8 +111,11 @@ public class PennyTests : GameTest
 
         Assert.True(Engine.StepUntil(() => PennyShown() != null, 600));
         Assert.Equal(new Vector3(0, 0, 3), PennyShown().transform.position);
+        var narrowed = penny.GetComponentInChildren<LayoutElement>(true);
         Assert.True(Engine.StepUntil(() => Subtitle() == "Welcome to this amazing park!", 600));
+        Assert.True(narrowed.enabled);
         Assert.True(Engine.StepUntil(() => Subtitle() == "Follow me!", 600));
+        Assert.False(narrowed.enabled);
         Assert.True(Engine.StepUntil(() => done, 600));
         Assert.Null(PennyShown());
 
@@ -174,5 +181,24 @@ public class PennyTests : GameTest
 
         Assert.True(Engine.StepUntil(() => Subtitle() == "Welcome back!" || Subtitle() == "Good to see you again!", 600));
         Assert.InRange(DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString(key)), TimeSpan.FromSeconds(-1), TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public void Once_the_World_has_loaded_her_eyes_look_at_the_players_eyes()
+    {
+        if (Isolate()) return;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("World");
+        Engine.Step();
+        new GameObject("CardboardSceneModifier").AddComponent<CardboardSceneModifier>();
+        World().WelcomeBack();
+        Signals.localQueue.listeners += SerializedEventsQueue.SendEvents;
+        Signals.sceneLoaded.Dispatch("World");
+        Signals.localQueue.Flush();
+
+        Assert.True(Engine.StepUntil(() => PennyShown() != null, 60));
+        Engine.StepSeconds(0.5f);
+        var eye = PennyShown().transform.Find("LeftEye");
+        var camera = Camera.main.transform.position;
+        Assert.InRange(Vector3.Angle(eye.forward, camera - eye.position), 0f, 1f);
     }
 }
