@@ -20,6 +20,7 @@ public class GolfatchuLevelLoader : SingletonBehavior<GolfatchuLevelLoader> {
         passAndPlay = SingletonBehavior<PassAndPlay>.Instance;
 
         GolfatchuMenuButton.Click.Dispatched += OnMenuButtonClick;
+        CourseSet.FinishedCourseSetSignal.Dispatched += OnCourseSetEnd;
         if (passAndPlay.PassAndPlayModeActive && passAndPlay.CurrentGameLevel != null) {
             sceneToLoad = passAndPlay.CurrentGameLevel.ToString();
             passAndPlay.AwaitPlayerReady(StartLoadingScene);
@@ -68,5 +69,6 @@ public class GolfatchuLevelLoader : SingletonBehavior<GolfatchuLevelLoader> {
     public override void OnDestroy() {
         base.OnDestroy();
         GolfatchuMenuButton.Click.Dispatched -= OnMenuButtonClick;
+        CourseSet.FinishedCourseSetSignal.Dispatched -= OnCourseSetEnd;
     }
 }

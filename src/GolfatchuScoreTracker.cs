@@ -36,6 +36,7 @@ public class GolfatchuScoreTracker : SingletonBehavior<GolfatchuScoreTracker> {
     private void OnStartCourse(Course course) {
         var courseScore = new CourseScore(course.par);
         AllCourseScores.Add(courseScore);
+        if (CourseSetRecord.courseRecords.Count < AllCourseScores.Count) { CourseSetRecord.courseRecords.Add(0); }
     }
 
     private void OnFinishedCourse(Course course) {
