@@ -26,14 +26,24 @@ public class HierarchicalMenu : MonoBehaviour
 	SelectableItem inspectedItem;
 	int inspectionEndFrame = -1;
 
+	/// <summary>
+	/// The root level (the active MenuLevel below the menu) is taken on first use, so items may
+	/// use the menu before its Start.
+	/// </summary>
 	public MenuLevel CurrentLevel
 	{
-		get { return levels.Count > 0 ? levels.Peek() : null; }
+		get
+		{
+			if (levels.Count == 0)
+			{
+				PushLevel(GetComponentInChildren<MenuLevel>());
+			}
+			return levels.Peek();
+		}
 	}
 
 	void Start()
 	{
-		PushLevel(GetComponentInChildren<MenuLevel>());
 		GarteTro.Instance.AddInputEventListener(GarteTro.Button.App, InputPriorities.hierarchicalMenuBack, OnAppButtonPressed);
 	}
 

@@ -160,6 +160,7 @@ public class GolfTests : GameTest
         var menu = new GameObject("Menu");
         menu.SetActive(false);
         Make(menu, "HierarchicalMenu", typeof(HierarchicalMenu));
+        Make(menu, "HierarchicalMenu/Sets", typeof(MenuLevel));
         var golfMenu = menu.AddComponent<GolfatchuMenu>();
         golfMenu.groundParent = Make(menu, "Ground");
         golfMenu.set1Anim = golfMenu.set2Anim = golfMenu.set3Anim = golfMenu.groundParent.AddComponent<Animator>();
@@ -167,7 +168,7 @@ public class GolfTests : GameTest
         golfMenu.recenterTutorial = Make(menu, "Recenter", typeof(Animator)).GetComponent<Animator>();
         foreach (var required in new[] { 0, 18000 })
         {
-            var button = Make(menu, "Set" + required);
+            var button = Make(menu, "HierarchicalMenu/Sets/Set" + required);
             foreach (var sign in new[] { "LockSignBig", "LockSignSmall", "LockText" })
                 Make(button, "SelectionFeedback/AnimatedItem/Canvas/" + sign);
             var item = button.AddComponent<GolfatchuMenuButton>();

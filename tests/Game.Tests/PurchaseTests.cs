@@ -261,8 +261,9 @@ public class PurchaseTests : GameTest
         World();
         var menu = new GameObject("GolfMenu", typeof(HierarchicalMenu));
         menu.SetActive(false);
-        Make(menu, "Pack").AddComponent<PackPurchasing>().unigamepackID = ItemID.UniverseGolfLevelPackA;
-        var button = Make(menu, "Pack/BuyPack", typeof(BuyPackButton));
+        Make(menu, "Level", typeof(MenuLevel));
+        Make(menu, "Level/Pack").AddComponent<PackPurchasing>().unigamepackID = ItemID.UniverseGolfLevelPackA;
+        var button = Make(menu, "Level/Pack/BuyPack", typeof(BuyPackButton));
         menu.SetActive(true);
 
         button.GetComponent<BuyPackButton>().Select();

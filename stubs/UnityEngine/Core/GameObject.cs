@@ -81,23 +81,36 @@ namespace UnityEngine
             RefreshActive();
         }
 
-        /// <summary>Recomputes activeInHierarchy for this tree, calling Awake/OnEnable/OnDisable on changes.</summary>
+        /// <summary>
+        /// Recomputes activeInHierarchy for this tree first, then calls Awake/OnEnable/OnDisable on
+        /// the objects that changed, parents before children (so a parent's Awake sees its
+        /// children active, as in Unity).
+        /// </summary>
         internal void RefreshActive()
         {
-            bool now = ComputeActive();
-            bool changed = now != activeCached;
-            activeCached = now;
-            if (changed && now)
+            var changed = new List<GameObject>();
+            CollectActivityChanges(changed);
+            foreach (var go in changed)
             {
-                foreach (var c in components.ToArray()) c.Activated();
+                foreach (var c in go.components.ToArray())
+                {
+                    if (go.activeCached && !c.destroyed) c.Activated();
+                    else if (!go.activeCached) c.Deactivated();
+                }
             }
-            else if (changed)
+        }
+
+        void CollectActivityChanges(List<GameObject> changed)
+        {
+            bool now = ComputeActive();
+            if (now != activeCached)
             {
-                foreach (var c in components.ToArray()) c.Deactivated();
+                activeCached = now;
+                changed.Add(this);
             }
             foreach (Transform child in transform.Children())
             {
-                child.gameObject.RefreshActive();
+                child.gameObject.CollectActivityChanges(changed);
             }
         }
 
@@ -116,6 +129,7 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return transform;
             if (typeof(Transform).IsAssignableFrom(componentType)) return ReplaceTransform(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            InitSerializedFields(c);
             c.Attach(this);
             components.Add(c);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))

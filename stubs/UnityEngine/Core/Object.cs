@@ -235,6 +235,19 @@ namespace UnityEngine
             return t.IsSerializable || (t.IsValueType && t.Namespace == "UnityEngine");
         }
 
+        /// <summary>Like Unity's serializer: a new component's serialized strings, arrays, lists and plain serializable objects are never null.</summary>
+        internal static void InitSerializedFields(object target)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) f.SetValue(target, Activator.CreateInstance(t, true));
+            }
+        }
+
         internal static void CopySerializedFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (var f in SerializedFields(from.GetType()))
