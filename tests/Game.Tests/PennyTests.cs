@@ -31,10 +31,9 @@ public class PennyTests : GameTest
         path.pts = new[] { from, to, from, to }.Select((p, i) => Child(path.gameObject, "P" + i, p).transform).ToArray();
     }
 
-    /// <summary>A World scene's Penny: controller with spots, paths and poof pool; prefabs for Penny, her trail and subtitles.</summary>
-    static PennyController World()
+    /// <summary>Penny's prefab (body, head, jaw, speech, lines) with her subtitles prefab.</summary>
+    internal static GameObject PennyPrefab()
     {
-        Boot.AddMainCamera();
         var subtitles = Engine.NewPrefab("Subtitles");
         subtitles.AddComponent<Subtitles>();
         var scaler = Child(Child(subtitles, "AppearRoot"), "ScaleOnDistance");
@@ -67,6 +66,14 @@ public class PennyTests : GameTest
         Set(speech, "audioSource", penny.AddComponent<AudioSource>());
         Set(speech, "audioVisualizer", jaw);
         Set(penny.AddComponent<LinePlayback>(), "SubtitlesPrefab", subtitles.GetComponent<Subtitles>());
+        return penny;
+    }
+
+    /// <summary>A World scene's Penny: controller with spots, paths and poof pool; prefabs for Penny, her trail and subtitles.</summary>
+    static PennyController World()
+    {
+        Boot.AddMainCamera();
+        var penny = PennyPrefab();
 
         var trail = Engine.NewPrefab("Trail");
         Child(trail, "Particles").AddComponent<ParticleSystem>();

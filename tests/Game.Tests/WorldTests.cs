@@ -47,9 +47,7 @@ public class WorldTests : GameTest
 
     static void Penny()
     {
-        var body = Engine.NewPrefab("PennyBody");
-        Add<PlayableBodyAnimator>(body, "animator", body.AddComponent<Animator>());
-        body.AddComponent<LinePlayback>();
+        var body = PennyTests.PennyPrefab();
         var trail = Engine.NewPrefab("Trail");
         Obj("Particles", trail).AddComponent<ParticleSystem>();
         var penny = Obj("Penny");
