@@ -253,10 +253,6 @@ namespace UnityEngine
             Engine.CancelInvokes(this, methodName);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class ScriptableObject : Object
