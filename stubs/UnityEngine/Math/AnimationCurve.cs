@@ -35,6 +35,10 @@ namespace UnityEngine
     {
         readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
+        public AnimationCurve()
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             if (keys != null) foreach (Keyframe k in keys) Insert(k);
