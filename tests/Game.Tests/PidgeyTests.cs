@@ -95,8 +95,8 @@ public class PidgeyTests : GameTest
         events.StartLocal();
         foreach (var type in new[] { typeof(GarteTro), typeof(Progression), typeof(PassAndPlay), typeof(TweakData), typeof(GlobalFading), typeof(MinigameTracking), typeof(TCInput) })
             new GameObject(type.Name, type);
-        typeof(ScoringTests).GetMethod("BuildMinigame", All).Invoke(null, null);
-        typeof(ScoringTests).GetMethod("BuildScoreboard", All).Invoke(null, null);
+        ScoringTests.BuildMinigame();
+        ScoringTests.BuildScoreboard();
         Obj(null, "Instructions", typeof(Animator), typeof(UIBoard));
         Board();
 

@@ -133,7 +133,7 @@ public class ScoringTests : GameTest
         return board;
     }
 
-    static void BuildMinigame()
+    internal static void BuildMinigame()
     {
         var ui = new GameObject("MinigameUI");
         UIBoard(ui, "ConfirmQuit");
@@ -145,7 +145,7 @@ public class ScoringTests : GameTest
     }
 
     /// <summary>Built in the loaded scene: its counts wake before the board does.</summary>
-    static GameObject BuildScoreboard()
+    internal static GameObject BuildScoreboard()
     {
         var board = new GameObject("Scoreboard");
         foreach (var count in new[] { "Bonus", "Collected", "Total" })
