@@ -209,8 +209,9 @@ public class SlowpokeGame : SingleInstanceBehavior<SlowpokeGame>
         var wandVisual = Instantiate(wandDefinition.visualPrefab);
         wandVisual.name = "WandVisual";
 
-        // Attach WandGlow component
+        // Attach WandGlow and hit detection components
         wandGlow = Find.ComponentOrCreate<SlowpokeWandGlow>(wandVisual);
+        Find.ComponentOrCreate<WandCollisions>(wandVisual);
         
         // Helper transform for positioning the wand where it was designed
         var wandPlacement = Find.ComponentOnChild<Transform>(this, "WandParent/WandPivot/WandPlacement");
@@ -222,8 +223,7 @@ public class SlowpokeGame : SingleInstanceBehavior<SlowpokeGame>
         wandVisualTransform.localRotation = wandPlacement.localRotation;
         wandVisualTransform.localPosition = wandPlacement.localPosition;
 
-        var uniqueFragment = Instantiate(wandDefinition.uniqueFragmentPrefab);
-        objectPool.AddNewObjectToBePooled(uniqueFragment, uniqueFragmentName, uniqueFragmentBuffer);
+        objectPool.AddNewObjectToBePooled(wandDefinition.uniqueFragmentPrefab, uniqueFragmentName, uniqueFragmentBuffer);
     }
 
     private void UpdateWandHandedness()

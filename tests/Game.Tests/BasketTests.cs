@@ -6,10 +6,10 @@ using ItemID = InventoryCatalogue.ItemID;
 
 public class BasketTests : GameTest
 {
-    static GameObject scoreboard;
+    internal static GameObject scoreboard;
 
     /// <summary>The object at a "/"-path below root (a new root when root is null), made as needed, with these components added.</summary>
-    static GameObject At(GameObject root, string path, params Type[] components)
+    internal static GameObject At(GameObject root, string path, params Type[] components)
     {
         Transform t = root == null ? null : root.transform;
         foreach (var name in path.Split('/'))
@@ -26,7 +26,7 @@ public class BasketTests : GameTest
         return t.gameObject;
     }
 
-    static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
     }
@@ -125,7 +125,7 @@ public class BasketTests : GameTest
         BuildScoreboard();
     }
 
-    static void BuildScoreboard()
+    internal static void BuildScoreboard()
     {
         scoreboard = At(null, "Scoreboard", typeof(Animator));
         foreach (var count in new[] { "Bonus", "Collected", "Total" })
@@ -155,7 +155,7 @@ public class BasketTests : GameTest
     }
 
     /// <summary>The scoreboard's parts wake before the board itself, as the scene has them ready when the board looks them up.</summary>
-    static void AddScoreboardBehaviour()
+    internal static void AddScoreboardBehaviour()
     {
         scoreboard.SetActive(false);
         var board = scoreboard.AddComponent<Scoreboard>();
