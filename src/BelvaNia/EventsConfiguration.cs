@@ -12,6 +12,9 @@ using UnityEngine.Networking;
 using System.Net.Sockets;
 
 namespace BelvaNia {
+  // Flushes the queues before the other scripts' Update, so that a signal queued in physics (a
+  // hammer hit) is handled before the hammer clears its force for the next frame.
+  [DefaultExecutionOrder(-100)]
   public class EventsConfiguration : SingleInstanceBehavior<EventsConfiguration> {
     public string serverHost = "localhost";
     const int portNumber = 10001;

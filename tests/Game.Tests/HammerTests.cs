@@ -1,0 +1,354 @@
+using BelvaNia;
+using EvbeDex;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ItemID = InventoryCatalogue.ItemID;
+
+public class HammerTests : GameTest
+{
+    static Text scoreText;
+
+    static GameObject At(GameObject root, string path)
+    {
+        foreach (var name in path.Split('/'))
+        {
+            var t = root.transform.Find(name);
+            root = t != null ? t.gameObject : Boot.Child(root, name);
+        }
+        return root;
+    }
+
+    static T Set<T>(T target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+        return target;
+    }
+
+    /// <summary>Adds a component with its scene data set before its Awake, as a loaded scene has it.</summary>
+    static T Add<T>(GameObject go, System.Action<T> set) where T : Component
+    {
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        set(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    static UIBoard Board(GameObject go)
+    {
+        go.AddComponent<Animator>();
+        return go.AddComponent<UIBoard>();
+    }
+
+    static Text Label(GameObject root, string path)
+    {
+        return At(root, path).AddComponent<Text>();
+    }
+
+    static GameObject Prefab(string path)
+    {
+        var prefab = Engine.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
+        Engine.RegisterPrefab(path, prefab);
+        return prefab;
+    }
+
+    /// <summary>A hit object's stages ("<type>_<item>_1..n") and its type's particles, as the engine's HammerItems assets.</summary>
+    static GameObject Item(string name, int stages, System.Action<GameObject, HammerHitObject> dress = null)
+    {
+        var type = name.Split('_')[0];
+        Prefab("HammerItems/" + type + "_particles").AddComponent<ParticleSystem>();
+        GameObject first = null;
+        for (int stage = 1; stage <= stages; stage++)
+        {
+            var item = Prefab("HammerItems/" + name + "_" + stage);
+            item.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            if (dress != null) dress(item, item.AddComponent<HammerHitObject>());
+            first = first ?? item;
+        }
+        return first;
+    }
+
+    /// <summary>Three stages; the last scores 2500 and a ticket.</summary>
+    static GameObject Cake()
+    {
+        return Item("food_cake", 3, (stage, hit) =>
+        {
+            hit.score = 2500;
+            hit.isTicket = true;
+        });
+    }
+
+    static void Scoreboard()
+    {
+        var board = new GameObject("Scoreboard");
+        board.AddComponent<Animator>();
+        At(board, "Canvas/ContinuePrompt");
+        foreach (var count in new[] { "Bonus", "Collected", "Total" })
+        {
+            Label(board, "Canvas/" + count + "TicketCount/Text");
+            Label(board, "Canvas/" + count + "TicketCount/Footer");
+            At(board, "Canvas/" + count + "TicketCount").AddComponent<TicketCount>();
+        }
+        At(board, "Canvas/DynamicContent/ScoreRow");
+        At(board, "Canvas/DynamicContent/Banner");
+        At(board, "Canvas/DynamicContent/TotalRow").AddComponent<RectTransform>();
+        Label(board, "Canvas/DynamicContent/TotalRow/Score");
+        var record = At(board, "Canvas/DynamicContent/LocalRecordRow");
+        record.AddComponent<RectTransform>();
+        Label(record, "Heading");
+        Label(record, "Score").gameObject.AddComponent<LocalizedText>();
+        At(board, "TicketFrenzy");
+        At(board, "TicketWithParticles").AddComponent<Animator>();
+        At(board, "Canvas/BonusMeter/BonusBar").AddComponent<RectTransform>();
+        Set(At(board, "Canvas/BonusMeter/BonusBar").AddComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
+        for (int group = 1; group <= 3; group++)
+        {
+            At(board, "Canvas/BonusMeter/Ticket" + group);
+            for (int ticket = 1; ticket <= new[] { 1, 3, 5 }[group - 1]; ticket++)
+            {
+                At(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
+            }
+        }
+        board.SetActive(false);
+        var scoreboard = board.AddComponent<global::Scoreboard>();
+        Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
+        Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
+        scoreboard.particleCounter = At(board, "ParticleCounter");
+        board.SetActive(true);
+    }
+
+    /// <summary>The Hammer scene with the objects the boot scene would hold; the event relay is made last, so only its update order runs it first.</summary>
+    static void BuildHammer(GameObject items)
+    {
+        Boot.AddMainCamera();
+        Prefab("Hammers/HammerStandard");
+        Prefab("Hammers/HammerStandardParticles").AddComponent<ParticleSystem>();
+        new GameObject("GarteTro").AddComponent<GarteTro>();
+        foreach (var type in new[] { typeof(PassAndPlay), typeof(MinigameTracking), typeof(TweakData), typeof(Progression), typeof(HammerScoreSpawner) })
+        {
+            new GameObject(type.Name).AddComponent(type);
+        }
+
+        var rig = new GameObject("ControllerPointer");
+        rig.AddComponent<GvrArmModel>();
+        At(rig, "Wrist");
+        At(rig, "Pointer").AddComponent<LineRenderer>();
+        At(rig, "Reticle/ReticleMeshUI").AddComponent<MeshRenderer>();
+        At(rig, "Reticle/ReticleMeshGround").AddComponent<MeshRenderer>();
+        var graphics = At(rig, "Controller").AddComponent<ControllerGraphicsHandle>();
+        graphics.chassis = At(rig, "Controller/Chassis");
+        graphics.touchIndicator = At(rig, "Controller/Touch");
+        rig.AddComponent<ControllerPointer>().startState = ControllerPointer.ControllerState.UI;
+
+        var ui = new GameObject("MinigameUI");
+        Board(At(ui, "ConfirmQuit"));
+        Board(At(ui, "PassAndPlayConfirmQuit"));
+        Board(At(ui, "PassAndPlayReadyOffset/PassAndPlayReady"));
+        Label(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer").gameObject.AddComponent<LocalizedText>();
+        ui.AddComponent<MinigameUI>();
+        Scoreboard();
+
+        var texts = new[] { Engine.NewPrefab("ScoreText"), Engine.NewPrefab("TimeBonusText") };
+        foreach (var text in texts)
+        {
+            text.AddComponent<Text>();
+            text.AddComponent<HammerScore>();
+        }
+        Add<ObjectPool>(new GameObject("Pool"), pool =>
+        {
+            pool.presetObjectPrefabs = new[] { Engine.NewPrefab("Shadow"), texts[0], texts[1] };
+            pool.amountToBuffer = new int[0];
+        });
+
+        var chef = new GameObject("Chef");
+        chef.AddComponent<Animator>();
+        chef.AddComponent<ChefController>().presentClip = new AnimationClip("present", 2f);
+
+        var container = new GameObject("GameContainer");
+        At(container, "GameHammerShadow").AddComponent<MeshRenderer>();
+        At(container, "FoodRemovePoof").AddComponent<ParticleSystem>();
+        var holder = At(container, "HammerHolder");
+        holder.transform.position = new Vector3(0f, 0.75f, 0f);
+        At(holder, "Visual");
+        At(holder, "CrushPointLeft").transform.localPosition = new Vector3(-0.02f, 0f, 0.63f);
+        At(holder, "CrushPointRight").transform.localPosition = new Vector3(0.02f, 0f, 0.63f);
+        var crusher = At(holder, "CrushPointMid");
+        crusher.transform.localPosition = new Vector3(0f, 0f, 0.63f);
+        crusher.layer = LayerMask.NameToLayer("Ignore Raycast");
+        crusher.AddComponent<SphereCollider>().radius = 0.05f;
+        crusher.GetComponent<SphereCollider>().isTrigger = true;
+        crusher.AddComponent<Rigidbody>().isKinematic = true;
+        crusher.AddComponent<Crusher>();
+        var controller = holder.AddComponent<HammerController>();
+        controller.raycastMarker = At(container, "RaycastMarker").transform;
+        controller.hammerRaycastMask = 1 << LayerMask.NameToLayer("Default");
+
+        var instructions = At(new GameObject("HammerInstructionBoardOffset"), "Instructions");
+        Board(instructions);
+        var button = At(instructions, "StartButton");
+        button.transform.position = new Vector3(0.2f, -0.5f, 0f) + new Vector3(0f, -0.52f, 2.3f);
+        button.layer = LayerMask.NameToLayer("UI");
+        button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.1f);
+        At(button, "VisualRoot");
+        button.AddComponent<UIButton>().functionality = "ClickToStart";
+        scoreText = Label(new GameObject("UICanvas"), "ScoreText");
+        scoreText.text = "000000";
+
+        var gong = At(new GameObject("GongHolder"), "Gong");
+        gong.transform.position = Quaternion.Euler(0f, -72f, 0f) * new Vector3(0f, 0.55f, 0.59f);
+        gong.layer = LayerMask.NameToLayer("Ignore Raycast");
+        gong.AddComponent<SphereCollider>().radius = 0.05f;
+        gong.GetComponent<SphereCollider>().isTrigger = true;
+        At(gong, "ShockWave").AddComponent<ParticleSystem>();
+        gong.AddComponent<HammerGong>();
+
+        var hammer = new GameObject("HammerGame");
+        var wave = At(hammer, "Wave0").AddComponent<HammerWaveConfig>();
+        wave.allowedItems = new[] { items };
+        wave.rewardItems = new GameObject[0];
+        wave.minSlots = wave.maxSlots = 1;
+        wave.numTables = 9;
+        hammer.AddComponent<HammerWaveManager>();
+        var plane = At(hammer, "Timer").AddComponent<MeshRenderer>();
+        plane.sharedMaterial = new Material(Shader.Find("Standard"));
+        var timer = Add<RotatingTimer>(plane.gameObject, t => t.timerPlaneRenderer = plane);
+        var game = hammer.AddComponent<HammerGame>();
+        game.rotatingTimer = timer;
+        game.bouncingObject = game.hammerFreezeOnHit = AnimationCurve.Linear(0f, 0f, 0.3f, 0f);
+        game.slowdownCurve = AnimationCurve.Linear(0f, 0.3f, 0.3f, 1f);
+
+        var events = new GameObject("EventsConfiguration").AddComponent<EventsConfiguration>();
+        events.SetQueues(Signals.localQueue, Signals.remoteQueue);
+        events.StartLocal();
+    }
+
+    /// <summary>Aims the controller (pitch down is positive) and steps a few frames.</summary>
+    static void Aim(float pitch, float yaw, int frames = 10)
+    {
+        GvrControllerInput.SetOrientation(Quaternion.Euler(pitch, yaw, 0f));
+        Engine.StepFrames(frames);
+    }
+
+    /// <summary>Raises the hammer, then swings it down in one frame (hard) or over many (soft).</summary>
+    static void Swing(float yaw, int frames)
+    {
+        Aim(-30f, yaw);
+        for (int i = 1; i <= frames; i++)
+        {
+            Aim(-30f + 70f * i / frames, yaw, 1);
+        }
+        Engine.StepFrames(10);
+    }
+
+    /// <summary>Clicks "ClickToStart", rings the gong and waits for the table's item.</summary>
+    static HammerHitObjectController StartAndRing(GameObject items)
+    {
+        BuildHammer(items);
+        Engine.StepFrames(5);
+        Click();
+        Engine.StepSeconds(1.5f);
+        Swing(-72f, 1);
+        HammerHitObjectController item = null;
+        Assert.True(Engine.StepUntil(() => (item = Object.FindObjectOfType<HammerHitObjectController>()) != null, 200));
+        Engine.StepSeconds(1f);
+        return item;
+    }
+
+    static float YawOf(Component item)
+    {
+        var p = item.transform.position;
+        return Mathf.Atan2(p.x, p.z) * Mathf.Rad2Deg;
+    }
+
+    static string Stage(HammerHitObjectController item)
+    {
+        return item.GetComponentInChildren<HammerHitObject>().name;
+    }
+
+    [Fact]
+    public void Hard_hits_break_an_item_through_its_stages_and_time_out_shows_the_score_and_adds_the_tickets()
+    {
+        if (Isolate()) return;
+        var item = StartAndRing(Cake());
+        Assert.Equal("food_cake_1", Stage(item));
+        Swing(YawOf(item), 1);
+        Assert.Equal("food_cake_2", Stage(item));
+        Assert.Equal("000000", scoreText.text);
+        Swing(YawOf(item), 1);
+        Assert.Equal("food_cake_3", Stage(item));
+        Assert.Equal("002500", scoreText.text);
+
+        var board = global::Scoreboard.Instance.gameObject;
+        Assert.False(board.activeSelf);
+        Engine.StepSeconds(12f);
+        Assert.True(board.activeSelf);
+        Assert.Equal("2500", board.transform.Find("Canvas/DynamicContent/TotalRow/Score").GetComponent<Text>().text);
+        Assert.Equal("2", board.transform.Find("Canvas/TotalTicketCount/Text").GetComponent<Text>().text);
+        Assert.Equal(32, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
+    }
+
+    [Fact]
+    public void A_soft_hit_only_wobbles_the_item()
+    {
+        if (Isolate()) return;
+        var item = StartAndRing(Cake());
+        Swing(YawOf(item), 12);
+        Assert.Equal("food_cake_1", Stage(item));
+        Assert.True(LeanTween.isTweening(item.GetComponentInChildren<HammerHitObject>().gameObject));
+        Assert.Equal("000000", scoreText.text);
+    }
+
+    [Fact]
+    public void A_trap_holds_the_hammer_until_shaken_off_and_the_emptied_table_rings_for_the_next()
+    {
+        if (Isolate()) return;
+        var item = StartAndRing(Item("trap_toaster", 2, (stage, hit) =>
+        {
+            if (stage.name.EndsWith("2"))
+            {
+                stage.AddComponent<Rigidbody>();
+                stage.layer = LayerMask.NameToLayer("Ignore Raycast");
+                At(stage, "progressbar");
+                stage.AddComponent<HammerTrapObject>().trapProgressMaterial = new Material(Shader.Find("Standard"));
+            }
+        }));
+        var yaw = YawOf(item);
+        Swing(yaw, 1);
+        Assert.Equal("trap_toaster_2", Stage(item));
+        Assert.True(HammerGame.Instance.IsTrapped());
+        for (int shake = 0; shake < 60 && HammerGame.Instance.IsTrapped(); shake++)
+        {
+            Aim(-30f, yaw, 1);
+            Aim(40f, yaw, 1);
+        }
+        Assert.False(HammerGame.Instance.IsTrapped());
+        Engine.StepSeconds(1f);
+        Swing(-72f, 1);
+        HammerHitObjectController next = null;
+        Assert.True(Engine.StepUntil(() => (next = Object.FindObjectOfType<HammerHitObjectController>()) != null && next != item, 200));
+    }
+
+    [Fact]
+    public void A_clock_adds_time_before_the_game_ends()
+    {
+        if (Isolate()) return;
+        At(new GameObject("Env (1)"), "Clock/HammerTimeKnobGeo");
+        var item = StartAndRing(Item("time_clock", 2, (stage, hit) =>
+        {
+            hit.isTimeBonus = true;
+            hit.score = 5;
+            if (stage.name.EndsWith("2"))
+            {
+                stage.AddComponent<FlyingToTimer>().duration = 0.3f;
+                stage.AddComponent<PlaySoundOnShow>().soundName = "Time";
+            }
+        }));
+        Swing(YawOf(item), 1);
+        Assert.Equal("time_clock_2", Stage(item));
+        Engine.StepSeconds(9f);
+        Assert.False(global::Scoreboard.Instance.gameObject.activeSelf);
+        Engine.StepSeconds(5f);
+        Assert.True(global::Scoreboard.Instance.gameObject.activeSelf);
+    }
+}
