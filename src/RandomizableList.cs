@@ -47,7 +47,7 @@ public class RandomizableList<T>
 	}
 
 	public bool HasNext () {
-		return current != null && current.next != null;
+		return current != null;
 	}
 
 	public T Next () {

@@ -133,7 +133,7 @@ public class ScoringTests : GameTest
         return board;
     }
 
-    static void BuildMinigame()
+    internal static void BuildMinigame()
     {
         var ui = new GameObject("MinigameUI");
         UIBoard(ui, "ConfirmQuit");
@@ -145,7 +145,7 @@ public class ScoringTests : GameTest
     }
 
     /// <summary>Built in the loaded scene: its counts wake before the board does.</summary>
-    static GameObject BuildScoreboard()
+    internal static GameObject BuildScoreboard()
     {
         var board = new GameObject("Scoreboard");
         foreach (var count in new[] { "Bonus", "Collected", "Total" })
@@ -160,6 +160,9 @@ public class ScoringTests : GameTest
             Add<Text>(board, "Canvas/DynamicContent/" + path);
         }
         Add<LocalizedText>(board, "Canvas/DynamicContent/LocalRecordRow/Score");
+        Add<RectTransform>(board, "Canvas/DynamicContent");
+        Add<RectTransform>(board, "Canvas/DynamicContent/ImageListEntry");
+        Add<Image>(board, "Canvas/DynamicContent/ImageListEntry");
         Add<Image>(board, "Canvas/DynamicContent/Banner");
         Set(Add<BonusMeter>(board, "Canvas/BonusMeter/BonusBar"), "widthForLevel", new[] { 0f, 0.3f, 0.6f, 1f });
         for (int group = 1; group <= 3; group++)
@@ -252,7 +255,7 @@ public class ScoringTests : GameTest
     }
 
     /// <summary>The child at path, made (with its parents) if missing.</summary>
-    static GameObject Obj(GameObject root, string path)
+    internal static GameObject Obj(GameObject root, string path)
     {
         var current = root.transform;
         foreach (var name in path.Split('/'))
@@ -262,17 +265,17 @@ public class ScoringTests : GameTest
         return current.gameObject;
     }
 
-    static T Add<T>(GameObject root, string path) where T : Component
+    internal static T Add<T>(GameObject root, string path) where T : Component
     {
         return Obj(root, path).GetComponent<T>() ?? Obj(root, path).AddComponent<T>();
     }
 
-    static string Text(GameObject root, string path)
+    internal static string Text(GameObject root, string path)
     {
         return root.transform.Find(path).GetComponent<Text>().text;
     }
 
-    static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
