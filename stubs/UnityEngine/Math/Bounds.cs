@@ -56,30 +56,5 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        // Slab test. distance is where the ray enters the box (0 when its origin is inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
-            Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-            for (int i = 0; i < 3; i++)
-            {
-                double oi = i == 0 ? o.x : i == 1 ? o.y : o.z;
-                double di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-                double loi = i == 0 ? lo.x : i == 1 ? lo.y : lo.z;
-                double hii = i == 0 ? hi.x : i == 1 ? hi.y : hi.z;
-                if (Math.Abs(di) < 1e-12)
-                {
-                    if (oi < loi || oi > hii) { distance = 0f; return false; }
-                    continue;
-                }
-                double t1 = (loi - oi) / di, t2 = (hii - oi) / di;
-                if (t1 > t2) { double t = t1; t1 = t2; t2 = t; }
-                tmin = Math.Max(tmin, t1);
-                tmax = Math.Min(tmax, t2);
-            }
-            if (tmax < tmin || tmax < 0) { distance = 0f; return false; }
-            distance = (float)Math.Max(tmin, 0.0);
-            return true;
-        }
     }
 }
