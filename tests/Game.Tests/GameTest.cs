@@ -78,6 +78,20 @@ public abstract class GameTest
         }
     }
 
+    /// <summary>Finds or makes the objects of a "/"-separated path below parent (a new root for null) and adds components to the last.</summary>
+    protected static GameObject Make(GameObject parent, string path, params System.Type[] types)
+    {
+        foreach (var name in path.Split('/'))
+        {
+            var found = parent == null ? null : parent.transform.Find(name);
+            var next = found != null ? found.gameObject : new GameObject(name);
+            if (parent != null) next.transform.SetParent(parent.transform, false);
+            parent = next;
+        }
+        foreach (var type in types) parent.AddComponent(type);
+        return parent;
+    }
+
     /// <summary>Presses the controller's click for one frame.</summary>
     protected static void Click()
     {

@@ -7,19 +7,6 @@ public class PidgeyTests : GameTest
 {
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
-    static GameObject Obj(GameObject parent, string path, params System.Type[] types)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var found = parent == null ? null : parent.transform.Find(name);
-            var next = found != null ? found.gameObject : new GameObject(name);
-            if (parent != null) next.transform.SetParent(parent.transform, false);
-            parent = next;
-        }
-        foreach (var type in types) parent.AddComponent(type);
-        return parent;
-    }
-
     static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, All).SetValue(target, value);
@@ -27,7 +14,7 @@ public class PidgeyTests : GameTest
 
     static GameObject Box(GameObject parent, string path, Vector3 position, Vector3 size, bool trigger)
     {
-        var obj = Obj(parent, path);
+        var obj = Make(parent, path);
         obj.transform.localPosition = position;
         var box = obj.AddComponent<BoxCollider>();
         box.size = size;
@@ -42,9 +29,9 @@ public class PidgeyTests : GameTest
         board.SetActive(false);
         for (int i = 0; i < 3; i++)
         {
-            var track = Obj(board, "Track" + i);
+            var track = Make(board, "Track" + i);
             foreach (var path in new[] { "Canvas/TrackText", "Canvas/LockedTrackText", "Canvas/LockSignBig", "Canvas/LockedByTrack", "ChallengeIndicator/Challenge0", "ChallengeIndicator/Challenge1", "ChallengeIndicator/Challenge2" })
-                Obj(track, "SelectionFeedback/" + path);
+                Make(track, "SelectionFeedback/" + path);
             track.AddComponent<PidgeySelectTrackItem>().trackIndex = i;
         }
         board.AddComponent<PidgeyChallengeTracker>();
@@ -63,12 +50,12 @@ public class PidgeyTests : GameTest
         root.AddComponent<TiltWorld>();
         var info = root.AddComponent<RaceTrackInfo>();
         Box(root, "Floor", new Vector3(0f, -0.05f, 0f), new Vector3(4f, 0.1f, 4f), false);
-        Obj(root, "PlayerSpawnPoint").transform.localPosition = new Vector3(0f, 0.03f, -1f);
+        Make(root, "PlayerSpawnPoint").transform.localPosition = new Vector3(0f, 0.03f, -1f);
         for (int i = 0; i < 3; i++)
             Box(root, "Checkpoint (" + i + ")", new Vector3(0f, 0.1f, -0.6f + 0.5f * i), new Vector3(4f, 0.3f, 0.05f), true).AddComponent<Checkpoint>();
-        Obj(root, "StartPen", typeof(Animator));
-        info.countdownTrackStarter = Obj(root, "Countdown", typeof(CountdownTrackStarter)).GetComponent<CountdownTrackStarter>();
-        info.lapIndicator = new[] { Obj(root, "Lap0"), Obj(root, "Lap1"), Obj(root, "Lap2") };
+        Make(root, "StartPen", typeof(Animator));
+        info.countdownTrackStarter = Make(root, "Countdown", typeof(CountdownTrackStarter)).GetComponent<CountdownTrackStarter>();
+        info.lapIndicator = new[] { Make(root, "Lap0"), Make(root, "Lap1"), Make(root, "Lap2") };
         var replay = ScriptableObject.CreateInstance<TiltCarReplay>();
         replay.equippedItem = Inventory.Instance.GetEquippedItem(ItemCategory.PidgeyCar);
         replay.frames = new[] { new TiltCarReplay.Keyframe { ballLocalPosition = new Vector3(5f, 0f, -1f), ballLocalRotation = Quaternion.identity } };
@@ -76,9 +63,9 @@ public class PidgeyTests : GameTest
         info.trackChallenges.challengeReplays = new[] { replay };
         info.trackChallenges.challengeSettings = new[] { ScriptableObject.CreateInstance<PidgeyChallengeSettings>() };
         var ghost = Engine.NewPrefab("Ghost");
-        Obj(ghost, "Ball", typeof(SphereCollider), typeof(CheckpointTraveller));
+        Make(ghost, "Ball", typeof(SphereCollider), typeof(CheckpointTraveller));
         ghost.AddComponent<TiltCarReplayPlayback>();
-        var ghosts = Obj(root, "Ghosts");
+        var ghosts = Make(root, "Ghosts");
         ghosts.SetActive(false);
         info.replayController = ghosts.AddComponent<TiltCarReplayPlaybackController>();
         Set(info.replayController, "playbackCarPrefab", ghost.GetComponent<TiltCarReplayPlayback>());
@@ -97,23 +84,23 @@ public class PidgeyTests : GameTest
             new GameObject(type.Name, type);
         ScoringTests.BuildMinigame();
         ScoringTests.BuildScoreboard();
-        Obj(null, "Instructions", typeof(Animator), typeof(UIBoard));
+        Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
         Board();
 
         var pool = Engine.NewPrefab("Particles");
         foreach (var type in new[] { RacingParticleDefinition.Type.Dirt, RacingParticleDefinition.Type.Grass, RacingParticleDefinition.Type.BoostTrail, RacingParticleDefinition.Type.BoostStart })
-            Obj(pool, type.ToString(), typeof(ParticleSystem), typeof(RacingParticleDefinition)).GetComponent<RacingParticleDefinition>().type = type;
+            Make(pool, type.ToString(), typeof(ParticleSystem), typeof(RacingParticleDefinition)).GetComponent<RacingParticleDefinition>().type = type;
         pool.AddComponent<ParticlePool>();
-        var car = Obj(null, "Cars").AddComponent<PidgeyCarDefinition>();
+        var car = Make(null, "Cars").AddComponent<PidgeyCarDefinition>();
         car.itemID = Inventory.Instance.GetEquippedItem(ItemCategory.PidgeyCar);
         car.visualPrefab = Engine.NewPrefab("Animal");
-        Obj(car.visualPrefab, "Skin", typeof(MeshRenderer));
+        Make(car.visualPrefab, "Skin", typeof(MeshRenderer));
         car.visualGhostPrefab = Engine.NewPrefab("GhostAnimal");
         car.racingParticlePool = pool;
         Set(car.gameObject.AddComponent<PidgeyCarList>(), "carDefinitions", new[] { car });
 
         var carPrefab = Engine.NewPrefab("Car");
-        var ball = Obj(carPrefab, "Ball", typeof(Rigidbody), typeof(CheckpointTraveller), typeof(CarBall));
+        var ball = Make(carPrefab, "Ball", typeof(Rigidbody), typeof(CheckpointTraveller), typeof(CarBall));
         ball.tag = "Player";
         ball.AddComponent<SphereCollider>().radius = 0.025f;
         Set(ball.GetComponent<CarBall>(), "boost", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
@@ -123,9 +110,9 @@ public class PidgeyTests : GameTest
 
         var game = new GameObject("PidgeyGame");
         game.SetActive(false);
-        Obj(game, "Menu").SetActive(false);
-        Obj(game, "EdgeBetweenTracks", typeof(TiltEdgeBetweenTracks));
-        Set(Obj(game, "Laps", typeof(Laplimit)).GetComponent<Laplimit>(), "numLaps", 2);
+        Make(game, "Menu").SetActive(false);
+        Make(game, "EdgeBetweenTracks", typeof(TiltEdgeBetweenTracks));
+        Set(Make(game, "Laps", typeof(Laplimit)).GetComponent<Laplimit>(), "numLaps", 2);
         game.AddComponent<PickupSpawner>();
         var state = game.AddComponent<GameState>();
         Set(state, "carPrefab", carPrefab.AddComponent<TiltCarAssembler>());

@@ -49,19 +49,6 @@ public class PurchaseTests : GameTest
     Attraction hammer;
     GameObject offer, unlockButton;
 
-    static GameObject Make(GameObject parent, string path, params System.Type[] types)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var found = parent == null ? null : parent.transform.Find(name);
-            var next = found != null ? found.gameObject : new GameObject(name);
-            if (parent != null) next.transform.SetParent(parent.transform, false);
-            parent = next;
-        }
-        foreach (var type in types) parent.AddComponent(type);
-        return parent;
-    }
-
     static GameObject At(GameObject obj, Vector3 position)
     {
         obj.transform.position = position;
