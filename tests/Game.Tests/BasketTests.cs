@@ -26,10 +26,6 @@ public class BasketTests : GameTest
         return t.gameObject;
     }
 
-    internal static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-    }
 
     static GameObject Trigger(GameObject root, string path, Vector3 at, Vector3 size, params Type[] components)
     {

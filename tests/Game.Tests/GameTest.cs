@@ -78,6 +78,13 @@ public abstract class GameTest
         }
     }
 
+    /// <summary>Sets a serialized field (public or private), as the editor would for scene data.</summary>
+    protected static T Set<T>(T target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        return target;
+    }
+
     /// <summary>Finds or makes the objects of a "/"-separated path below parent (a new root for null) and adds components to the last.</summary>
     protected static GameObject Make(GameObject parent, string path, params System.Type[] types)
     {

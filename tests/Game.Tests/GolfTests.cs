@@ -15,10 +15,6 @@ public class GolfTests : GameTest
         return obj;
     }
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
-    }
 
     static T Sphere<T>(GameObject obj, float radius, string tag) where T : Collider
     {

@@ -19,11 +19,6 @@ public class HammerTests : GameTest
         return root;
     }
 
-    static T Set<T>(T target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-        return target;
-    }
 
     /// <summary>Adds a component with its scene data set before its Awake, as a loaded scene has it.</summary>
     static T Add<T>(GameObject go, System.Action<T> set) where T : Component

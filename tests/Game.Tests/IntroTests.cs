@@ -20,11 +20,6 @@ public class IntroTests : GameTest
         return root;
     }
 
-    static T Set<T>(T target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-        return target;
-    }
 
     static void Drawn<T>(GameObject go) where T : Renderer
     {

@@ -10,13 +10,7 @@ using Xunit;
 
 public class PennyTests : GameTest
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    /// <summary>Sets a serialized field, as the editor would.</summary>
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, Any).SetValue(target, value);
-    }
 
     static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
     {

@@ -5,12 +5,7 @@ using Xunit;
 
 public class PidgeyTests : GameTest
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, All).SetValue(target, value);
-    }
 
     static GameObject Box(GameObject parent, string path, Vector3 position, Vector3 size, bool trigger)
     {

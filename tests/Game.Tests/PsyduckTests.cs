@@ -25,10 +25,6 @@ public class PsyduckTests : GameTest
         return At(root, path).AddComponent<T>();
     }
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
 
     static GameObject Collide(GameObject go, string layer, Vector3 position, Vector3 size)
     {

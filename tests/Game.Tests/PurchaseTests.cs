@@ -55,10 +55,6 @@ public class PurchaseTests : GameTest
         return obj;
     }
 
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
-    }
 
     /// <summary>The store, the pointer, the pack boards, and the World's hammer attraction with its offer.</summary>
     void World()

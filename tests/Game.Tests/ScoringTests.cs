@@ -275,8 +275,4 @@ public class ScoringTests : GameTest
         return root.transform.Find(path).GetComponent<Text>().text;
     }
 
-    internal static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
 }
