@@ -99,6 +99,21 @@ public abstract class GameTest
         return parent;
     }
 
+    /// <summary>The controller pointer with its arm model, laser, reticles and graphics, as a scene holds it.</summary>
+    protected static void PointerRig()
+    {
+        var pointer = new GameObject("ControllerPointer");
+        pointer.SetActive(false);
+        Make(pointer, "Wrist");
+        Make(pointer, "Pointer", typeof(LineRenderer));
+        Make(pointer, "Graphics", typeof(ControllerGraphicsHandle));
+        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
+        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
+        pointer.AddComponent<ControllerPointer>();
+        pointer.AddComponent<GvrArmModel>();
+        pointer.SetActive(true);
+    }
+
     /// <summary>Presses the controller's click for one frame.</summary>
     protected static void Click()
     {

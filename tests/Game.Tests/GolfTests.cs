@@ -39,16 +39,7 @@ public class GolfTests : GameTest
         Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(LocalizedText));
         ui.AddComponent<MinigameUI>();
         Make(null, "Camera", typeof(Camera)).tag = "MainCamera";
-        var pointer = new GameObject("ControllerPointer");
-        pointer.SetActive(false);
-        Make(pointer, "Wrist");
-        Make(pointer, "Pointer", typeof(LineRenderer));
-        Make(pointer, "Graphics", typeof(ControllerGraphicsHandle));
-        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
-        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
-        pointer.AddComponent<ControllerPointer>();
-        pointer.AddComponent<GvrArmModel>();
-        pointer.SetActive(true);
+        PointerRig();
 
         var doors = new GameObject("BlastDoors");
         doors.SetActive(false);

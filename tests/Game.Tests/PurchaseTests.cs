@@ -68,16 +68,7 @@ public class PurchaseTests : GameTest
         new GameObject("PassAndPlay", typeof(PassAndPlay));
         purchaser = new GameObject("Purchaser").AddComponent<PurchaserGVR>();
 
-        var pointer = new GameObject("ControllerPointer");
-        pointer.SetActive(false);
-        Make(pointer, "Wrist");
-        Make(pointer, "Pointer", typeof(LineRenderer));
-        Make(pointer, "Graphics", typeof(ControllerGraphicsHandle));
-        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
-        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
-        pointer.AddComponent<ControllerPointer>();
-        pointer.AddComponent<GvrArmModel>();
-        pointer.SetActive(true);
+        PointerRig();
 
         var root = new GameObject("PackBoards");
         root.SetActive(false);
