@@ -198,17 +198,6 @@ namespace UnityEngine
             if (method != null && method.GetParameters().Length == 0) SafeInvoke(b, method, null);
         }
 
-        /// <summary>Sends a message with one argument to every MonoBehaviour on the object (collisions, triggers).</summary>
-        internal static void SendMessageTo(GameObject go, string message, object argument)
-        {
-            foreach (var b in go.components.OfType<MonoBehaviour>().ToArray())
-            {
-                if (!b.isActiveAndEnabled) continue;
-                var method = FindMethod(b.GetType(), message);
-                if (method != null) SafeInvoke(b, method, method.GetParameters().Length == 0 ? null : new[] { argument });
-            }
-        }
-
         /// <summary>Calls a script method; like the engine, an exception is logged and the loop goes on.</summary>
         internal static object SafeInvoke(object target, MethodInfo method, object[] args)
         {

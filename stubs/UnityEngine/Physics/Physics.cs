@@ -393,13 +393,7 @@ namespace UnityEngine
 
         static void SendTo(GameObject go, string message, object argument)
         {
-            if (go == null || !go.activeInHierarchy) return;
-            foreach (var b in go.components.OfType<MonoBehaviour>().ToArray())
-            {
-                if (b.destroyed || !b.awoken) continue;
-                var method = Engine.FindMethod(b.GetType(), message);
-                if (method != null) Engine.SafeInvoke(b, method, method.GetParameters().Length == 0 ? null : new[] { argument });
-            }
+            if (go != null && go.activeInHierarchy) go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
