@@ -170,7 +170,7 @@ namespace UnityEngine
 
         internal override void OnAwake()
         {
-            Engine.behaviours.Add(this);
+            Engine.AddBehaviour(this);
             Engine.SendLifecycle(this, "Awake");
         }
 

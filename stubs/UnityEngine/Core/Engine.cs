@@ -155,9 +155,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A snapshot of the behaviours, which are kept in execution order.</summary>
         static List<MonoBehaviour> Ordered()
         {
-            return behaviours.OrderBy(b => b.executionOrder).ToList();
+            return new List<MonoBehaviour>(behaviours);
+        }
+
+        /// <summary>Adds a behaviour after those whose execution order is not later than its own.</summary>
+        internal static void AddBehaviour(MonoBehaviour b)
+        {
+            int index = behaviours.FindLastIndex(other => other.executionOrder <= b.executionOrder);
+            behaviours.Insert(index + 1, b);
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)
