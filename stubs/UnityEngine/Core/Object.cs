@@ -208,7 +208,8 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, FieldInfo[]> serializedFields = new Dictionary<Type, FieldInfo[]>();
 
-        static FieldInfo[] SerializedFields(Type type)
+        /// <summary>The fields Unity serializes: public or [SerializeField], not [NonSerialized] or readonly, of a serializable type.</summary>
+        internal static FieldInfo[] SerializedFields(Type type)
         {
             FieldInfo[] fields;
             if (serializedFields.TryGetValue(type, out fields)) return fields;

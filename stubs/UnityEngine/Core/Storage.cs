@@ -194,12 +194,6 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<FieldInfo> Fields(Type type)
-        {
-            return type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(f => !f.IsNotSerialized && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && Object.IsSerializableType(f.FieldType));
-        }
-
         static void Write(StringBuilder sb, object value)
         {
             if (value == null)
@@ -230,7 +224,7 @@ namespace UnityEngine
             {
                 sb.Append('{');
                 bool first = true;
-                foreach (var f in Fields(value.GetType()))
+                foreach (var f in Object.SerializedFields(value.GetType()))
                 {
                     if (!first) sb.Append(',');
                     first = false;
@@ -262,7 +256,7 @@ namespace UnityEngine
                 return list;
             }
             var result = Activator.CreateInstance(type, true);
-            foreach (var f in Fields(type))
+            foreach (var f in Object.SerializedFields(type))
             {
                 JsonElement fieldValue;
                 if (e.TryGetProperty(f.Name, out fieldValue)) f.SetValue(result, Read(fieldValue, f.FieldType));
