@@ -8,28 +8,10 @@ public class BasketTests : GameTest
 {
     internal static GameObject scoreboard;
 
-    /// <summary>The object at a "/"-path below root (a new root when root is null), made as needed, with these components added.</summary>
-    internal static GameObject At(GameObject root, string path, params Type[] components)
-    {
-        Transform t = root == null ? null : root.transform;
-        foreach (var name in path.Split('/'))
-        {
-            var child = t == null ? null : t.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(t, false);
-            }
-            t = child;
-        }
-        foreach (var c in components) t.gameObject.AddComponent(c);
-        return t.gameObject;
-    }
-
 
     static GameObject Trigger(GameObject root, string path, Vector3 at, Vector3 size, params Type[] components)
     {
-        var go = At(root, path, components);
+        var go = Make(root, path, components);
         go.transform.localPosition = at;
         var box = go.AddComponent<BoxCollider>();
         box.size = size;
@@ -40,67 +22,67 @@ public class BasketTests : GameTest
     /// <summary>What the Basket scene holds: court, one hoop, throwing arc, boards and the services the game reaches.</summary>
     static void BuildBasket()
     {
-        var cam = At(null, "Main Camera", typeof(Camera));
+        var cam = Make(null, "Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 1.6f, 0);
         cam.transform.LookAt(new Vector3(0, 2.5f, 4));
-        At(cam, "BasketCrosshairReticle");
-        At(null, "Arm", typeof(GvrArmModel));
-        At(null, "Services", typeof(Progression), typeof(MinigameTracking), typeof(PassAndPlay), typeof(TweakData));
-        var pool = At(null, "Pool", typeof(ObjectPool)).GetComponent<ObjectPool>();
+        Make(cam, "BasketCrosshairReticle");
+        Make(null, "Arm", typeof(GvrArmModel));
+        Make(null, "Services", typeof(Progression), typeof(MinigameTracking), typeof(PassAndPlay), typeof(TweakData));
+        var pool = Make(null, "Pool", typeof(ObjectPool)).GetComponent<ObjectPool>();
         pool.presetObjectPrefabs = new GameObject[0];
         pool.amountToBuffer = new int[0];
 
-        var ui = At(null, "MinigameUI");
+        var ui = Make(null, "MinigameUI");
         foreach (var board in new[] { "ConfirmQuit", "PassAndPlayReadyOffset/PassAndPlayReady", "PassAndPlayConfirmQuit" })
         {
-            At(ui, board, typeof(Animator), typeof(UIBoard));
+            Make(ui, board, typeof(Animator), typeof(UIBoard));
         }
-        At(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(EvbeDex.LocalizedText));
+        Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(EvbeDex.LocalizedText));
         ui.AddComponent<MinigameUI>();
 
-        var pointer = At(null, "ControllerPointer");
-        At(pointer, "Wrist");
-        At(pointer, "Pointer", typeof(LineRenderer));
-        At(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
-        At(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
-        At(pointer, "Controller", typeof(ControllerGraphicsHandle));
+        var pointer = Make(null, "ControllerPointer");
+        Make(pointer, "Wrist");
+        Make(pointer, "Pointer", typeof(LineRenderer));
+        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
+        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
+        Make(pointer, "Controller", typeof(ControllerGraphicsHandle));
         pointer.AddComponent<ControllerPointer>();
 
-        var instructions = At(null, "BasketUIBoardOffset/Instructions", typeof(Animator), typeof(UIBoard));
+        var instructions = Make(null, "BasketUIBoardOffset/Instructions", typeof(Animator), typeof(UIBoard));
         var start = Trigger(instructions, "ClickToStart", new Vector3(0, -1, 2), new Vector3(2, 1, 0.1f), typeof(UIButton));
         start.layer = LayerMask.NameToLayer("UI");
-        At(start, "VisualRoot");
+        Make(start, "VisualRoot");
         start.GetComponent<UIButton>().functionality = "ClickToStart";
 
         // the throwing arc: a straight 60 degree bezier in front of and below the head
-        var arc = At(null, "ThrowingArcPivot/ThrowingArc");
+        var arc = Make(null, "ThrowingArcPivot/ThrowingArc");
         arc.transform.localPosition = new Vector3(0, -0.4f, 0.3f);
         var path = arc.AddComponent<LeanTweenPath>();
         path.pts = new Transform[4];
         float[] along = { 0f, 2f / 3, 1f / 3, 1f };
         for (int i = 0; i < 4; i++)
         {
-            path.pts[i] = At(arc, "P" + i).transform;
+            path.pts[i] = Make(arc, "P" + i).transform;
             path.pts[i].localPosition = new Vector3(0, 0.866f, 0.5f) * (0.3f * along[i]);
         }
-        var helper = At(null, "ControllerHelper");
-        foreach (var part in new[] { "Orientation", "RotationPoint", "Floor" }) At(helper, part);
+        var helper = Make(null, "ControllerHelper");
+        foreach (var part in new[] { "Orientation", "RotationPoint", "Floor" }) Make(helper, part);
         helper.AddComponent<ControllerRotationHelper>();
-        At(null, "Hamsters");
+        Make(null, "Hamsters");
 
-        var hoops = At(null, "Hoops");
-        var hoop = At(hoops, "Hoop");
+        var hoops = Make(null, "Hoops");
+        var hoop = Make(hoops, "Hoop");
         hoop.transform.position = new Vector3(0, 2.5f, 4);
         var rim = new Vector3(0.5f, 0.1f, 0.5f);
         Trigger(hoop, "HoopActive/Score01", new Vector3(0, 0.15f, 0), rim, typeof(GenericTrigger));
         Trigger(hoop, "HoopActive/Score02", new Vector3(0, -0.15f, 0), rim, typeof(GenericTrigger));
-        At(hoop, "HoopActive/Canvas/Score", typeof(Text));
-        At(hoop, "HoopActive/Crosshair/BasketCrosshairOut");
-        At(hoop, "HoopActive/Crosshair/BasketCrosshairTimer", typeof(SpriteRenderer));
+        Make(hoop, "HoopActive/Canvas/Score", typeof(Text));
+        Make(hoop, "HoopActive/Crosshair/BasketCrosshairOut");
+        Make(hoop, "HoopActive/Crosshair/BasketCrosshairTimer", typeof(SpriteRenderer));
         Trigger(hoop, "HoopActive/AimTarget", Vector3.zero, Vector3.one * 0.1f, typeof(BasketBallAimTarget)).layer = LayerMask.NameToLayer("GazeInteraction");
-        At(hoop, "BasketHoopAppear");
-        At(hoop, "TicketSpawnPosition").transform.localPosition = new Vector3(0, 0.46f, -0.55f);
+        Make(hoop, "BasketHoopAppear");
+        Make(hoop, "TicketSpawnPosition").transform.localPosition = new Vector3(0, 0.46f, -0.55f);
         hoop.AddComponent<BasketHoop>();
         var wave = hoops.AddComponent<BasketWaveConfig>();
         wave.hoops = new[] { hoop.GetComponent<BasketHoop>() };
@@ -111,43 +93,43 @@ public class BasketTests : GameTest
         ticket.AddComponent<Animator>();
         ticket.AddComponent<TicketPickup>();
         ticket.AddComponent<SphereCollider>().isTrigger = true;
-        At(null, "TicketSpawner", typeof(BasketTicketSpawner)).GetComponent<BasketTicketSpawner>().ticketPrefab = ticket;
-        var jumbotron = At(null, "Jumbotron");
-        At(jumbotron, "BasketScoreJumbotronGeo/Canvas/ScoreText", typeof(Text));
-        At(jumbotron, "BasketScoreJumbotronGeo/Canvas/TimeText", typeof(Text));
+        Make(null, "TicketSpawner", typeof(BasketTicketSpawner)).GetComponent<BasketTicketSpawner>().ticketPrefab = ticket;
+        var jumbotron = Make(null, "Jumbotron");
+        Make(jumbotron, "BasketScoreJumbotronGeo/Canvas/ScoreText", typeof(Text));
+        Make(jumbotron, "BasketScoreJumbotronGeo/Canvas/TimeText", typeof(Text));
         jumbotron.AddComponent<BasketScoreDisplay>();
-        At(null, "HamsterAnnouncer", typeof(Animator), typeof(HamsterAnnouncer));
-        At(null, "BasketGame", typeof(BasketGame), typeof(ThrowBallController));
+        Make(null, "HamsterAnnouncer", typeof(Animator), typeof(HamsterAnnouncer));
+        Make(null, "BasketGame", typeof(BasketGame), typeof(ThrowBallController));
         BuildScoreboard();
     }
 
     internal static void BuildScoreboard()
     {
-        scoreboard = At(null, "Scoreboard", typeof(Animator));
+        scoreboard = Make(null, "Scoreboard", typeof(Animator));
         foreach (var count in new[] { "Bonus", "Collected", "Total" })
         {
-            var c = At(scoreboard, "Canvas/" + count + "TicketCount", typeof(Text));
-            At(c, "Text", typeof(Text));
-            At(c, "Footer", typeof(Text));
+            var c = Make(scoreboard, "Canvas/" + count + "TicketCount", typeof(Text));
+            Make(c, "Text", typeof(Text));
+            Make(c, "Footer", typeof(Text));
             c.AddComponent<TicketCount>();
         }
         foreach (var part in new[] { "Canvas/ContinuePrompt", "Canvas/DynamicContent/ScoreRow", "Canvas/DynamicContent/Banner", "TicketFrenzy", "Canvas/BonusMeter/Ticket1", "Canvas/BonusMeter/Ticket2", "Canvas/BonusMeter/Ticket3" })
         {
-            At(scoreboard, part);
+            Make(scoreboard, part);
         }
-        At(scoreboard, "Canvas/DynamicContent/TotalRow/Score", typeof(Text));
-        At(scoreboard, "Canvas/DynamicContent/TotalRow", typeof(RectTransform));
-        At(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Score", typeof(Text), typeof(EvbeDex.LocalizedText));
-        At(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Heading", typeof(Text));
-        At(scoreboard, "Canvas/DynamicContent/LocalRecordRow", typeof(RectTransform));
-        Set(At(scoreboard, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter)).GetComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
+        Make(scoreboard, "Canvas/DynamicContent/TotalRow/Score", typeof(Text));
+        Make(scoreboard, "Canvas/DynamicContent/TotalRow", typeof(RectTransform));
+        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Score", typeof(Text), typeof(EvbeDex.LocalizedText));
+        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Heading", typeof(Text));
+        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow", typeof(RectTransform));
+        Set(Make(scoreboard, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter)).GetComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
         int[] groups = { 1, 3, 5 };
         for (int g = 0; g < 3; g++)
         {
-            for (int t = 1; t <= groups[g]; t++) At(scoreboard, "TicketGroup" + (g + 1) + "/Ticket" + t + "/Position/Rotation");
+            for (int t = 1; t <= groups[g]; t++) Make(scoreboard, "TicketGroup" + (g + 1) + "/Ticket" + t + "/Position/Rotation");
         }
-        At(scoreboard, "TicketWithParticles", typeof(Animator));
-        At(scoreboard, "ParticleCounter");
+        Make(scoreboard, "TicketWithParticles", typeof(Animator));
+        Make(scoreboard, "ParticleCounter");
     }
 
     /// <summary>The scoreboard's parts wake before the board itself, as the scene has them ready when the board looks them up.</summary>

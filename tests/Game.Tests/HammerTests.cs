@@ -9,16 +9,6 @@ public class HammerTests : GameTest
 {
     static Text scoreText;
 
-    static GameObject At(GameObject root, string path)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var t = root.transform.Find(name);
-            root = t != null ? t.gameObject : Boot.Child(root, name);
-        }
-        return root;
-    }
-
 
     /// <summary>Adds a component with its scene data set before its Awake, as a loaded scene has it.</summary>
     static T Add<T>(GameObject go, System.Action<T> set) where T : Component
@@ -38,7 +28,7 @@ public class HammerTests : GameTest
 
     static Text Label(GameObject root, string path)
     {
-        return At(root, path).AddComponent<Text>();
+        return Make(root, path).AddComponent<Text>();
     }
 
     static GameObject Prefab(string path)
@@ -78,38 +68,38 @@ public class HammerTests : GameTest
     {
         var board = new GameObject("Scoreboard");
         board.AddComponent<Animator>();
-        At(board, "Canvas/ContinuePrompt");
+        Make(board, "Canvas/ContinuePrompt");
         foreach (var count in new[] { "Bonus", "Collected", "Total" })
         {
             Label(board, "Canvas/" + count + "TicketCount/Text");
             Label(board, "Canvas/" + count + "TicketCount/Footer");
-            At(board, "Canvas/" + count + "TicketCount").AddComponent<TicketCount>();
+            Make(board, "Canvas/" + count + "TicketCount").AddComponent<TicketCount>();
         }
-        At(board, "Canvas/DynamicContent/ScoreRow");
-        At(board, "Canvas/DynamicContent/Banner");
-        At(board, "Canvas/DynamicContent/TotalRow").AddComponent<RectTransform>();
+        Make(board, "Canvas/DynamicContent/ScoreRow");
+        Make(board, "Canvas/DynamicContent/Banner");
+        Make(board, "Canvas/DynamicContent/TotalRow").AddComponent<RectTransform>();
         Label(board, "Canvas/DynamicContent/TotalRow/Score");
-        var record = At(board, "Canvas/DynamicContent/LocalRecordRow");
+        var record = Make(board, "Canvas/DynamicContent/LocalRecordRow");
         record.AddComponent<RectTransform>();
         Label(record, "Heading");
         Label(record, "Score").gameObject.AddComponent<LocalizedText>();
-        At(board, "TicketFrenzy");
-        At(board, "TicketWithParticles").AddComponent<Animator>();
-        At(board, "Canvas/BonusMeter/BonusBar").AddComponent<RectTransform>();
-        Set(At(board, "Canvas/BonusMeter/BonusBar").AddComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
+        Make(board, "TicketFrenzy");
+        Make(board, "TicketWithParticles").AddComponent<Animator>();
+        Make(board, "Canvas/BonusMeter/BonusBar").AddComponent<RectTransform>();
+        Set(Make(board, "Canvas/BonusMeter/BonusBar").AddComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
         for (int group = 1; group <= 3; group++)
         {
-            At(board, "Canvas/BonusMeter/Ticket" + group);
+            Make(board, "Canvas/BonusMeter/Ticket" + group);
             for (int ticket = 1; ticket <= new[] { 1, 3, 5 }[group - 1]; ticket++)
             {
-                At(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
+                Make(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
             }
         }
         board.SetActive(false);
         var scoreboard = board.AddComponent<global::Scoreboard>();
         Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
         Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
-        scoreboard.particleCounter = At(board, "ParticleCounter");
+        scoreboard.particleCounter = Make(board, "ParticleCounter");
         board.SetActive(true);
     }
 
@@ -127,19 +117,19 @@ public class HammerTests : GameTest
 
         var rig = new GameObject("ControllerPointer");
         rig.AddComponent<GvrArmModel>();
-        At(rig, "Wrist");
-        At(rig, "Pointer").AddComponent<LineRenderer>();
-        At(rig, "Reticle/ReticleMeshUI").AddComponent<MeshRenderer>();
-        At(rig, "Reticle/ReticleMeshGround").AddComponent<MeshRenderer>();
-        var graphics = At(rig, "Controller").AddComponent<ControllerGraphicsHandle>();
-        graphics.chassis = At(rig, "Controller/Chassis");
-        graphics.touchIndicator = At(rig, "Controller/Touch");
+        Make(rig, "Wrist");
+        Make(rig, "Pointer").AddComponent<LineRenderer>();
+        Make(rig, "Reticle/ReticleMeshUI").AddComponent<MeshRenderer>();
+        Make(rig, "Reticle/ReticleMeshGround").AddComponent<MeshRenderer>();
+        var graphics = Make(rig, "Controller").AddComponent<ControllerGraphicsHandle>();
+        graphics.chassis = Make(rig, "Controller/Chassis");
+        graphics.touchIndicator = Make(rig, "Controller/Touch");
         rig.AddComponent<ControllerPointer>().startState = ControllerPointer.ControllerState.UI;
 
         var ui = new GameObject("MinigameUI");
-        Board(At(ui, "ConfirmQuit"));
-        Board(At(ui, "PassAndPlayConfirmQuit"));
-        Board(At(ui, "PassAndPlayReadyOffset/PassAndPlayReady"));
+        Board(Make(ui, "ConfirmQuit"));
+        Board(Make(ui, "PassAndPlayConfirmQuit"));
+        Board(Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady"));
         Label(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer").gameObject.AddComponent<LocalizedText>();
         ui.AddComponent<MinigameUI>();
         Scoreboard();
@@ -161,14 +151,14 @@ public class HammerTests : GameTest
         chef.AddComponent<ChefController>().presentClip = new AnimationClip("present", 2f);
 
         var container = new GameObject("GameContainer");
-        At(container, "GameHammerShadow").AddComponent<MeshRenderer>();
-        At(container, "FoodRemovePoof").AddComponent<ParticleSystem>();
-        var holder = At(container, "HammerHolder");
+        Make(container, "GameHammerShadow").AddComponent<MeshRenderer>();
+        Make(container, "FoodRemovePoof").AddComponent<ParticleSystem>();
+        var holder = Make(container, "HammerHolder");
         holder.transform.position = new Vector3(0f, 0.75f, 0f);
-        At(holder, "Visual");
-        At(holder, "CrushPointLeft").transform.localPosition = new Vector3(-0.02f, 0f, 0.63f);
-        At(holder, "CrushPointRight").transform.localPosition = new Vector3(0.02f, 0f, 0.63f);
-        var crusher = At(holder, "CrushPointMid");
+        Make(holder, "Visual");
+        Make(holder, "CrushPointLeft").transform.localPosition = new Vector3(-0.02f, 0f, 0.63f);
+        Make(holder, "CrushPointRight").transform.localPosition = new Vector3(0.02f, 0f, 0.63f);
+        var crusher = Make(holder, "CrushPointMid");
         crusher.transform.localPosition = new Vector3(0f, 0f, 0.63f);
         crusher.layer = LayerMask.NameToLayer("Ignore Raycast");
         crusher.AddComponent<SphereCollider>().radius = 0.05f;
@@ -176,36 +166,36 @@ public class HammerTests : GameTest
         crusher.AddComponent<Rigidbody>().isKinematic = true;
         crusher.AddComponent<Crusher>();
         var controller = holder.AddComponent<HammerController>();
-        controller.raycastMarker = At(container, "RaycastMarker").transform;
+        controller.raycastMarker = Make(container, "RaycastMarker").transform;
         controller.hammerRaycastMask = 1 << LayerMask.NameToLayer("Default");
 
-        var instructions = At(new GameObject("HammerInstructionBoardOffset"), "Instructions");
+        var instructions = Make(new GameObject("HammerInstructionBoardOffset"), "Instructions");
         Board(instructions);
-        var button = At(instructions, "StartButton");
+        var button = Make(instructions, "StartButton");
         button.transform.position = new Vector3(0.2f, -0.5f, 0f) + new Vector3(0f, -0.52f, 2.3f);
         button.layer = LayerMask.NameToLayer("UI");
         button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.1f);
-        At(button, "VisualRoot");
+        Make(button, "VisualRoot");
         button.AddComponent<UIButton>().functionality = "ClickToStart";
         scoreText = Label(new GameObject("UICanvas"), "ScoreText");
         scoreText.text = "000000";
 
-        var gong = At(new GameObject("GongHolder"), "Gong");
+        var gong = Make(new GameObject("GongHolder"), "Gong");
         gong.transform.position = Quaternion.Euler(0f, -72f, 0f) * new Vector3(0f, 0.55f, 0.59f);
         gong.layer = LayerMask.NameToLayer("Ignore Raycast");
         gong.AddComponent<SphereCollider>().radius = 0.05f;
         gong.GetComponent<SphereCollider>().isTrigger = true;
-        At(gong, "ShockWave").AddComponent<ParticleSystem>();
+        Make(gong, "ShockWave").AddComponent<ParticleSystem>();
         gong.AddComponent<HammerGong>();
 
         var hammer = new GameObject("HammerGame");
-        var wave = At(hammer, "Wave0").AddComponent<HammerWaveConfig>();
+        var wave = Make(hammer, "Wave0").AddComponent<HammerWaveConfig>();
         wave.allowedItems = new[] { items };
         wave.rewardItems = new GameObject[0];
         wave.minSlots = wave.maxSlots = 1;
         wave.numTables = 9;
         hammer.AddComponent<HammerWaveManager>();
-        var plane = At(hammer, "Timer").AddComponent<MeshRenderer>();
+        var plane = Make(hammer, "Timer").AddComponent<MeshRenderer>();
         plane.sharedMaterial = new Material(Shader.Find("Standard"));
         var timer = Add<RotatingTimer>(plane.gameObject, t => t.timerPlaneRenderer = plane);
         var game = hammer.AddComponent<HammerGame>();
@@ -304,7 +294,7 @@ public class HammerTests : GameTest
             {
                 stage.AddComponent<Rigidbody>();
                 stage.layer = LayerMask.NameToLayer("Ignore Raycast");
-                At(stage, "progressbar");
+                Make(stage, "progressbar");
                 stage.AddComponent<HammerTrapObject>().trapProgressMaterial = new Material(Shader.Find("Standard"));
             }
         }));
@@ -328,7 +318,7 @@ public class HammerTests : GameTest
     public void A_clock_adds_time_before_the_game_ends()
     {
         if (Isolate()) return;
-        At(new GameObject("Env (1)"), "Clock/HammerTimeKnobGeo");
+        Make(new GameObject("Env (1)"), "Clock/HammerTimeKnobGeo");
         var item = StartAndRing(Item("time_clock", 2, (stage, hit) =>
         {
             hit.isTimeBonus = true;

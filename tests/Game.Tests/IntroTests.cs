@@ -10,16 +10,6 @@ public class IntroTests : GameTest
     static string lastLoaded;
     static GameObject prompt, board, poof;
 
-    static GameObject At(GameObject root, string path)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var t = root.transform.Find(name);
-            root = t != null ? t.gameObject : Boot.Child(root, name);
-        }
-        return root;
-    }
-
 
     static void Drawn<T>(GameObject go) where T : Renderer
     {
@@ -28,7 +18,7 @@ public class IntroTests : GameTest
 
     static GameObject Label(GameObject root, string path, string stringID)
     {
-        var label = At(root, path);
+        var label = Make(root, path);
         label.AddComponent<Text>();
         Set(label.AddComponent<LocalizedText>(), "stringID", stringID);
         return label;
@@ -37,11 +27,11 @@ public class IntroTests : GameTest
     /// <summary>A button on the UI layer, yaw degrees to the side of the pointer's rest direction.</summary>
     static void Button(GameObject board, string name, string functionality, float yaw)
     {
-        var button = At(board, name);
+        var button = Make(board, name);
         button.transform.position = new Vector3(0.2f, -0.5f, 0f) + Quaternion.Euler(0f, yaw, 0f) * new Vector3(0f, -0.52f, 2.3f);
         button.layer = LayerMask.NameToLayer("UI");
         button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.1f);
-        At(button, "VisualRoot");
+        Make(button, "VisualRoot");
         button.AddComponent<UIButton>().functionality = functionality;
     }
 
@@ -50,29 +40,29 @@ public class IntroTests : GameTest
         Boot.AddMainCamera();
         var intro = new GameObject("IntroScreen");
         intro.AddComponent<Animator>();
-        Drawn<MeshRenderer>(At(intro, "WorldStandIn"));
+        Drawn<MeshRenderer>(Make(intro, "WorldStandIn"));
         prompt = Label(intro, "Canvas/Prompt", "Intro/Prompt");
         Label(intro, "Canvas/Loading", "Intro/Loading");
-        At(intro, "LogoDissolve").SetActive(false);
-        Drawn<SkinnedMeshRenderer>(At(intro, "PennyHiResPrefabIntro/PennyBodyGeo"));
-        At(intro, "PennyHiResPrefabIntro/Character1_Hips");
-        poof = At(intro, "PennyHiResPrefabIntro/PennyPoofDisappear");
+        Make(intro, "LogoDissolve").SetActive(false);
+        Drawn<SkinnedMeshRenderer>(Make(intro, "PennyHiResPrefabIntro/PennyBodyGeo"));
+        Make(intro, "PennyHiResPrefabIntro/Character1_Hips");
+        poof = Make(intro, "PennyHiResPrefabIntro/PennyPoofDisappear");
         poof.SetActive(false);
 
-        var window = At(intro, "GDPRWindow");
-        board = At(window, "GDPRBoard");
+        var window = Make(intro, "GDPRWindow");
+        board = Make(window, "GDPRBoard");
         board.AddComponent<Animator>();
         Label(board, "Text", "GDPR/Text");
         Button(board, "Checkbox", "GDPRCheckmark", -12f);
-        At(board, "Checkbox/VisualRoot/ScaleRoot").AddComponent<PulsateScale>();
-        Drawn<MeshRenderer>(At(board, "Checkbox/VisualRoot/ScaleRoot/UICheckedIconGeo"));
+        Make(board, "Checkbox/VisualRoot/ScaleRoot").AddComponent<PulsateScale>();
+        Drawn<MeshRenderer>(Make(board, "Checkbox/VisualRoot/ScaleRoot/UICheckedIconGeo"));
         Button(board, "AcceptButton", "GDPRAccept", 12f);
-        At(board, "AcceptButton/VisualRoot/CollectionUIPurchaseButtonGeo");
-        At(board, "AcceptButton/VisualRoot/CollectionUIPurchaseButtonGeoDisabled");
+        Make(board, "AcceptButton/VisualRoot/CollectionUIPurchaseButtonGeo");
+        Make(board, "AcceptButton/VisualRoot/CollectionUIPurchaseButtonGeoDisabled");
         var gdpr = window.AddComponent<GDPRWindow>();
-        gdpr.windowRoot = At(window, "Backdrop");
+        gdpr.windowRoot = Make(window, "Backdrop");
         gdpr.uiBoard = board.AddComponent<UIBoard>();
-        gdpr.hideWhenWindowOpen = new List<GameObject> { At(intro, "Disclaimer"), At(intro, "Logo") };
+        gdpr.hideWhenWindowOpen = new List<GameObject> { Make(intro, "Disclaimer"), Make(intro, "Logo") };
         intro.AddComponent<IntroScreen>();
     }
 
@@ -82,13 +72,13 @@ public class IntroTests : GameTest
         Boot.AddMainCamera();
         var rig = new GameObject("ControllerPointer");
         rig.AddComponent<GvrArmModel>();
-        At(rig, "Wrist");
-        At(rig, "Pointer").AddComponent<LineRenderer>();
-        Drawn<MeshRenderer>(At(rig, "Reticle/ReticleMeshUI"));
-        Drawn<MeshRenderer>(At(rig, "Reticle/ReticleMeshGround"));
-        var graphics = At(rig, "Controller").AddComponent<ControllerGraphicsHandle>();
-        graphics.chassis = At(rig, "Controller/Chassis");
-        graphics.touchIndicator = At(rig, "Controller/Touch");
+        Make(rig, "Wrist");
+        Make(rig, "Pointer").AddComponent<LineRenderer>();
+        Drawn<MeshRenderer>(Make(rig, "Reticle/ReticleMeshUI"));
+        Drawn<MeshRenderer>(Make(rig, "Reticle/ReticleMeshGround"));
+        var graphics = Make(rig, "Controller").AddComponent<ControllerGraphicsHandle>();
+        graphics.chassis = Make(rig, "Controller/Chassis");
+        graphics.touchIndicator = Make(rig, "Controller/Touch");
         var pointer = rig.AddComponent<ControllerPointer>();
         pointer.hideOnStart = true;
         pointer.startState = ControllerPointer.ControllerState.World;

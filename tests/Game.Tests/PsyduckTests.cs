@@ -10,19 +10,9 @@ public class PsyduckTests : GameTest
     static string lastLoaded;
     static readonly Vector3 wheelCentre = new Vector3(0f, 0f, 3f);
 
-    static GameObject At(GameObject root, string path)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var t = root.transform.Find(name);
-            root = t != null ? t.gameObject : Boot.Child(root, name);
-        }
-        return root;
-    }
-
     static T Add<T>(GameObject root, string path) where T : Component
     {
-        return At(root, path).AddComponent<T>();
+        return Make(root, path).AddComponent<T>();
     }
 
 
@@ -49,18 +39,18 @@ public class PsyduckTests : GameTest
         var root = new GameObject("Psyduck");
         Add<CollectionTracking>(root, "CollectionTracking");
 
-        var rig = At(root, "ControllerPointer");
+        var rig = Make(root, "ControllerPointer");
         rig.AddComponent<GvrArmModel>();
-        At(rig, "Wrist");
+        Make(rig, "Wrist");
         Add<LineRenderer>(rig, "Pointer");
         Add<MeshRenderer>(rig, "Reticle/ReticleMeshUI");
         Add<MeshRenderer>(rig, "Reticle/ReticleMeshGround");
         var graphics = Add<ControllerGraphicsHandle>(rig, "Controller");
-        graphics.chassis = At(rig, "Controller/Chassis");
-        graphics.touchIndicator = At(rig, "Controller/Touch");
+        graphics.chassis = Make(rig, "Controller/Chassis");
+        graphics.touchIndicator = Make(rig, "Controller/Touch");
         rig.AddComponent<ControllerPointer>();
 
-        var ui = At(root, "MinigameUI");
+        var ui = Make(root, "MinigameUI");
         foreach (var board in new[] { "ConfirmQuit", "PassAndPlayReadyOffset/PassAndPlayReady", "PassAndPlayConfirmQuit" })
         {
             Add<Animator>(ui, board).gameObject.AddComponent<UIBoard>();
@@ -68,40 +58,40 @@ public class PsyduckTests : GameTest
         Add<Text>(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer").gameObject.AddComponent<EvbeDex.LocalizedText>();
         ui.AddComponent<MinigameUI>();
 
-        var tutorial = At(root, "PsyduckTutorial");
+        var tutorial = Make(root, "PsyduckTutorial");
         tutorial.AddComponent<Animator>();
         tutorial.AddComponent<BoxCollider>();
         Add<Animator>(tutorial, "VisualRoot/TutBubblePrefab");
-        At(tutorial, "ClickToStart/VisualRoot");
-        Collide(At(tutorial, "ClickToStart"), "UI", new Vector3(0f, 1.5f, 2.5f), new Vector3(0.5f, 0.3f, 0.1f)).AddComponent<UIButton>().functionality = "ClickToStart";
+        Make(tutorial, "ClickToStart/VisualRoot");
+        Collide(Make(tutorial, "ClickToStart"), "UI", new Vector3(0f, 1.5f, 2.5f), new Vector3(0.5f, 0.3f, 0.1f)).AddComponent<UIButton>().functionality = "ClickToStart";
         tutorial.AddComponent<PsyduckTutorial>();
         tutorial.SetActive(false);
 
-        var hand = At(root, "WheelInteraction");
-        At(hand, "Hand/Open");
-        At(hand, "Hand/Closed");
+        var hand = Make(root, "WheelInteraction");
+        Make(hand, "Hand/Open");
+        Make(hand, "Hand/Closed");
         hand.AddComponent<Psyduck.WheelInteraction>();
 
-        var wheel = At(root, "Wheel");
+        var wheel = Make(root, "Wheel");
         wheel.transform.position = wheelCentre;
         wheel.AddComponent<ParallaxRotator>();
-        Collide(At(wheel, "Collider"), "PlayerInteract", wheelCentre, new Vector3(2f, 2f, 0.2f));
-        var pool = At(root, "PrizePool");
+        Collide(Make(wheel, "Collider"), "PlayerInteract", wheelCentre, new Vector3(2f, 2f, 0.2f));
+        var pool = Make(root, "PrizePool");
         var prizes = new[] { Prize(pool, ItemID.SlowpokeStarWand), Prize(pool, ItemID.UniverseTicketFrenzy), Prize(pool, ItemID.BasketTennis) };
         Set(pool.AddComponent<PrizePool>(), "prizes", prizes);
         for (int i = 0; i < 10; i++)
         {
-            var slot = At(wheel, "Slot" + i);
+            var slot = Make(wheel, "Slot" + i);
             slot.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             slot.AddComponent<Psyduck.PrizeSlot>().slotIndex = i;
         }
 
-        var lamps = At(root, "WheelLamps");
+        var lamps = Make(root, "WheelLamps");
         foreach (var lamp in new[] { "LeftLamps/L0", "LeftLamps/L1", "RightLamps/R0", "RightLamps/R1", "MidLamp/Lamp_grp_01" })
         {
             foreach (var part in new[] { "Halo_01", "lamp_unlit", "lamp_lit" })
             {
-                At(lamps, lamp + "/" + part);
+                Make(lamps, lamp + "/" + part);
             }
             Add<Lamp>(lamps, lamp);
         }
@@ -110,21 +100,21 @@ public class PsyduckTests : GameTest
         {
             Add<Animator>(root, "Spotlight" + i).gameObject.AddComponent<PsyduckSpotlight>();
         }
-        var flipper = At(root, "Flipper");
+        var flipper = Make(root, "Flipper");
         Add<ParticleSystem>(flipper, "FlipperSparks");
         Add<BoxCollider>(flipper, "Cube");
         flipper.AddComponent<FlipperSparkEmission>();
 
-        var win = At(root, "PsyduckWinAnimation");
+        var win = Make(root, "PsyduckWinAnimation");
         Add<Text>(win, "BannerGroup/Banner/Canvas/Text");
         foreach (var logo in new[] { "Pidgey", "Tindertown", "Golfatchu", "Slowpoke", "Basket", "Hammer" })
         {
-            At(win, "BannerGroup/Logo/" + logo + "Logo");
+            Make(win, "BannerGroup/Logo/" + logo + "Logo");
         }
         var animation = win.AddComponent<PsyduckWinAnimation>();
         Set(animation, "animator", win.AddComponent<Animator>());
         Set(animation, "animatorBackPack", Add<Animator>(win, "Backpack"));
-        Set(animation, "root", At(win, "Root").transform);
+        Set(animation, "root", Make(win, "Root").transform);
 
         var game = Add<Psyduck.GameState>(root, "GameState");
         Set(game, "slowdownVelocityCurve", AnimationCurve.Linear(0f, 1f, 1f, 0f));

@@ -32,11 +32,11 @@ public class SlowpokeTests : GameTest
     /// <summary>A wave launching these items straight up from below the wand (when the controller points ahead).</summary>
     static void Wave(int number, string items, int hits)
     {
-        var wave = At(game, "Waves/Wave" + number, typeof(SlowpokeWave)).GetComponent<SlowpokeWave>();
+        var wave = Make(game, "Waves/Wave" + number, typeof(SlowpokeWave)).GetComponent<SlowpokeWave>();
         wave.delay = 0.5f;
         wave.requiredHits = hits;
         wave.waveNumber = number;
-        var launch = At(wave.gameObject, "Launch", typeof(LaunchSettings)).GetComponent<LaunchSettings>();
+        var launch = Make(wave.gameObject, "Launch", typeof(LaunchSettings)).GetComponent<LaunchSettings>();
         launch.transform.position = new Vector3(0, -3, 2);
         Set(launch, "launchSpeed", 8f);
         Set(launch, "itemTypes", items);
@@ -46,30 +46,30 @@ public class SlowpokeTests : GameTest
     /// <summary>The Slowpoke scene: the game with its pool, launcher, waves, wand and boards, a miss floor and the services it reaches.</summary>
     static void BuildSlowpoke()
     {
-        At(null, "Main Camera", typeof(Camera)).tag = "MainCamera";
-        At(null, "Services", typeof(Progression), typeof(MinigameTracking), typeof(PassAndPlay), typeof(TweakData));
-        var pointer = At(null, "ControllerPointer");
-        foreach (var part in new[] { "Wrist", "Pointer", "Reticle/ReticleMeshUI", "Reticle/ReticleMeshGround", "Controller" }) At(pointer, part);
-        At(pointer, "Pointer", typeof(LineRenderer));
-        At(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
-        At(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
-        At(pointer, "Controller", typeof(ControllerGraphicsHandle));
+        Make(null, "Main Camera", typeof(Camera)).tag = "MainCamera";
+        Make(null, "Services", typeof(Progression), typeof(MinigameTracking), typeof(PassAndPlay), typeof(TweakData));
+        var pointer = Make(null, "ControllerPointer");
+        foreach (var part in new[] { "Wrist", "Pointer", "Reticle/ReticleMeshUI", "Reticle/ReticleMeshGround", "Controller" }) Make(pointer, part);
+        Make(pointer, "Pointer", typeof(LineRenderer));
+        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
+        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
+        Make(pointer, "Controller", typeof(ControllerGraphicsHandle));
         pointer.AddComponent<ControllerPointer>();
-        var ui = At(null, "MinigameUI");
-        foreach (var board in new[] { "ConfirmQuit", "PassAndPlayReadyOffset/PassAndPlayReady", "PassAndPlayConfirmQuit" }) At(ui, board, typeof(Animator), typeof(UIBoard));
-        At(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(EvbeDex.LocalizedText));
+        var ui = Make(null, "MinigameUI");
+        foreach (var board in new[] { "ConfirmQuit", "PassAndPlayReadyOffset/PassAndPlayReady", "PassAndPlayConfirmQuit" }) Make(ui, board, typeof(Animator), typeof(UIBoard));
+        Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(EvbeDex.LocalizedText));
         ui.AddComponent<MinigameUI>();
-        At(null, "Instructions", typeof(Animator), typeof(UIBoard));
-        Box(At(null, "MissFloor", typeof(MissCollisions)), new Vector3(20, 1, 20)).transform.position = new Vector3(0, -5, 0);
+        Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
+        Box(Make(null, "MissFloor", typeof(MissCollisions)), new Vector3(20, 1, 20)).transform.position = new Vector3(0, -5, 0);
 
-        game = At(null, "SlowpokeGame");
+        game = Make(null, "SlowpokeGame");
         game.SetActive(false);
-        At(game, "Launchers/Launcher", typeof(Launcher));
-        At(game, "WandParent", typeof(FollowControllerOrientation)).transform.position = Vector3.up;
-        At(game, "WandParent/WandPivot/WandPlacement").transform.localPosition = new Vector3(0, 0, 2);
-        At(game, "Canvas/ScoreText", typeof(Text));
-        Set(At(game, "Canvas/WaveText", typeof(Text), typeof(EvbeDex.LocalizedText)).GetComponent<EvbeDex.LocalizedText>(), "stringID", "Wave {0}");
-        var clock = At(game, "Clock").AddComponent<RotatingTimer>();
+        Make(game, "Launchers/Launcher", typeof(Launcher));
+        Make(game, "WandParent", typeof(FollowControllerOrientation)).transform.position = Vector3.up;
+        Make(game, "WandParent/WandPivot/WandPlacement").transform.localPosition = new Vector3(0, 0, 2);
+        Make(game, "Canvas/ScoreText", typeof(Text));
+        Set(Make(game, "Canvas/WaveText", typeof(Text), typeof(EvbeDex.LocalizedText)).GetComponent<EvbeDex.LocalizedText>(), "stringID", "Wave {0}");
+        var clock = Make(game, "Clock").AddComponent<RotatingTimer>();
         clock.timerPlaneRenderer = clock.gameObject.AddComponent<MeshRenderer>();
         clock.timerPlaneRenderer.sharedMaterial = new Material(Shader.Find("Timer"));
         Wave(1, "SS", 1);
@@ -84,8 +84,8 @@ public class SlowpokeTests : GameTest
         Set(slowpoke, "wandDefinitions", wands);
         slowpoke.rotatingTimer = clock;
         BuildScoreboard();
-        At(scoreboard, "Canvas/DynamicContent", typeof(RectTransform));
-        At(scoreboard, "Canvas/DynamicContent/ImageListEntry", typeof(RectTransform), typeof(Image));
+        Make(scoreboard, "Canvas/DynamicContent", typeof(RectTransform));
+        Make(scoreboard, "Canvas/DynamicContent/ImageListEntry", typeof(RectTransform), typeof(Image));
         game.SetActive(true);
     }
 
