@@ -2,6 +2,7 @@ using UnityEngine;
 using EvbeDex;
 using UnityEngine.UI;
 
+[DefaultExecutionOrder(-1)]
 [RequireComponent(typeof(Text))]
 public class TicketCount : MonoBehaviour
 {

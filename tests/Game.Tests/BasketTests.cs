@@ -100,47 +100,7 @@ public class BasketTests : GameTest
         jumbotron.AddComponent<BasketScoreDisplay>();
         Make(null, "HamsterAnnouncer", typeof(Animator), typeof(HamsterAnnouncer));
         Make(null, "BasketGame", typeof(BasketGame), typeof(ThrowBallController));
-        BuildScoreboard();
-    }
-
-    internal static void BuildScoreboard()
-    {
-        scoreboard = Make(null, "Scoreboard", typeof(Animator));
-        foreach (var count in new[] { "Bonus", "Collected", "Total" })
-        {
-            var c = Make(scoreboard, "Canvas/" + count + "TicketCount", typeof(Text));
-            Make(c, "Text", typeof(Text));
-            Make(c, "Footer", typeof(Text));
-            c.AddComponent<TicketCount>();
-        }
-        foreach (var part in new[] { "Canvas/ContinuePrompt", "Canvas/DynamicContent/ScoreRow", "Canvas/DynamicContent/Banner", "TicketFrenzy", "Canvas/BonusMeter/Ticket1", "Canvas/BonusMeter/Ticket2", "Canvas/BonusMeter/Ticket3" })
-        {
-            Make(scoreboard, part);
-        }
-        Make(scoreboard, "Canvas/DynamicContent/TotalRow/Score", typeof(Text));
-        Make(scoreboard, "Canvas/DynamicContent/TotalRow", typeof(RectTransform));
-        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Score", typeof(Text), typeof(EvbeDex.LocalizedText));
-        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow/Heading", typeof(Text));
-        Make(scoreboard, "Canvas/DynamicContent/LocalRecordRow", typeof(RectTransform));
-        Set(Make(scoreboard, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter)).GetComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
-        int[] groups = { 1, 3, 5 };
-        for (int g = 0; g < 3; g++)
-        {
-            for (int t = 1; t <= groups[g]; t++) Make(scoreboard, "TicketGroup" + (g + 1) + "/Ticket" + t + "/Position/Rotation");
-        }
-        Make(scoreboard, "TicketWithParticles", typeof(Animator));
-        Make(scoreboard, "ParticleCounter");
-    }
-
-    /// <summary>The scoreboard's parts wake before the board itself, as the scene has them ready when the board looks them up.</summary>
-    internal static void AddScoreboardBehaviour()
-    {
-        scoreboard.SetActive(false);
-        var board = scoreboard.AddComponent<Scoreboard>();
-        Set(board, "ticketPrefab", Engine.NewPrefab("ScoreboardTicket"));
-        Set(board, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawnEffect"));
-        board.particleCounter = scoreboard.transform.Find("ParticleCounter").gameObject;
-        scoreboard.SetActive(true);
+        scoreboard = BuildScoreboard();
     }
 
     /// <summary>Holding the touchpad, the player flicks the controller up (about 200 degrees a second) and lets go.</summary>
@@ -172,7 +132,6 @@ public class BasketTests : GameTest
         Engine.OnSceneLoad("Basket", BuildBasket);
         ZangiefStartup.StartWithScene("Basket");
         Assert.True(Engine.StepUntil(() => BasketGame.GetInstance() != null, 1200));
-        AddScoreboardBehaviour();
         Engine.StepSeconds(2f);
 
         GvrControllerInput.SetTouch(true, Vector2.zero);

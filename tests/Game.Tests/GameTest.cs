@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -112,6 +113,41 @@ public abstract class GameTest
         pointer.AddComponent<ControllerPointer>();
         pointer.AddComponent<GvrArmModel>();
         pointer.SetActive(true);
+    }
+
+    /// <summary>A minigame's scoreboard as its scene holds it; made in a scene's builder, it wakes with the scene.</summary>
+    protected static GameObject BuildScoreboard()
+    {
+        var board = new GameObject("Scoreboard", typeof(Animator));
+        var scoreboard = board.AddComponent<Scoreboard>();
+        Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
+        Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
+        scoreboard.particleCounter = Make(board, "Canvas/ParticleCounter");
+        Make(board, "Canvas/ContinuePrompt");
+        foreach (var count in new[] { "Bonus", "Collected", "Total" })
+        {
+            Make(board, "Canvas/" + count + "TicketCount", typeof(TicketCount));
+            Make(board, "Canvas/" + count + "TicketCount/Text", typeof(Text));
+            Make(board, "Canvas/" + count + "TicketCount/Footer", typeof(Text));
+        }
+        Make(board, "Canvas/DynamicContent", typeof(RectTransform));
+        foreach (var row in new[] { "ScoreRow", "TotalRow", "LocalRecordRow" })
+        {
+            Make(board, "Canvas/DynamicContent/" + row, typeof(RectTransform));
+            Make(board, "Canvas/DynamicContent/" + row + "/Heading", typeof(Text));
+            Make(board, "Canvas/DynamicContent/" + row + "/Score", typeof(Text), typeof(EvbeDex.LocalizedText));
+        }
+        Make(board, "Canvas/DynamicContent/ImageListEntry", typeof(RectTransform), typeof(Image));
+        Make(board, "Canvas/DynamicContent/Banner", typeof(RectTransform), typeof(Image));
+        Set(Make(board, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter)).GetComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
+        for (int group = 1; group <= 3; group++)
+        {
+            Make(board, "Canvas/BonusMeter/Ticket" + group);
+            for (int ticket = 1; ticket <= 2 * group - 1; ticket++) Make(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
+        }
+        Make(board, "TicketFrenzy");
+        Make(board, "TicketWithParticles", typeof(Animator));
+        return board;
     }
 
     /// <summary>Presses the controller's click for one frame.</summary>

@@ -49,34 +49,7 @@ public class GolfTests : GameTest
         new GameObject("Loader", typeof(GolfatchuLevelLoader));
         new GameObject("ScoreTracker", typeof(GolfatchuScoreTracker));
 
-        var board = new GameObject("Scoreboard");
-        foreach (var path in new[] { "Canvas/ContinuePrompt", "Canvas/DynamicContent/ScoreRow", "Canvas/DynamicContent/Banner", "TicketFrenzy", "TicketWithParticles", "Canvas/BonusMeter/Ticket1", "Canvas/BonusMeter/Ticket2", "Canvas/BonusMeter/Ticket3" })
-            Make(board, path, typeof(Animator));
-        foreach (var count in new[] { "Bonus", "Collected", "Total" })
-        {
-            Make(board, "Canvas/" + count + "TicketCount/Text", typeof(Text));
-            Make(board, "Canvas/" + count + "TicketCount/Footer", typeof(Text));
-            Make(board, "Canvas/" + count + "TicketCount", typeof(Text), typeof(TicketCount));
-        }
-        foreach (var row in new[] { "TotalRow", "LocalRecordRow" })
-        {
-            Make(board, "Canvas/DynamicContent/" + row, typeof(RectTransform));
-            Make(board, "Canvas/DynamicContent/" + row + "/Heading", typeof(Text));
-            Make(board, "Canvas/DynamicContent/" + row + "/Score", typeof(Text), typeof(LocalizedText));
-        }
-        for (int group = 1; group <= 3; group++)
-            for (int ticket = 1; ticket <= 2 * group - 1; ticket++)
-                Make(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
-        var bar = Make(board, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter));
-        Set(bar.GetComponent<BonusMeter>(), "widthForLevel", new float[] { 0f, 1f, 2f, 3f });
-        board.AddComponent<Animator>();
-        var particles = Make(board, "ParticleCounter");
-        board.SetActive(false);
-        var scoreboard = board.AddComponent<Scoreboard>();
-        Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
-        Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
-        scoreboard.particleCounter = particles;
-        board.SetActive(true);
+        BuildScoreboard();
 
         var registry = new GameObject("Registry").AddComponent<GolfatchuEquipmentRegistry>();
         registry.clubs = new[] { new GolfatchuEquipmentRegistry.ClubSpecification { itemId = Inventory.Instance.GetEquippedItem(ItemCategory.GolfatchuClub) } };
@@ -185,7 +158,8 @@ public class GolfTests : GameTest
         if (Isolate()) return;
         Engine.OnSceneLoad("GolfatchuMenu", Menu);
         Engine.OnSceneLoad("GolfatchuSet1", TwoCourseSet);
-        Attraction();
+        Engine.OnSceneLoad("Golfatchu", Attraction);
+        SceneManager.LoadScene("Golfatchu");
         Engine.StepSeconds(8f);
         Assert.False(Locked(0));
         Assert.True(Locked(18000));

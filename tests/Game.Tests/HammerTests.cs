@@ -64,49 +64,11 @@ public class HammerTests : GameTest
         });
     }
 
-    static void Scoreboard()
-    {
-        var board = new GameObject("Scoreboard");
-        board.AddComponent<Animator>();
-        Make(board, "Canvas/ContinuePrompt");
-        foreach (var count in new[] { "Bonus", "Collected", "Total" })
-        {
-            Label(board, "Canvas/" + count + "TicketCount/Text");
-            Label(board, "Canvas/" + count + "TicketCount/Footer");
-            Make(board, "Canvas/" + count + "TicketCount").AddComponent<TicketCount>();
-        }
-        Make(board, "Canvas/DynamicContent/ScoreRow");
-        Make(board, "Canvas/DynamicContent/Banner");
-        Make(board, "Canvas/DynamicContent/TotalRow").AddComponent<RectTransform>();
-        Label(board, "Canvas/DynamicContent/TotalRow/Score");
-        var record = Make(board, "Canvas/DynamicContent/LocalRecordRow");
-        record.AddComponent<RectTransform>();
-        Label(record, "Heading");
-        Label(record, "Score").gameObject.AddComponent<LocalizedText>();
-        Make(board, "TicketFrenzy");
-        Make(board, "TicketWithParticles").AddComponent<Animator>();
-        Make(board, "Canvas/BonusMeter/BonusBar").AddComponent<RectTransform>();
-        Set(Make(board, "Canvas/BonusMeter/BonusBar").AddComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
-        for (int group = 1; group <= 3; group++)
-        {
-            Make(board, "Canvas/BonusMeter/Ticket" + group);
-            for (int ticket = 1; ticket <= new[] { 1, 3, 5 }[group - 1]; ticket++)
-            {
-                Make(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
-            }
-        }
-        board.SetActive(false);
-        var scoreboard = board.AddComponent<global::Scoreboard>();
-        Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
-        Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
-        scoreboard.particleCounter = Make(board, "ParticleCounter");
-        board.SetActive(true);
-    }
-
     /// <summary>The Hammer scene with the objects the boot scene would hold; the event relay is made last, so only its update order runs it first.</summary>
     static void BuildHammer(GameObject items)
     {
         Boot.AddMainCamera();
+        Make(null, "Env (1)/Clock/HammerTimeKnobGeo");
         Prefab("Hammers/HammerStandard");
         Prefab("Hammers/HammerStandardParticles").AddComponent<ParticleSystem>();
         new GameObject("GarteTro").AddComponent<GarteTro>();
@@ -132,7 +94,7 @@ public class HammerTests : GameTest
         Board(Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady"));
         Label(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer").gameObject.AddComponent<LocalizedText>();
         ui.AddComponent<MinigameUI>();
-        Scoreboard();
+        BuildScoreboard();
 
         var texts = new[] { Engine.NewPrefab("ScoreText"), Engine.NewPrefab("TimeBonusText") };
         foreach (var text in texts)
@@ -229,7 +191,8 @@ public class HammerTests : GameTest
     /// <summary>Clicks "ClickToStart", rings the gong and waits for the table's item.</summary>
     static HammerHitObjectController StartAndRing(GameObject items)
     {
-        BuildHammer(items);
+        Engine.OnSceneLoad("Hammer", () => BuildHammer(items));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Hammer");
         Engine.StepFrames(5);
         Click();
         Engine.StepSeconds(1.5f);
@@ -264,7 +227,7 @@ public class HammerTests : GameTest
         Assert.Equal("food_cake_3", Stage(item));
         Assert.Equal("002500", scoreText.text);
 
-        var board = global::Scoreboard.Instance.gameObject;
+        var board = Scoreboard.Instance.gameObject;
         Assert.False(board.activeSelf);
         Engine.StepSeconds(12f);
         Assert.True(board.activeSelf);
@@ -318,7 +281,6 @@ public class HammerTests : GameTest
     public void A_clock_adds_time_before_the_game_ends()
     {
         if (Isolate()) return;
-        Make(new GameObject("Env (1)"), "Clock/HammerTimeKnobGeo");
         var item = StartAndRing(Item("time_clock", 2, (stage, hit) =>
         {
             hit.isTimeBonus = true;
@@ -332,8 +294,8 @@ public class HammerTests : GameTest
         Swing(YawOf(item), 1);
         Assert.Equal("time_clock_2", Stage(item));
         Engine.StepSeconds(9f);
-        Assert.False(global::Scoreboard.Instance.gameObject.activeSelf);
+        Assert.False(Scoreboard.Instance.gameObject.activeSelf);
         Engine.StepSeconds(5f);
-        Assert.True(global::Scoreboard.Instance.gameObject.activeSelf);
+        Assert.True(Scoreboard.Instance.gameObject.activeSelf);
     }
 }

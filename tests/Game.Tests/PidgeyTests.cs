@@ -78,7 +78,6 @@ public class PidgeyTests : GameTest
         foreach (var type in new[] { typeof(GarteTro), typeof(Progression), typeof(PassAndPlay), typeof(TweakData), typeof(GlobalFading), typeof(MinigameTracking), typeof(TCInput) })
             new GameObject(type.Name, type);
         ScoringTests.BuildMinigame();
-        ScoringTests.BuildScoreboard();
         Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
         Board();
 
@@ -129,7 +128,8 @@ public class PidgeyTests : GameTest
         if (Isolate()) return;
         Engine.OnSceneLoad("PidgeyEmpty", () => new GameObject("Tiltroot").AddComponent<TiltWorld>());
         Engine.OnSceneLoad("PidgeyRaceTrack00", Track);
-        Race();
+        Engine.OnSceneLoad("Pidgey", Race);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Pidgey");
         Engine.StepSeconds(1f);
         Assert.False(Locked(0));
         Assert.True(Locked(1));

@@ -126,7 +126,7 @@ public class ScoringTests : GameTest
             score.BonusTiers.Add(new FinalScore.BonusTier { scoreLimit = tiers[i], bonusTickets = tiers[i + 1] });
         }
         score.Scores.Add(new FinalScore.ScoreEntry { heading = "Hits", score = "42" });
-        var board = BuildScoreboard();
+        var board = Scoreboard.Instance.gameObject;
         Scoring.CalculateAndShowFinalScore(score, Minigame.Name.Basket, 1);
         Assert.True(Engine.StepUntil(() => Obj(board, "Canvas/ContinuePrompt").activeSelf, 600));
         Engine.StepSeconds(3f);
@@ -142,48 +142,7 @@ public class ScoringTests : GameTest
         Add<Text>(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer");
         Set(Add<LocalizedText>(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer"), "stringID", "Player {0}");
         ui.AddComponent<MinigameUI>();
-    }
-
-    /// <summary>Built in the loaded scene: its counts wake before the board does.</summary>
-    internal static GameObject BuildScoreboard()
-    {
-        var board = new GameObject("Scoreboard");
-        foreach (var count in new[] { "Bonus", "Collected", "Total" })
-        {
-            Add<Text>(board, "Canvas/" + count + "TicketCount/Text");
-            Add<Text>(board, "Canvas/" + count + "TicketCount/Footer");
-            Add<TicketCount>(board, "Canvas/" + count + "TicketCount");
-        }
-        foreach (var path in new[] { "ScoreRow/Heading", "ScoreRow/Score", "TotalRow/Score", "LocalRecordRow/Score", "LocalRecordRow/Heading" })
-        {
-            Add<RectTransform>(board, "Canvas/DynamicContent/" + path.Split('/')[0]);
-            Add<Text>(board, "Canvas/DynamicContent/" + path);
-        }
-        Add<LocalizedText>(board, "Canvas/DynamicContent/LocalRecordRow/Score");
-        Add<RectTransform>(board, "Canvas/DynamicContent");
-        Add<RectTransform>(board, "Canvas/DynamicContent/ImageListEntry");
-        Add<Image>(board, "Canvas/DynamicContent/ImageListEntry");
-        Add<Image>(board, "Canvas/DynamicContent/Banner");
-        Set(Add<BonusMeter>(board, "Canvas/BonusMeter/BonusBar"), "widthForLevel", new[] { 0f, 0.3f, 0.6f, 1f });
-        for (int group = 1; group <= 3; group++)
-        {
-            Obj(board, "Canvas/BonusMeter/Ticket" + group);
-            for (int ticket = 1; ticket <= 2 * group - 1; ticket++)
-            {
-                Obj(board, "TicketGroup" + group + "/Ticket" + ticket + "/Position/Rotation");
-            }
-        }
-        Add<Animator>(board, "TicketWithParticles");
-        board.SetActive(false);
-        board.AddComponent<Animator>();
-        var scoreboard = board.AddComponent<Scoreboard>();
-        Set(scoreboard, "ticketPrefab", Engine.NewPrefab("Ticket"));
-        Set(scoreboard, "ticketSpawnEffectPrefab", Engine.NewPrefab("TicketSpawn"));
-        scoreboard.particleCounter = Obj(board, "Canvas/ParticleCounter");
-        Obj(board, "TicketFrenzy");
-        Obj(board, "Canvas/ContinuePrompt");
-        board.SetActive(true);
-        return board;
+        BuildScoreboard();
     }
 
     static void BuildWorld()

@@ -83,9 +83,7 @@ public class SlowpokeTests : GameTest
         var slowpoke = game.AddComponent<SlowpokeGame>();
         Set(slowpoke, "wandDefinitions", wands);
         slowpoke.rotatingTimer = clock;
-        BuildScoreboard();
-        Make(scoreboard, "Canvas/DynamicContent", typeof(RectTransform));
-        Make(scoreboard, "Canvas/DynamicContent/ImageListEntry", typeof(RectTransform), typeof(Image));
+        scoreboard = BuildScoreboard();
         game.SetActive(true);
     }
 
@@ -98,7 +96,6 @@ public class SlowpokeTests : GameTest
         Engine.OnSceneLoad("Slowpoke", BuildSlowpoke);
         ZangiefStartup.StartWithScene("Slowpoke");
         Assert.True(Engine.StepUntil(() => SlowpokeGame.GetInstance() != null, 1200));
-        AddScoreboardBehaviour();
         Engine.StepSeconds(2f);
         Click();
     }

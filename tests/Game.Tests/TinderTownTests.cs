@@ -140,7 +140,7 @@ public class TinderTownTests : GameTest
         Engine.OnSceneLoad("TinderTown", BuildTinderTown);
         ZangiefStartup.StartWithScene("TinderTown");
         Assert.True(Engine.StepUntil(() => ScoreCounter.GetInstance() != null, 1200));
-        board = BuildScoreboard();
+        board = Scoreboard.Instance.gameObject;
         Engine.StepSeconds(2f);
         int tickets = Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA);
 

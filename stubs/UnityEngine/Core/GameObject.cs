@@ -81,22 +81,25 @@ namespace UnityEngine
             RefreshActive();
         }
 
-        /// <summary>
-        /// Recomputes activeInHierarchy for this tree first, then calls Awake/OnEnable/OnDisable on
-        /// the objects that changed, parents before children (so a parent's Awake sees its
-        /// children active, as in Unity).
-        /// </summary>
         internal void RefreshActive()
         {
+            RefreshActive(new[] { this });
+        }
+
+        /// <summary>
+        /// Recomputes activeInHierarchy for these trees first, then calls Awake/OnEnable/OnDisable on
+        /// the objects that changed: by script execution order, then parents before children (so a
+        /// parent's Awake sees its children active, as in Unity).
+        /// </summary>
+        internal static void RefreshActive(IEnumerable<GameObject> roots)
+        {
             var changed = new List<GameObject>();
-            CollectActivityChanges(changed);
-            foreach (var go in changed)
+            foreach (var root in roots) root.CollectActivityChanges(changed);
+            var calls = changed.SelectMany(go => go.components.ToArray(), (go, c) => new { go, c });
+            foreach (var call in calls.OrderBy(call => call.c is MonoBehaviour ? ((MonoBehaviour)call.c).executionOrder : 0))
             {
-                foreach (var c in go.components.ToArray())
-                {
-                    if (go.activeCached && !c.destroyed) c.Activated();
-                    else if (!go.activeCached) c.Deactivated();
-                }
+                if (call.go.activeCached && !call.c.destroyed) call.c.Activated();
+                else if (!call.go.activeCached) call.c.Deactivated();
             }
         }
 

@@ -179,7 +179,7 @@ namespace UnityEngine.SceneManagement
                 building = null;
             }
             scene.isLoaded = true;
-            foreach (var root in scene.roots.ToArray()) root.RefreshActive();
+            GameObject.RefreshActive(scene.roots.ToArray());
             var op = scene.loading;
             scene.loading = null;
             op.progress = 1f;
