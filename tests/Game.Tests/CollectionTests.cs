@@ -196,7 +196,7 @@ public class CollectionTests : GameTest
     }
 
     [Fact]
-    public void A_locked_category_stays_shut_and_App_closes_the_credits_inside_the_collection()
+    public void A_locked_category_stays_shut_and_App_closes_the_credits_inside_the_collection_each_time()
     {
         if (Isolate()) return;
         OpenCollection();
@@ -206,12 +206,15 @@ public class CollectionTests : GameTest
         Click();
         Assert.Equal("Categories", Level());
 
-        PointAt(credits);
-        Click();
-        Assert.True(CreditsDisplay.Instance.IsCreditsDisplaying());
-        App();
-        Assert.False(CreditsDisplay.Instance.IsCreditsDisplaying());
-        Engine.StepSeconds(2f);
+        for (int i = 0; i < 2; i++)
+        {
+            PointAt(credits);
+            Click();
+            Assert.True(CreditsDisplay.Instance.IsCreditsDisplaying());
+            App();
+            Assert.False(CreditsDisplay.Instance.IsCreditsDisplaying());
+            Engine.StepSeconds(2f);
+        }
         Assert.Equal("Collection", SceneManager.GetActiveScene().name);
 
         PointAt(head);

@@ -131,7 +131,7 @@ public class HammerTests : GameTest
         Board(Make(ui, "PassAndPlayConfirmQuit"));
         Board(Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady"));
         Label(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer").gameObject.AddComponent<LocalizedText>();
-        ui.AddComponent<MinigameUI>();
+        ui.AddComponent<MinigameUI>().useConfirmQuit = true;
         Scoreboard();
 
         var texts = new[] { Engine.NewPrefab("ScoreText"), Engine.NewPrefab("TimeBonusText") };
@@ -271,6 +271,17 @@ public class HammerTests : GameTest
         Assert.Equal("2500", board.transform.Find("Canvas/DynamicContent/TotalRow/Score").GetComponent<Text>().text);
         Assert.Equal("2", board.transform.Find("Canvas/TotalTicketCount/Text").GetComponent<Text>().text);
         Assert.Equal(32, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
+    }
+
+    [Fact]
+    public void Losing_focus_mid_game_shows_the_confirm_quit_board_and_pauses()
+    {
+        if (Isolate()) return;
+        StartAndRing(Cake());
+        Engine.ApplicationFocus(false);
+        Engine.Step();
+        Assert.True(GameObject.Find("ConfirmQuit").GetComponent<UIBoard>().IsShowing());
+        Assert.Equal(0f, Time.timeScale);
     }
 
     [Fact]

@@ -127,17 +127,19 @@ namespace UnityEngine
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 Time.BeginFixedStep();
-                foreach (var b in Ordered()) if (b.started && b.isActiveAndEnabled) SendLifecycle(b, "FixedUpdate");
+                SendPhase("FixedUpdate");
                 if (FixedStep != null) FixedStep();
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);
                 Time.EndFixedStep();
             }
             RunStarts();
-            foreach (var b in Ordered()) if (b.started && b.isActiveAndEnabled) SendLifecycle(b, "Update");
+            SendPhase("Update");
             ResumeCoroutines(Coroutine.Wait.Frame);
             RunInvokes();
-            foreach (var b in Ordered()) if (b.started && b.isActiveAndEnabled) SendLifecycle(b, "LateUpdate");
+            SendPhase("LateUpdate");
             if (AfterUpdate != null) AfterUpdate();
+            GUILayout.laidOut.Clear();
+            SendPhase("OnGUI");
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             RunDestroys();
         }
@@ -152,6 +154,36 @@ namespace UnityEngine
                 if (start == null) continue;
                 var result = SafeInvoke(b, start, null) as IEnumerator;
                 if (result != null) StartCoroutine(b, result, null);
+            }
+        }
+
+        /// <summary>Sends a phase's message to the behaviours due when it begins; one disabled meanwhile is skipped.</summary>
+        static void SendPhase(string message)
+        {
+            foreach (var b in behaviours.Where(b => b.started && b.isActiveAndEnabled).ToList())
+            {
+                if (b.isActiveAndEnabled) SendLifecycle(b, message);
+            }
+        }
+
+        /// <summary>The device pauses (true) or resumes the app: OnApplicationPause to every active behaviour.</summary>
+        public static void ApplicationPause(bool paused)
+        {
+            SendToActive("OnApplicationPause", paused);
+        }
+
+        /// <summary>The app gains (true) or loses its focus: OnApplicationFocus to every active behaviour.</summary>
+        public static void ApplicationFocus(bool focus)
+        {
+            SendToActive("OnApplicationFocus", focus);
+        }
+
+        static void SendToActive(string message, bool value)
+        {
+            foreach (var b in behaviours.Where(b => b.isActiveAndEnabled).ToList())
+            {
+                var method = FindMethod(b.GetType(), message);
+                if (method != null && method.GetParameters().Length == 1) SafeInvoke(b, method, new object[] { value });
             }
         }
 

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine's immediate-mode GUI (GUILayout): draws nothing; a button is
-// never clicked and a slider keeps its value.
+// Stand-in for the Unity engine's immediate-mode GUI (GUILayout): draws nothing but keeps the
+// texts laid out in this frame's OnGUI pass; a button is never clicked and a slider keeps its value.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public sealed class GUILayoutOption
@@ -8,6 +10,9 @@ namespace UnityEngine
 
     public static class GUILayout
     {
+        /// <summary>The label and button texts laid out in this frame's OnGUI pass, in order.</summary>
+        public static readonly List<string> laidOut = new List<string>();
+
         public static GUILayoutOption Width(float width)
         {
             return new GUILayoutOption();
@@ -15,10 +20,12 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            laidOut.Add(text);
         }
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
+            laidOut.Add(text);
             return false;
         }
 
