@@ -146,7 +146,7 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier
         {
-            get { return Environment.MachineName.GetHashCode().ToString("x8"); }
+            get { return Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))); }
         }
 
         public static string operatingSystem
