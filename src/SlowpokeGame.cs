@@ -223,7 +223,8 @@ public class SlowpokeGame : SingleInstanceBehavior<SlowpokeGame>
         wandVisualTransform.localRotation = wandPlacement.localRotation;
         wandVisualTransform.localPosition = wandPlacement.localPosition;
 
-        objectPool.AddNewObjectToBePooled(wandDefinition.uniqueFragmentPrefab, uniqueFragmentName, uniqueFragmentBuffer);
+        var uniqueFragment = Instantiate(wandDefinition.uniqueFragmentPrefab);
+        objectPool.AddNewObjectToBePooled(uniqueFragment, uniqueFragmentName, uniqueFragmentBuffer);
     }
 
     private void UpdateWandHandedness()

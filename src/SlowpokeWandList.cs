@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The wands' visuals (issue "Slowpoke wand minigame" completes it).
+/// The Slowpoke wands: for each wand item, its visual and its unique fragment.
 /// </summary>
 public class SlowpokeWandList : MonoBehaviour
 {

@@ -122,8 +122,8 @@ public class SlowpokeTests : GameTest
         Assert.Equal("100", Shown("ScoreText"));
         Assert.Equal(2, Flying(Type.Fragment1));
 
-        Assert.True(Engine.StepUntil(() => Flying(Type.Fragment2) > 0, 600));
-        int burst = Flying(Type.Fragment2) / 3;
+        Assert.True(Engine.StepUntil(() => Flying(Type.Fragment2) > 1, 600)); // one: the copy SpawnWand pools from stays in the scene
+        int burst = (Flying(Type.Fragment2) - 1) / 3;
         Assert.InRange(burst, 1, 2);
         Assert.Equal((100 + 50 * burst).ToString(), Shown("ScoreText"));
     }
