@@ -78,7 +78,7 @@ public class PidgeyTests : GameTest
         foreach (var type in new[] { typeof(GarteTro), typeof(Progression), typeof(PassAndPlay), typeof(TweakData), typeof(GlobalFading), typeof(MinigameTracking), typeof(TCInput) })
             new GameObject(type.Name, type);
         ScoringTests.BuildMinigame();
-        ScoringTests.BuildScoreboard();
+        Make(ScoringTests.BuildScoreboard(), "Canvas/DynamicContent/Banner/BannerText", typeof(Text), typeof(EvbeDex.LocalizedText));
         Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
         Board();
 
@@ -112,6 +112,7 @@ public class PidgeyTests : GameTest
         var state = game.AddComponent<GameState>();
         Set(state, "carPrefab", carPrefab.AddComponent<TiltCarAssembler>());
         Set(state, "carShadowPrefab", shadow);
+        Set(state, "scoreboardBannerWin", new Sprite());
         game.SetActive(true);
     }
 
@@ -153,6 +154,7 @@ public class PidgeyTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("PidgeyTrack1CurrentChallenge"));
         var total = GameObject.Find("Scoreboard").transform.Find("Canvas/DynamicContent/TotalRow/Score").GetComponent<Text>().text;
         Assert.Matches(@"^00:0\d\.\d\d$", total);
+        Assert.Equal("You beat the ghost!", GameObject.Find("BannerText").GetComponent<Text>().text);
         Restart(nameof(Board_after_a_win));
     }
 
