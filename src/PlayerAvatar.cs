@@ -7,8 +7,9 @@ using UnityEngine;
 /// The player's figure in the World. Each frame it asks the pointer for the click interaction
 /// pointed at and shows that interaction's tutorial bubble; a click interacts with it. A click on
 /// the ground (the move marker's spot) walks there once Progression allows moving, and each new
-/// walk dispatches WorldSignals.PlayerAvatarMovement. Entering an attraction walks to its
-/// entrance, records the exit pose and loads the attraction's scene.
+/// walk dispatches WorldSignals.PlayerAvatarMovement. Entering an attraction the player can enter
+/// walks to its entrance, records the exit pose and loads the attraction's scene; the avatar starts
+/// at a recorded exit pose.
 /// </summary>
 public class PlayerAvatar : MonoBehaviour
 {
@@ -33,6 +34,12 @@ public class PlayerAvatar : MonoBehaviour
 		speechBubbleTransform = Find.ChildTransformByName(this, "SpeechBubbleRoot");
 		GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.worldPlayerAvatar, OnClickInteraction);
 		GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.worldPlayerMover, OnClickMove);
+		var last = LastMiniGamePlayed.Instance;
+		if (last.ExitPosition.HasValue)
+		{
+			transform.position = last.ExitPosition.Value;
+			transform.rotation = last.ExitRotation;
+		}
 	}
 
 	void OnDestroy()
@@ -121,7 +128,7 @@ public class PlayerAvatar : MonoBehaviour
 
 	public IEnumerator EnterAttraction(Attraction attraction)
 	{
-		if (entering)
+		if (entering || !attraction.PlayerCanEnter())
 		{
 			yield break;
 		}

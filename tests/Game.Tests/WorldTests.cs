@@ -65,12 +65,38 @@ public class WorldTests : GameTest
         penny.SetActive(true);
     }
 
-    /// <summary>The controller, the ground, the move marker, the avatar and its bubble, the Slowpoke attraction.</summary>
+    static void Door(GameObject available, Attraction attraction)
+    {
+        var door = Obj("Door", available, 0, 1);
+        Box(door, 2, false, "Crosshair");
+        Add<ClickInteractionAttraction>(door, "tutorialID", SpeechBubble.TutorialID.ClickToEnter, "IDOnCantInteract", SpeechBubble.TutorialID.NeedMoreTickets, "attraction", attraction);
+    }
+
+    /// <summary>The Psyduck wheel: its door, progress wheel, ticket count and ticket flight.</summary>
+    static GameObject Psyduck()
+    {
+        var psyduck = Obj("Psyduck", null, 0, 0, 10);
+        psyduck.SetActive(false);
+        var available = Obj("AvailableRoot", psyduck);
+        Obj("Exit", available);
+        Obj("Entrance", available);
+        Obj("UnavailableRoot", psyduck);
+        var renderer = psyduck.AddComponent<MeshRenderer>();
+        renderer.sharedMaterial = new Material(Shader.Find("Wheel"));
+        var flight = Add<ParticleMover>(Obj("Flight", psyduck), "target", psyduck.transform, "targetParticleSystem", Obj("Tickets", psyduck).AddComponent<ParticleSystem>());
+        Door(available, Add<PsyduckAttraction>(psyduck, "sceneToLoad", Minigame.Name.Psyduck, "animator", psyduck.AddComponent<Animator>(), "progressionRenderer", renderer,
+            "ticketAmountText", Obj("Amount", psyduck).AddComponent<Text>(), "getSpinEffect", Obj("Spin", psyduck), "particleMover", flight));
+        psyduck.SetActive(true);
+        return psyduck;
+    }
+
+    /// <summary>The controller, the ground, the move marker, the avatar and its bubble, the Slowpoke and Psyduck attractions.</summary>
     static void World()
     {
         Boot.AddMainCamera();
         new GameObject("BootIntoScene").AddComponent<BootIntoScene>();
         Obj("Progression").AddComponent<Progression>();
+        Obj("PassAndPlay").AddComponent<PassAndPlay>();
         Penny();
         Obj("ArmModel").AddComponent<GvrArmModel>();
         var controller = Obj("ControllerPointer", null, 0, 1.5f);
@@ -106,12 +132,10 @@ public class WorldTests : GameTest
         var slowpoke = Obj("Slowpoke", null, 6, 0, 10);
         slowpoke.SetActive(false);
         var available = Obj("AvailableRoot", slowpoke);
-        Obj("Exit", available, -2);
+        Obj("Exit", available, -2).transform.localRotation = Quaternion.Euler(0, 90, 0);
         Obj("Entrance", available, 0, 0, -2);
         var attraction = Add<Attraction>(slowpoke, "sceneToLoad", Minigame.Name.Slowpoke);
-        var door = Obj("Door", available, 0, 1);
-        Box(door, 2, false, "Crosshair");
-        Add<ClickInteractionAttraction>(door, "tutorialID", SpeechBubble.TutorialID.ClickToEnter, "attraction", attraction);
+        Door(available, attraction);
         var locked = Obj("UnavailableRoot", slowpoke);
         var button = Obj("UnlockButton", locked, 3, 0, -3);
         Box(button, 1, true);
@@ -120,6 +144,7 @@ public class WorldTests : GameTest
         Box(unlock, 2, false, "Crosshair");
         Add<ClickInteractionUnlock>(unlock, "tutorialID", SpeechBubble.TutorialID.ClickToUnlock, "attraction", attraction, "button", button.transform);
         slowpoke.SetActive(true);
+        Psyduck();
     }
 
     static void BootWorld()
@@ -147,7 +172,7 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void A_fresh_save_walks_through_the_avatar_tutorial_unlocks_Slowpoke_and_enters_it()
+    public void A_fresh_save_walks_through_the_avatar_tutorial_unlocks_Slowpoke_enters_it_and_comes_back_at_its_exit()
     {
         if (Isolate()) return;
         BootWorld();
@@ -170,11 +195,21 @@ public class WorldTests : GameTest
         Assert.True(Engine.StepUntil(() => Now == State.SlowpokeEnterAwaitPlayerFinish, 3000));
         Assert.True(Slowpoke("AvailableRoot").gameObject.activeSelf);
 
+        PointAt(GameObject.Find("Psyduck").transform.Find("AvailableRoot/Door").position);
+        Assert.Equal(SpeechBubble.TutorialID.NeedMoreTickets, UnityEngine.Object.FindObjectOfType<SpeechBubble>().shownID);
+        Click();
+        Engine.StepSeconds(5);
+        Assert.Equal("World", lastLoaded);
+
         PointAt(Slowpoke("AvailableRoot/Door").position);
         Click();
         Assert.True(Engine.StepUntil(() => lastLoaded == "Slowpoke", 1200));
         Assert.Equal(Minigame.Name.Slowpoke, LastMiniGamePlayed.Instance.LoadedScene);
-        Assert.Equal(new Vector3(4, 0, 10), LastMiniGamePlayed.Instance.ExitPosition.Value);
+        Universe.ShowWorld();
+        Assert.True(Engine.StepUntil(() => lastLoaded == "World", 1200));
+        avatar = GameObject.Find("PlayerAvatar").transform;
+        Assert.Equal(new Vector3(4, 0, 10), avatar.position);
+        Assert.Equal(90f, avatar.eulerAngles.y, 3);
         Restart(nameof(Progression_reads_back_at_its_checkpoint));
     }
 
@@ -201,19 +236,7 @@ public class WorldTests : GameTest
         var count = Obj("TicketCount", Obj("Canvas", sign)).AddComponent<Text>();
         sign.AddComponent<WorldSignTickets>();
 
-        var psyduck = Obj("Psyduck", null, 0, 0, 10);
-        psyduck.SetActive(false);
-        var available = Obj("AvailableRoot", psyduck);
-        Obj("Exit", available);
-        Obj("Entrance", available);
-        Obj("UnavailableRoot", psyduck);
-        var door = psyduck.AddComponent<Animator>();
-        var renderer = psyduck.AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = new Material(Shader.Find("Wheel"));
-        var flight = Add<ParticleMover>(Obj("Flight", psyduck), "target", psyduck.transform, "targetParticleSystem", Obj("Tickets", psyduck).AddComponent<ParticleSystem>());
-        Add<PsyduckAttraction>(psyduck, "sceneToLoad", Minigame.Name.Psyduck, "animator", door, "progressionRenderer", renderer,
-            "ticketAmountText", Obj("Amount", psyduck).AddComponent<Text>(), "getSpinEffect", Obj("Spin", psyduck), "particleMover", flight);
-        psyduck.SetActive(true);
+        var door = Psyduck().GetComponent<Animator>();
 
         var ticket = Obj("Ticket", null, 5, 0, 5);
         var visuals = ticket.AddComponent<Animator>();
