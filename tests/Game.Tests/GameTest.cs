@@ -139,6 +139,7 @@ public abstract class GameTest
         }
         Make(board, "Canvas/DynamicContent/ImageListEntry", typeof(RectTransform), typeof(Image));
         Make(board, "Canvas/DynamicContent/Banner", typeof(RectTransform), typeof(Image));
+        Make(board, "Canvas/DynamicContent/Banner/BannerText", typeof(Text), typeof(EvbeDex.LocalizedText));
         Set(Make(board, "Canvas/BonusMeter/BonusBar", typeof(RectTransform), typeof(BonusMeter)).GetComponent<BonusMeter>(), "widthForLevel", new[] { 0f, 1f, 2f, 3f });
         for (int group = 1; group <= 3; group++)
         {

@@ -111,6 +111,7 @@ public class PidgeyTests : GameTest
         var state = game.AddComponent<GameState>();
         Set(state, "carPrefab", carPrefab.AddComponent<TiltCarAssembler>());
         Set(state, "carShadowPrefab", shadow);
+        Set(state, "scoreboardBannerWin", new Sprite());
         game.SetActive(true);
     }
 
@@ -153,6 +154,7 @@ public class PidgeyTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt("PidgeyTrack1CurrentChallenge"));
         var total = GameObject.Find("Scoreboard").transform.Find("Canvas/DynamicContent/TotalRow/Score").GetComponent<Text>().text;
         Assert.Matches(@"^00:0\d\.\d\d$", total);
+        Assert.Equal("You beat the ghost!", GameObject.Find("BannerText").GetComponent<Text>().text);
         Restart(nameof(Board_after_a_win));
     }
 
