@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,17 +6,6 @@ using ItemID = InventoryCatalogue.ItemID;
 public class BasketTests : GameTest
 {
     internal static GameObject scoreboard;
-
-
-    static GameObject Trigger(GameObject root, string path, Vector3 at, Vector3 size, params Type[] components)
-    {
-        var go = Make(root, path, components);
-        go.transform.localPosition = at;
-        var box = go.AddComponent<BoxCollider>();
-        box.size = size;
-        box.isTrigger = true;
-        return go;
-    }
 
     /// <summary>What the Basket scene holds: court, one hoop, throwing arc, boards and the services the game reaches.</summary>
     static void BuildBasket()
@@ -50,7 +38,7 @@ public class BasketTests : GameTest
         pointer.AddComponent<ControllerPointer>();
 
         var instructions = Make(null, "BasketUIBoardOffset/Instructions", typeof(Animator), typeof(UIBoard));
-        var start = Trigger(instructions, "ClickToStart", new Vector3(0, -1, 2), new Vector3(2, 1, 0.1f), typeof(UIButton));
+        var start = Box(instructions, "ClickToStart", new Vector3(0, -1, 2), new Vector3(2, 1, 0.1f), true, typeof(UIButton));
         start.layer = LayerMask.NameToLayer("UI");
         Make(start, "VisualRoot");
         start.GetComponent<UIButton>().functionality = "ClickToStart";
@@ -75,12 +63,12 @@ public class BasketTests : GameTest
         var hoop = Make(hoops, "Hoop");
         hoop.transform.position = new Vector3(0, 2.5f, 4);
         var rim = new Vector3(0.5f, 0.1f, 0.5f);
-        Trigger(hoop, "HoopActive/Score01", new Vector3(0, 0.15f, 0), rim, typeof(GenericTrigger));
-        Trigger(hoop, "HoopActive/Score02", new Vector3(0, -0.15f, 0), rim, typeof(GenericTrigger));
+        Box(hoop, "HoopActive/Score01", new Vector3(0, 0.15f, 0), rim, true, typeof(GenericTrigger));
+        Box(hoop, "HoopActive/Score02", new Vector3(0, -0.15f, 0), rim, true, typeof(GenericTrigger));
         Make(hoop, "HoopActive/Canvas/Score", typeof(Text));
         Make(hoop, "HoopActive/Crosshair/BasketCrosshairOut");
         Make(hoop, "HoopActive/Crosshair/BasketCrosshairTimer", typeof(SpriteRenderer));
-        Trigger(hoop, "HoopActive/AimTarget", Vector3.zero, Vector3.one * 0.1f, typeof(BasketBallAimTarget)).layer = LayerMask.NameToLayer("GazeInteraction");
+        Box(hoop, "HoopActive/AimTarget", Vector3.zero, Vector3.one * 0.1f, true, typeof(BasketBallAimTarget)).layer = LayerMask.NameToLayer("GazeInteraction");
         Make(hoop, "BasketHoopAppear");
         Make(hoop, "TicketSpawnPosition").transform.localPosition = new Vector3(0, 0.46f, -0.55f);
         hoop.AddComponent<BasketHoop>();

@@ -100,6 +100,17 @@ public abstract class GameTest
         return parent;
     }
 
+    /// <summary>Makes the object at path, at a local position, with a box collider of the given size and the components.</summary>
+    protected static GameObject Box(GameObject parent, string path, Vector3 position, Vector3 size, bool trigger, params Type[] types)
+    {
+        var obj = Make(parent, path, types);
+        obj.transform.localPosition = position;
+        var box = obj.AddComponent<BoxCollider>();
+        box.size = size;
+        box.isTrigger = trigger;
+        return obj;
+    }
+
     /// <summary>The controller pointer with its arm model, laser, reticles and graphics, as a scene holds it.</summary>
     protected static void PointerRig()
     {

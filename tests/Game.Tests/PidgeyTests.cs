@@ -5,18 +5,6 @@ using Xunit;
 
 public class PidgeyTests : GameTest
 {
-
-
-    static GameObject Box(GameObject parent, string path, Vector3 position, Vector3 size, bool trigger)
-    {
-        var obj = Make(parent, path);
-        obj.transform.localPosition = position;
-        var box = obj.AddComponent<BoxCollider>();
-        box.size = size;
-        box.isTrigger = trigger;
-        return obj;
-    }
-
     /// <summary>The track board: three tracks with lock signs and challenge lights.</summary>
     static void Board()
     {
