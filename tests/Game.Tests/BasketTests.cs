@@ -15,7 +15,6 @@ public class BasketTests : GameTest
         cam.transform.position = new Vector3(0, 1.6f, 0);
         cam.transform.LookAt(new Vector3(0, 2.5f, 4));
         Make(cam, "BasketCrosshairReticle");
-        Make(null, "Arm", typeof(GvrArmModel));
         Make(null, "Services", typeof(Progression), typeof(MinigameTracking), typeof(PassAndPlay), typeof(TweakData));
         var pool = Make(null, "Pool", typeof(ObjectPool)).GetComponent<ObjectPool>();
         pool.presetObjectPrefabs = new GameObject[0];
@@ -29,13 +28,7 @@ public class BasketTests : GameTest
         Make(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer", typeof(Text), typeof(EvbeDex.LocalizedText));
         ui.AddComponent<MinigameUI>();
 
-        var pointer = Make(null, "ControllerPointer");
-        Make(pointer, "Wrist");
-        Make(pointer, "Pointer", typeof(LineRenderer));
-        Make(pointer, "Reticle/ReticleMeshUI", typeof(MeshRenderer));
-        Make(pointer, "Reticle/ReticleMeshGround", typeof(MeshRenderer));
-        Make(pointer, "Controller", typeof(ControllerGraphicsHandle));
-        pointer.AddComponent<ControllerPointer>();
+        PointerRig();
 
         var instructions = Make(null, "BasketUIBoardOffset/Instructions", typeof(Animator), typeof(UIBoard));
         var start = Box(instructions, "ClickToStart", new Vector3(0, -1, 2), new Vector3(2, 1, 0.1f), true, typeof(UIButton));
