@@ -146,7 +146,7 @@ namespace UnityEngine
 
         static void RunStarts()
         {
-            foreach (var b in Ordered())
+            foreach (var b in behaviours.ToList())
             {
                 if (b.started || !b.isActiveAndEnabled) continue;
                 b.started = true;
@@ -180,17 +180,7 @@ namespace UnityEngine
 
         static void SendToActive(string message, bool value)
         {
-            foreach (var b in behaviours.Where(b => b.isActiveAndEnabled).ToList())
-            {
-                var method = FindMethod(b.GetType(), message);
-                if (method != null && method.GetParameters().Length == 1) SafeInvoke(b, method, new object[] { value });
-            }
-        }
-
-        /// <summary>A snapshot of the behaviours, which are kept in execution order.</summary>
-        static List<MonoBehaviour> Ordered()
-        {
-            return new List<MonoBehaviour>(behaviours);
+            foreach (var b in behaviours.Where(b => b.isActiveAndEnabled).ToList()) SendLifecycle(b, message, value);
         }
 
         /// <summary>Adds a behaviour after those whose execution order is not later than its own.</summary>
@@ -232,10 +222,10 @@ namespace UnityEngine
             return methodCache[key] = found;
         }
 
-        internal static void SendLifecycle(MonoBehaviour b, string message)
+        internal static void SendLifecycle(MonoBehaviour b, string message, params object[] args)
         {
             var method = FindMethod(b.GetType(), message);
-            if (method != null && method.GetParameters().Length == 0) SafeInvoke(b, method, null);
+            if (method != null && method.GetParameters().Length == args.Length) SafeInvoke(b, method, args);
         }
 
         /// <summary>Calls a script method; like the engine, an exception is logged and the loop goes on.</summary>
