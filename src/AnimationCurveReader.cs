@@ -68,7 +68,7 @@ public class AnimationCurveReader
 	 */
 	public bool InRange()
 	{
-		return InRange (this.deltaTime);
+		return GetDeltaTimeInRange (this.deltaTime);
 	}
 
 	public bool InRange(float time)

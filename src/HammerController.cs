@@ -406,11 +406,11 @@ public class HammerController : MonoBehaviour
 
     /// <summary>
     /// Evaluates movement speed since the last frame. Low speed = already rotating towards the opposite direction
-    /// or just slightly rotating in the same direction.
+    /// or just slightly rotating in the same direction. The factor keeps the values tuned at 60 frames a second.
     /// </summary>
     private float CalcVelocity(Vector3 pos0, Vector3 pos1)
     {
-        return (pos0 - pos1).sqrMagnitude * Time.deltaTime * 100000f;
+        return (pos0 - pos1).sqrMagnitude / (Time.unscaledDeltaTime * Time.unscaledDeltaTime) * 0.463f;
     }
 
 

@@ -24,7 +24,7 @@ public class HammerHitObjectSpawner
 
 		for(int i = 0; i < sequenceLength; i ++)
 		{
-			GameObject go = objectPool.GetObjectForType(data.GetFullName(i), true);
+			GameObject go = objectPool.GetObjectForType(data.GetFullName(i));
 			if(go == null)
 			{
 				Debug.LogError("Failed to retrieve object: " + data.GetFullName(i));
@@ -41,7 +41,7 @@ public class HammerHitObjectSpawner
 			}		
 		}
 
-		GameObject shadow = objectPool.GetObjectForType("Shadow", true);
+		GameObject shadow = objectPool.GetObjectForType("Shadow");
 		shadow.transform.SetParent(holder.transform);
 		shadow.transform.position = worldpos + new Vector3(0f, 0.001f, 0f);
 		float scale = data.itemRadius * 3.4f;

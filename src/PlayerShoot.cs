@@ -121,7 +121,7 @@ public class PlayerShoot : MonoBehaviour
 
     public void SetGameOver()
     {
-        isGameActive = true;
+        isGameActive = false;
     }
 
     private void Update()

@@ -283,6 +283,10 @@ public class WaveManager : SingleInstanceBehavior<WaveManager>
         {
             StartNewWave();
         }
+        else
+        {
+            StartFinalWave();
+        }
     }
 
     void Update()

@@ -158,7 +158,10 @@ public class WaveTarget : BaseTarget, IWaterInteractable
 				currentState = TargetState.Fallen;
 				LeanTween.delayedCall(gameObject, 1f, () =>
 				{
-					hitDebris.gameObject.SetActive(false);
+					if (hitDebris != null)
+					{
+						hitDebris.gameObject.SetActive(false);
+					}
 					gameObject.SetActive(false);
 				});
 			});

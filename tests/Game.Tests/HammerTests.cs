@@ -65,7 +65,7 @@ public class HammerTests : GameTest
     }
 
     /// <summary>The Hammer scene with the objects the boot scene would hold; the event relay is made last, so only its update order runs it first.</summary>
-    static void BuildHammer(GameObject items)
+    static void BuildHammer(GameObject items, int slots)
     {
         Boot.AddMainCamera();
         Make(null, "Env (1)/Clock/HammerTimeKnobGeo");
@@ -154,7 +154,7 @@ public class HammerTests : GameTest
         var wave = Make(hammer, "Wave0").AddComponent<HammerWaveConfig>();
         wave.allowedItems = new[] { items };
         wave.rewardItems = new GameObject[0];
-        wave.minSlots = wave.maxSlots = 1;
+        wave.minSlots = wave.maxSlots = slots;
         wave.numTables = 9;
         hammer.AddComponent<HammerWaveManager>();
         var plane = Make(hammer, "Timer").AddComponent<MeshRenderer>();
@@ -188,10 +188,10 @@ public class HammerTests : GameTest
         Engine.StepFrames(10);
     }
 
-    /// <summary>Clicks "ClickToStart", rings the gong and waits for the table's item.</summary>
-    static HammerHitObjectController StartAndRing(GameObject items)
+    /// <summary>Clicks "ClickToStart", rings the gong and waits for the table's items.</summary>
+    static HammerHitObjectController StartAndRing(GameObject items, int slots = 1)
     {
-        Engine.OnSceneLoad("Hammer", () => BuildHammer(items));
+        Engine.OnSceneLoad("Hammer", () => BuildHammer(items, slots));
         UnityEngine.SceneManagement.SceneManager.LoadScene("Hammer");
         Engine.StepFrames(5);
         Click();
@@ -234,6 +234,27 @@ public class HammerTests : GameTest
         Assert.Equal("2500", board.transform.Find("Canvas/DynamicContent/TotalRow/Score").GetComponent<Text>().text);
         Assert.Equal("2", board.transform.Find("Canvas/TotalTicketCount/Text").GetComponent<Text>().text);
         Assert.Equal(32, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
+    }
+
+    [Fact]
+    public void A_soft_hit_only_wobbles_the_item_at_a_lower_frame_rate_too()
+    {
+        if (Isolate()) return;
+        var item = StartAndRing(Cake());
+        Engine.frameTime = 1f / 30f;
+        Swing(YawOf(item), 6);
+        Assert.Equal("food_cake_1", Stage(item));
+        Assert.Equal("000000", scoreText.text);
+    }
+
+    [Fact]
+    public void A_table_of_more_items_than_the_pool_holds_is_built_whole()
+    {
+        if (Isolate()) return;
+        StartAndRing(Cake(), 8);
+        var items = Object.FindObjectsOfType<HammerHitObjectController>();
+        Assert.Equal(8, items.Length);
+        Assert.All(items, item => Assert.Equal(3, item.GetComponentsInChildren<HammerHitObject>(true).Length));
     }
 
     [Fact]

@@ -121,27 +121,43 @@ public class TinderTownTests : GameTest
         counter.AddComponent<ScoreCounter>().ScoreText = score;
     }
 
-    /// <summary>Aims the controller at the target and holds the click until the condition holds.</summary>
-    static void Hose(GameObject target, System.Func<bool> until)
+    /// <summary>Aims the controller at the target and holds the click.</summary>
+    static void Spray(GameObject target)
     {
         GvrControllerInput.SetOrientation(Quaternion.LookRotation(target.transform.position - new Vector3(0f, 1f, 0f)));
         GvrControllerInput.SetClickButton(true);
+    }
+
+    /// <summary>Aims the controller at the target and holds the click until the condition holds.</summary>
+    static void Hose(GameObject target, System.Func<bool> until)
+    {
+        Spray(target);
         Assert.True(Engine.StepUntil(until, 900));
         GvrControllerInput.SetClickButton(false);
         Engine.Step();
+    }
+
+    /// <summary>Boots into TinderTown, built and then changed by adjust, and waits at the start target.</summary>
+    static void Play(System.Action adjust = null)
+    {
+        PlayerPrefs.SetInt("ProgressionState", (int)Progression.GameState.TinderTownAvailable);
+        Boot.Prepare();
+        Engine.OnSceneLoad("TinderTown", () =>
+        {
+            BuildTinderTown();
+            if (adjust != null) adjust();
+        });
+        ZangiefStartup.StartWithScene("TinderTown");
+        Assert.True(Engine.StepUntil(() => ScoreCounter.GetInstance() != null, 1200));
+        board = Scoreboard.Instance.gameObject;
+        Engine.StepSeconds(2f);
     }
 
     [Fact]
     public void Hosing_the_start_target_fires_and_a_ticket_ends_on_the_scoreboard_with_the_tickets_granted_once()
     {
         if (Isolate()) return;
-        PlayerPrefs.SetInt("ProgressionState", (int)Progression.GameState.TinderTownAvailable);
-        Boot.Prepare();
-        Engine.OnSceneLoad("TinderTown", BuildTinderTown);
-        ZangiefStartup.StartWithScene("TinderTown");
-        Assert.True(Engine.StepUntil(() => ScoreCounter.GetInstance() != null, 1200));
-        board = Scoreboard.Instance.gameObject;
-        Engine.StepSeconds(2f);
+        Play();
         int tickets = Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA);
 
         Hose(start, () => !start.GetComponent<Collider>().enabled);
@@ -161,5 +177,38 @@ public class TinderTownTests : GameTest
         Assert.Equal("1", Text(board, "Canvas/CollectedTicketCount/Text"));
         Assert.Equal(tickets + 1, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
         Assert.NotEqual(Progression.GameState.TinderTownAvailable, Progression.Instance.currentState);
+    }
+
+    [Fact]
+    public void Clearing_the_last_wave_before_the_time_is_up_starts_the_final_wave()
+    {
+        if (Isolate()) return;
+        Play();
+        WaveManager.Instance.gameTime = 60f;
+        Hose(start, () => !start.GetComponent<Collider>().enabled);
+        Hose(fires[0], () => score.text == "50");
+        Hose(fires[1], () => score.text == "125");
+        Hose(fires[0], () => score.text == "225");
+        Assert.True(Engine.StepUntil(() => WaveManager.Instance.IsFinalWave, 300));
+    }
+
+    [Fact]
+    public void A_hosed_fire_without_hit_debris_goes_down()
+    {
+        if (Isolate()) return;
+        Play(() => Object.DestroyImmediate(fires[0].transform.Find("hitDebris").gameObject));
+        Hose(start, () => !start.GetComponent<Collider>().enabled);
+        Hose(fires[0], () => score.text == "50");
+        Assert.True(Engine.StepUntil(() => !fires[0].activeSelf, 300));
+    }
+
+    [Fact]
+    public void After_game_over_the_hose_fires_no_water()
+    {
+        if (Isolate()) return;
+        Play();
+        Object.FindObjectOfType<PlayerShoot>().SetGameOver();
+        Spray(start);
+        Assert.False(Engine.StepUntil(() => !start.GetComponent<Collider>().enabled, 120));
     }
 }
