@@ -76,7 +76,7 @@ public class Cannon : MonoBehaviour
 				
 				initPauseCountDown = cannonInfos[cannonInfoIndex].initPause;
 				shotsLeft = cannonInfos[cannonInfoIndex].numFires;
-				this.transform.rotation = Quaternion.Euler(this.transform.localRotation.eulerAngles.x, this.transform.localRotation.eulerAngles.y, startZAngle);
+				this.transform.localRotation = Quaternion.Euler(this.transform.localRotation.eulerAngles.x, this.transform.localRotation.eulerAngles.y, startZAngle);
 			}
 			
 			fireCountDown = cannonInfos[cannonInfoIndex].fireRate;

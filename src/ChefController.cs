@@ -176,8 +176,9 @@ public class ChefController : SingletonBehavior<ChefController> {
 
     public void StartPlayRandomAnim()
     {
+        StopCoroutine("PlayRandomAnim");
         isRandomAnimPlaying = true;
-        StartCoroutine(PlayRandomAnim());
+        StartCoroutine("PlayRandomAnim");
     }
 
     public void StopPlayRandomAnim()
@@ -207,6 +208,7 @@ public class ChefController : SingletonBehavior<ChefController> {
     {
         if (!isOutroPlaying)
         {
+            isOutroPlaying = true;
             StartCoroutine("OutroAnim");
         }
     }
@@ -217,7 +219,6 @@ public class ChefController : SingletonBehavior<ChefController> {
         string anim = TriggerParameters.outro.ToString();
         chefAnimator.SetTrigger(anim);
         Debug.Log("PlayOutroAnim");
-        isOutroPlaying = true;
     }
 
     float GetRandomDelayTime()

@@ -26,7 +26,7 @@ public class FinalWave : MonoBehaviour
 			allFires.AddRange(resultList);
 		}
 
-		allFires.Sort((a, b) => (int) ((a.DegreesFromPlayer - b.DegreesFromPlayer) * 100));
+		allFires.Sort((a, b) => a.DegreesFromPlayer.CompareTo(b.DegreesFromPlayer));
 
 
 		//Cast to linked list for easier traversal from both directions

@@ -193,7 +193,7 @@ public class HammerHitObjectController : MonoBehaviour {
 
 	float GetNormalizedValue(float value, float min, float max)
 	{
-		value /= (max - min) + min;
+		value = (value - min) / (max - min);
 		return Mathf.Clamp(value, 0f, 1f);
 	}
 

@@ -117,7 +117,7 @@ public class HammerHitObjectRegistry
 					breakableForces.Add(itemName, 50);
 					squashFactors.Add(itemName, 0.5f);
 					hammerStickToTableFactors.Add(itemName, 1);
-					settingsMask.Add(itemName, 0);
+					settingsMask.Add(itemName, flagIsDestructable);
 					itemNames[itemNameIterator] = itemName;
 					itemNameIterator++;
 				}

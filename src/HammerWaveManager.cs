@@ -165,7 +165,7 @@ public class HammerWaveManager : MonoBehaviour
 
 			itemNames [i] = name;
 			itemAngleRadiusSubtended[i] = game.DataFromName(itemNames[i]).itemRadius * anglesPerUnit;
-			distanceBetweenItems [i] = i < numItems ? minSpacing : 0; //these gaps will always be pressent
+			distanceBetweenItems [i] = i < numItems - 1 ? minSpacing : 0; //these gaps will always be pressent
 			spicyDistanceBetweenItems [i] = 0; //those gaps will be distrubited unevenly
 
 			accumalationAngle += 2 * itemAngleRadiusSubtended [i] + distanceBetweenItems[i];

@@ -55,6 +55,7 @@ public class Joint : MonoBehaviour
 	public void Hide()
 	{
 		isFullyUnfolded = false;
+		LeanTween.cancel(gameObject);
 
 		LeanTween.rotateLocal(gameObject, foldVector, unfoldTime)
 			.setDelay(foldDelay)

@@ -128,6 +128,7 @@ public class WaterHoseController : MonoBehaviour {
         TinderTownSignals.outOfWater.Dispatched -= OnOutOfWater;
         TinderTownSignals.forcedWaterReplenishStarted.Dispatched -= OnForcedWaterReplenishStarted;        
         Signals.handednessSettingsUpdated.Dispatched -= UpdateHoseHandedness;
+        Destroy(gaugeMaterial);
     }
 
     void OnAmmoChange(float newFraction)

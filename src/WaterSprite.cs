@@ -73,7 +73,7 @@ public class WaterSprite : MonoBehaviour
     }
     void ChooseRandomRotation()
     {
-        transform.localEulerAngles = new Vector3(transform.rotation.x, transform.rotation.y, UnityEngine.Random.Range(startRotationMin, startRotationMax));
+        transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, transform.localEulerAngles.y, UnityEngine.Random.Range(startRotationMin, startRotationMax));
     }
 
     void Rotate()

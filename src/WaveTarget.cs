@@ -221,7 +221,7 @@ public class WaveTarget : BaseTarget, IWaterInteractable
 			particleObj.transform.position = hitDebris.transform.position;
 			ParticleSystem particleSys = Find.ComponentOnGameObject<ParticleSystem>(this, particleObj);
 			float lengthSec = particleSys.main.duration;
-			LeanTween.delayedCall(gameObject, lengthSec, () => { ObjectPool.instance.PoolObject(particleObj); });
+			LeanTween.delayedCall(particleObj, lengthSec, () => { ObjectPool.instance.PoolObject(particleObj); });
 		}
 	}
 
