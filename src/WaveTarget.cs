@@ -158,7 +158,10 @@ public class WaveTarget : BaseTarget, IWaterInteractable
 				currentState = TargetState.Fallen;
 				LeanTween.delayedCall(gameObject, 1f, () =>
 				{
-					hitDebris.gameObject.SetActive(false);
+					if (hitDebris != null)
+					{
+						hitDebris.gameObject.SetActive(false);
+					}
 					gameObject.SetActive(false);
 				});
 			});
@@ -218,7 +221,7 @@ public class WaveTarget : BaseTarget, IWaterInteractable
 			particleObj.transform.position = hitDebris.transform.position;
 			ParticleSystem particleSys = Find.ComponentOnGameObject<ParticleSystem>(this, particleObj);
 			float lengthSec = particleSys.main.duration;
-			LeanTween.delayedCall(gameObject, lengthSec, () => { ObjectPool.instance.PoolObject(particleObj); });
+			LeanTween.delayedCall(particleObj, lengthSec, () => { ObjectPool.instance.PoolObject(particleObj); });
 		}
 	}
 
