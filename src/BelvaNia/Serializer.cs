@@ -1,20 +1,51 @@
 using System;
 using UnityEngine;
 using System.IO;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace BelvaNia {
     #region Serializer
     public class Serializer<T> : ISerializer<T> {
         public static readonly ISerializer<T> P = Serializer.P as ISerializer<T> ?? new Serializer<T>();
-        // if no custom serializer is detected, default to the BinaryFormatter
-        private static BinaryFormatter formatter = new BinaryFormatter();
+        // if no custom serializer is detected, default to the BinaryFormatter, reading back only
+        // the types that Write puts in a stream of T
+        private static BinaryFormatter formatter = new BinaryFormatter { Binder = new ExpectedTypes() };
         void ISerializer<T>.Write(Stream s, T value) {
             formatter.Serialize(s, value);
         }
         bool ISerializer<T>.Read(Stream s, out T result) {
             result = (T) formatter.Deserialize(s);
             return true;
+        }
+
+        // A stream naming any type other than T or the types of its fields is refused.
+        sealed class ExpectedTypes : SerializationBinder {
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type expected = Find(typeof(T), typeName, new HashSet<Type>());
+                if (expected == null) {
+                    throw new SerializationException("Unexpected type " + typeName + " in a stream of " + typeof(T));
+                }
+                return expected;
+            }
+
+            static Type Find(Type type, string typeName, HashSet<Type> seen) {
+                if (type.FullName == typeName) {
+                    return type;
+                }
+                if (!seen.Add(type)) {
+                    return null;
+                }
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+                    Type found = Find(field.FieldType, typeName, seen);
+                    if (found != null) {
+                        return found;
+                    }
+                }
+                return null;
+            }
         }
     }
 
@@ -75,14 +106,14 @@ namespace BelvaNia {
             int result = s.ReadByte();
             result |= s.ReadByte() << 8;
             v = (short) result;
-            return result != -1;
+            return result >= 0;
         }
 
         bool ISerializer<ushort>.Read(Stream s, out ushort v) {
             int result = s.ReadByte();
             result |= s.ReadByte() << 8;
             v = (ushort) result;
-            return result != -1;
+            return result >= 0;
         }
 
         bool ISerializer<int>.Read(Stream s, out int v) {

@@ -4,7 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Runtime.Loader;
+using System.Runtime.Serialization;
 using System.Threading;
 using BelvaNia;
 using UnityEngine;
@@ -46,6 +48,21 @@ public class RelayTests : GameTest
             stop();
             Engine.Reset();
         }
+    }
+
+    [Fact]
+    public void An_argument_stream_reads_back_its_own_type_and_refuses_a_stream_naming_another()
+    {
+        if (Isolate()) return;
+        var stream = new MemoryStream();
+        Serializer<TinderTownSignals.ScoreUpdatedParams>.P.Write(stream, new TinderTownSignals.ScoreUpdatedParams(WaveTarget.Type.Fire, 40, "Fire"));
+        Serializer<EventsConfiguration.ServerInfo>.P.Write(stream, new EventsConfiguration.ServerInfo { host = "127.0.0.1", port = 10001 });
+        stream.Position = 0;
+
+        TinderTownSignals.ScoreUpdatedParams score;
+        Assert.True(Serializer<TinderTownSignals.ScoreUpdatedParams>.P.Read(stream, out score));
+        Assert.Equal((WaveTarget.Type.Fire, 40, "Fire"), (score.type, score.score, score.objectName));
+        Assert.Throws<SerializationException>(() => Serializer<TinderTownSignals.ScoreUpdatedParams>.P.Read(stream, out score));
     }
 
     /// <summary>The spectator's device: finds the host through discovery and records what it dispatches.</summary>
