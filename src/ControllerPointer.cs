@@ -154,9 +154,9 @@ public class ControllerPointer : EvbeDex.SingleInstanceBehavior<ControllerPointe
 		// Set the line to extend to the ground, if needed
         RaycastHit hit;
         float hitDistance = 0f;
-        // pointerRay still holds last frame's pose here, because it is refreshed from the pointer
-        // further down.
-        bool didHit = Physics.Raycast(pointerRay, out hit, traceDistance, layerMaskReticle);
+        // Cast along this frame's pointer pose, so the hit distance is taken along the line drawn
+        // below; pointerRay is refreshed from the same pose further down.
+        bool didHit = Physics.Raycast(new Ray(pointer.position, pointer.forward), out hit, traceDistance, layerMaskReticle);
         bool hitGround = false;
         Vector3 normal = Vector3.zero;
         if (didHit) {
@@ -236,6 +236,8 @@ public class ControllerPointer : EvbeDex.SingleInstanceBehavior<ControllerPointe
             break;
             case ControllerState.World:
                 traceDistance = worldTraceDistance;
+                // UI state hides the reticle while nothing is hit; World state always shows it.
+                reticle.gameObject.SetActive(true);
                 // The line length matches the trace distance, so a miss draws the line out to its
                 // full reach.
                 SetPointerLength(traceDistance);

@@ -221,6 +221,22 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void The_world_reticle_shows_after_the_UI_pointer_hit_nothing()
+    {
+        if (Isolate()) return;
+        Boot.AddMainCamera();
+        new GameObject("GarteTro", typeof(GarteTro));
+        PointerRig();
+        var reticle = GameObject.Find("ControllerPointer").transform.Find("Reticle").gameObject;
+        Engine.Step();
+        Assert.False(reticle.activeSelf);
+
+        ControllerPointer.Instance.ChangeState(ControllerPointer.ControllerState.World);
+        Engine.Step();
+        Assert.True(reticle.activeSelf);
+    }
+
+    [Fact]
     public void A_picked_up_ticket_shows_on_the_sign_and_its_flight_opens_the_Psyduck_door()
     {
         if (Isolate()) return;
