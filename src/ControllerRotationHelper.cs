@@ -64,7 +64,8 @@ public class ControllerRotationHelper : MonoBehaviour {
 	}
 
 	public Vector3 GetCurrentPos() {
-		return positions[index];
+		// index already points past the last saved slot
+		return positions[(index + MAX_SIZE - 1) % MAX_SIZE];
 	}
 
 	public void Reset() {

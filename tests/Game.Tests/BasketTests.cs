@@ -47,9 +47,7 @@ public class BasketTests : GameTest
             path.pts[i] = Make(arc, "P" + i).transform;
             path.pts[i].localPosition = new Vector3(0, 0.866f, 0.5f) * (0.3f * along[i]);
         }
-        var helper = Make(null, "ControllerHelper");
-        foreach (var part in new[] { "Orientation", "RotationPoint", "Floor" }) Make(helper, part);
-        helper.AddComponent<ControllerRotationHelper>();
+        RotationHelper();
         Make(null, "Hamsters");
 
         var hoops = Make(null, "Hoops");
@@ -82,6 +80,13 @@ public class BasketTests : GameTest
         Make(null, "HamsterAnnouncer", typeof(Animator), typeof(HamsterAnnouncer));
         Make(null, "BasketGame", typeof(BasketGame), typeof(ThrowBallController));
         scoreboard = BuildScoreboard();
+    }
+
+    static ControllerRotationHelper RotationHelper()
+    {
+        var helper = Make(null, "ControllerHelper");
+        foreach (var part in new[] { "Orientation", "RotationPoint", "Floor" }) Make(helper, part);
+        return helper.AddComponent<ControllerRotationHelper>();
     }
 
     /// <summary>Holding the touchpad, the player flicks the controller up (about 200 degrees a second) and lets go.</summary>
@@ -127,5 +132,16 @@ public class BasketTests : GameTest
         Assert.Equal("1", scoreboard.transform.Find("Canvas/CollectedTicketCount/Text").GetComponent<Text>().text);
         Assert.Equal(31, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
         Assert.Equal(Progression.GameState.GolfatchuLockedExplain, Progression.Instance.currentState);
+    }
+
+    [Fact]
+    public void The_rotation_helper_current_position_is_the_last_one_saved()
+    {
+        if (Isolate()) return;
+        new GameObject("GarteTro", typeof(GarteTro));
+        var helper = RotationHelper();
+        GvrControllerInput.SetOrientation(Quaternion.Euler(-30, 0, 0));
+        Engine.Step();
+        Assert.Equal(helper.transform.Find("RotationPoint").localPosition, helper.GetCurrentPos());
     }
 }
