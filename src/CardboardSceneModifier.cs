@@ -41,11 +41,11 @@ public class CardboardSceneModifier : SceneModifier {
     centerCamera = mainCamera.transform;
 
     Vector3 position = centerCamera.position;
-    position.x -= averageEyeDistance/2;
+    position -= centerCamera.right * (averageEyeDistance/2);
     leftEye = CreateEyeGameObject(position, "leftEye");
 
     position = centerCamera.position;
-    position.x += averageEyeDistance/2;
+    position += centerCamera.right * (averageEyeDistance/2);
 
     rightEye = CreateEyeGameObject(position, "rightEye");
   }

@@ -202,4 +202,17 @@ public class PennyTests : GameTest
         var camera = Camera.main.transform.position;
         Assert.InRange(Vector3.Angle(eye.forward, camera - eye.position), 0f, 1f);
     }
+
+    [Fact]
+    public void The_players_eyes_sit_either_side_of_a_turned_camera()
+    {
+        if (Isolate()) return;
+        Boot.AddMainCamera();
+        var camera = Camera.main.transform;
+        camera.rotation = Quaternion.Euler(0, 90, 0);
+        var eyes = new GameObject("CardboardSceneModifier").AddComponent<CardboardSceneModifier>();
+
+        Vector3 apart = eyes.GetRightEye().position - eyes.GetLeftEye().position;
+        Assert.InRange(Vector3.Distance(apart, camera.right * 0.063f), 0f, 1e-4f);
+    }
 }
