@@ -7,6 +7,7 @@ public class DestroyIfRelease : MonoBehaviour
 {
     void Awake()
     {
-        Destroy(this.gameObject);
+        if (!Debug.isDebugBuild)
+            Destroy(this.gameObject);
     }
 }

@@ -44,4 +44,17 @@ public class BootTests : GameTest
         Assert.True(Engine.StepUntil(() => lastLoaded == "Intro", 600));
         Assert.True(Time.time - clicked < 1.5f);
     }
+
+    [Fact]
+    public void A_test_item_stays_in_a_development_build_only()
+    {
+        if (Isolate()) return;
+        var release = new GameObject("ReleaseItem", typeof(DestroyIfRelease));
+        Engine.developmentBuild = true;
+        var development = new GameObject("DevelopmentItem", typeof(DestroyIfRelease));
+        Engine.Step();
+
+        Assert.True(release == null);
+        Assert.True(development != null);
+    }
 }

@@ -25,6 +25,8 @@ namespace UnityEngine
         /// <summary>Unscaled seconds that one frame lasts.</summary>
         public static float frameTime = 1f / 60f;
         public static bool quitRequested;
+        /// <summary>The player is a development build (Debug.isDebugBuild); by default a release build.</summary>
+        public static bool developmentBuild;
         /// <summary>Runs after each FixedUpdate step (physics), after each Update (tweens) and on Reset.</summary>
         internal static event Action FixedStep, AfterUpdate, ResetEvent;
 

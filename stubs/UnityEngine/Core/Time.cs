@@ -73,6 +73,11 @@ namespace UnityEngine
 
     public static class Debug
     {
+        public static bool isDebugBuild
+        {
+            get { return Engine.developmentBuild; }
+        }
+
         public static void Log(object message, Object context = null)
         {
             Console.WriteLine(message);
