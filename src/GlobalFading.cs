@@ -26,6 +26,10 @@ public class GlobalFading : SingletonBehavior<GlobalFading> {
 	/// -1 means no tween is running.
 	/// </summary>
 	private int currentFadeId = -1;
+	/// <summary>
+	/// A fade-in still skipping its frames; a fade-out started meanwhile stops it.
+	/// </summary>
+	private Coroutine pendingFadeIn;
 
 	void Start () {
 		var shader = Shader.Find("Transparent/Diffuse");
@@ -36,6 +40,7 @@ public class GlobalFading : SingletonBehavior<GlobalFading> {
 	}
 
 	public void FadeOut(Action onDone, bool fadeAudio = false) {
+		if (pendingFadeIn != null) StopCoroutine(pendingFadeIn);
 		// This completion handler replaces the one set in FadeTo, so onDone runs only after the
 		// extra frames have been skipped.
 		FadeTo(1f, fadeAudio).setOnComplete(()=> { StartCoroutine(SkipFramesAfterFadeOut(onDone)); });
@@ -47,7 +52,7 @@ public class GlobalFading : SingletonBehavior<GlobalFading> {
 			// Audio returns to full volume at once; the visual fade-in does not fade audio.
 			SetAudioVolume(1f);
 		}
-		StartCoroutine(SkipFramesBeforeFadeIn(onDone));
+		pendingFadeIn = StartCoroutine(SkipFramesBeforeFadeIn(onDone));
 	}
 
 	private LTDescr FadeTo(float value, bool fadeAudio = false, Action onDone = null)

@@ -57,4 +57,20 @@ public class BootTests : GameTest
         Assert.True(release == null);
         Assert.True(development != null);
     }
+
+    [Fact]
+    public void A_fade_out_called_while_a_fade_in_waits_its_frames_ends_dark_and_reports_done()
+    {
+        if (Isolate()) return;
+        var fading = new GameObject("GlobalFading").AddComponent<GlobalFading>();
+        fading.alpha = 0f;
+        bool done = false;
+        fading.FadeIn(null);
+        Engine.Step();
+        fading.FadeOut(() => done = true);
+        Engine.StepSeconds(2f);
+
+        Assert.True(done);
+        Assert.Equal(1f, fading.alpha);
+    }
 }
