@@ -27,6 +27,10 @@ public class ApplyShader : MonoBehaviour {
 		Graphics.Blit (rndInitials[rnd], texture);
         Graphics.Blit(texture, buffer);
     }
+
+    void OnDestroy () {
+        Destroy (buffer);
+    }
 	
 	// Update is called once per frame
 	void Update () {

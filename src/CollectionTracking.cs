@@ -26,13 +26,14 @@ public class CollectionTracking : SingletonBehavior<CollectionTracking>
     public void WonderWheelAborted()
     {
         // Once WinItem has stored an item, leaving the wheel is reported as a completion carrying
-        // that item's id and display name.
+        // that item's id and display name; the item is then cleared for the next session.
         if(itemIDWonInWheel != null)
         {
             CreateCollectionEvent("rg_wonderwheel_completed")
             .AddParameter("item_id", itemIDWonInWheel.ToString())
             .AddParameter("item_name", itemWonInWheel)
             .Submit();
+            itemIDWonInWheel = null;
         }
         else
         {

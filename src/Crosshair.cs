@@ -62,7 +62,7 @@ public class Crosshair : MonoBehaviour
     // Draw the crosshair, if being pointed at a valid object
     if (rayIntersected) {
       float distance = Vector3.Distance (hitInfo.point, aimTransform.position);
-      float scale = defaultScale * (lastHitInteractable != null ? lastHitInteractable.crosshairScale : defaultScale);
+      float scale = defaultScale * (lastHitInteractable != null ? lastHitInteractable.crosshairScale : 1f);
       transform.position = aimTransform.position + (aimTransform.forward * (distance - offsetFromObjects));
       transform.localScale = new Vector3 (scale, scale, scale) * (distance * 0.3f);
       bool selectable = lastHitInteractable != null && lastHitInteractable.IsSelectable ();

@@ -46,7 +46,7 @@ public class CrosshairTimer : MonoBehaviour {
     {
       Debug.LogError("ERROR: missing camera object on " + this.name);
       enabled = false;
-      yield return false;
+      yield break;
     }
     yield return null;
 

@@ -63,7 +63,11 @@ public abstract class DebugButton : MonoBehaviour
 	public virtual void Update()
 	{
 		LastHit relevantLastHit = useGazeAim ? lastGazeHit : lastHit;
-		if (relevantLastHit.NeedsUpdate) UpdateLastHit();
+		if (relevantLastHit.NeedsUpdate)
+		{
+			UpdateLastHit();
+			relevantLastHit = useGazeAim ? lastGazeHit : lastHit;
+		}
 		
 		// If this is the last hit always focus this object.
 		if (relevantLastHit.hit == this && !hasFocus)

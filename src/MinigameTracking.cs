@@ -32,6 +32,7 @@ public class MinigameTracking : EvbeDex.SingletonBehavior<MinigameTracking>
         this.minigameID = gameID;
         this.minigameName = gameID.ToString();
         this.level = level;
+        this.sublevel = int.MinValue;
 
         TrackingEvent ev = CreateGameEvent("rg_game_started");
         ev.Submit();

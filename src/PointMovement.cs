@@ -26,7 +26,7 @@ public class PointMovement : MonoBehaviour
         for (int i = 0; i < wayPoints.Count; i++)
 	    {
 	        wayPointsPosition[i] = wayPoints[i].localPosition;
-	        wayPointsAngles[i] = wayPoints[i].eulerAngles;
+	        wayPointsAngles[i] = wayPoints[i].localEulerAngles;
             Destroy(wayPoints[i].gameObject);
         }
 	    wayPoints.Clear();

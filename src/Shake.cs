@@ -16,7 +16,7 @@ public class Shake : MonoBehaviour {
 
     // standard unity callbacks
 
-    void Start() {
+    void Awake() {
         initialRot = transform.localRotation.eulerAngles;
 
         rX = initialRot.x;
