@@ -44,4 +44,33 @@ public class BootTests : GameTest
         Assert.True(Engine.StepUntil(() => lastLoaded == "Intro", 600));
         Assert.True(Time.time - clicked < 1.5f);
     }
+
+    [Fact]
+    public void A_test_item_stays_in_a_development_build_only()
+    {
+        if (Isolate()) return;
+        var release = new GameObject("ReleaseItem", typeof(DestroyIfRelease));
+        Engine.developmentBuild = true;
+        var development = new GameObject("DevelopmentItem", typeof(DestroyIfRelease));
+        Engine.Step();
+
+        Assert.True(release == null);
+        Assert.True(development != null);
+    }
+
+    [Fact]
+    public void A_fade_out_called_while_a_fade_in_waits_its_frames_ends_dark_and_reports_done()
+    {
+        if (Isolate()) return;
+        var fading = new GameObject("GlobalFading").AddComponent<GlobalFading>();
+        fading.alpha = 0f;
+        bool done = false;
+        fading.FadeIn(null);
+        Engine.Step();
+        fading.FadeOut(() => done = true);
+        Engine.StepSeconds(2f);
+
+        Assert.True(done);
+        Assert.Equal(1f, fading.alpha);
+    }
 }
