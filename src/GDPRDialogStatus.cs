@@ -10,5 +10,6 @@ public class GDPRDialogStatus {
 
 	public static void OnPlayerAccepted() {
 		PlayerPrefs.SetString (GDPR_PREFS_KEY, "accepted");
+		PlayerPrefs.Save ();
 	}
 }

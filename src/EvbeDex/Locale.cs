@@ -175,8 +175,8 @@ namespace EvbeDex
 		}
 
 		/// <summary>
-		/// Trace: ("es","MX") gives "es-MX" if it is listed. Otherwise the map gives "es-419", even
-		/// if that is not listed. ("fr","CA") gives "fr" if "fr" is listed, and otherwise "en-US".
+		/// Trace: ("es","MX") gives "es-MX" if it is listed. Otherwise the map gives "es-419" if that
+		/// is listed. ("fr","CA") gives "fr" if "fr" is listed, and otherwise "en-US".
 		/// </summary>
 		public string GetLocale(string language, string country)
 		{
@@ -194,8 +194,8 @@ namespace EvbeDex
 
 			// then degrade to the country specified locale if supported
 			string altLocale;
-			// Only locales listed in countrySpecificLocales reach this step.
-			if( countrySpecificLocales.TryGetValue(locale, out altLocale) )
+			// Only locales listed in countrySpecificLocales whose alternate is available reach this step.
+			if( countrySpecificLocales.TryGetValue(locale, out altLocale) && Array.IndexOf(availableLanguages, altLocale) >= 0 )
 			{
 				return altLocale;
 			}

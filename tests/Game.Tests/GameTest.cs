@@ -2,6 +2,7 @@
 // flag), so every test reruns itself in a fresh load context of the game, the stand-ins and this
 // assembly, with a fresh engine and its own PlayerPrefs file.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -160,6 +161,21 @@ public abstract class GameTest
         Make(board, "TicketFrenzy");
         Make(board, "TicketWithParticles", typeof(Animator));
         return board;
+    }
+
+    /// <summary>Runs an action with this machine's culture set to another, as on a device set to that locale.</summary>
+    protected static void InCulture(string name, Action action)
+    {
+        var machine = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = machine;
+        }
     }
 
     /// <summary>Presses the controller's click for one frame.</summary>

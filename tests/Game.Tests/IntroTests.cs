@@ -174,4 +174,12 @@ public class IntroTests : GameTest
         label.GetComponent<LocalizedText>().UpdateFont();
         Assert.Equal(("Intro/Prompt", original, 20), (text.text, text.font, text.fontSize));
     }
+
+    [Fact]
+    public void A_device_in_a_mapped_country_whose_alternate_is_not_listed_gets_a_listed_table()
+    {
+        if (Isolate()) return;
+        InCulture("en-AU", () => Assert.Equal("Click to start", Locale.Instance.GetString("Intro/Prompt")));
+        Assert.Equal("en-US", Locale.Instance.GetLanguage());
+    }
 }
