@@ -103,6 +103,10 @@ public class LinePlayback : MonoBehaviour
 					bodyAnimator.PlayLine("PennyIdle01", 1f);
 				});
 			}
+			else if (newOnPlaybackStopped != null)
+			{
+				newOnPlaybackStopped();
+			}
 			bodyAnimator.PlayLine(lineDefinition.BodyAnimationName, speed);
 		}
 		else

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using EvbeDex;
 using UnityEngine;
 
@@ -149,7 +150,7 @@ public class SporadicPenny : MonoBehaviour
             if (PlayerPrefs.HasKey(key))
             {
                 string timeStamp = PlayerPrefs.GetString(key);
-                lastAppearance[i] = DateTime.Parse(timeStamp);
+                lastAppearance[i] = DateTime.Parse(timeStamp, CultureInfo.InvariantCulture);
             }
             else
             {
@@ -166,7 +167,7 @@ public class SporadicPenny : MonoBehaviour
         
         lastAppearance[ trackIndex ] = Now();
         
-        PlayerPrefs.SetString(key, lastAppearance[ trackIndex ].ToString());
+        PlayerPrefs.SetString(key, lastAppearance[ trackIndex ].ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
     }
 

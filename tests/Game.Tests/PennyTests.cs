@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BelvaNia;
@@ -155,13 +156,10 @@ public class PennyTests : GameTest
         Assert.Equal(0f, jaw.localEulerAngles.x, 2);
     }
 
-    [Fact]
-    public void After_hours_away_a_welcome_back_is_chosen_and_its_time_saved()
+    /// <summary>A World whose sporadic Penny welcomes back from startTime hours away (linearly up to an hour more); the World then loads.</summary>
+    static void SporadicWelcomeBack(int startTime)
     {
-        if (Isolate()) return;
-        const string key = "SporadicPennyLastAppearanceWelcomeBack";
         PlayerPrefs.SetInt("ProgressionState", (int)Progression.GameState.PassAndPlayAvailable);
-        PlayerPrefs.SetString(key, DateTime.UtcNow.AddHours(-3).ToString());
         new GameObject("Progression").AddComponent<Progression>();
         World();
         var sporadic = new GameObject("SporadicPenny");
@@ -169,7 +167,8 @@ public class PennyTests : GameTest
         var component = sporadic.AddComponent<SporadicPenny>();
         var track = Activator.CreateInstance(typeof(SporadicPenny).GetNestedType("TrackProbability", BindingFlags.NonPublic));
         Set(track, "probability", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(track, "endTime", 1);
+        Set(track, "startTime", startTime);
+        Set(track, "endTime", startTime + 1);
         Set(track, "timeUnit", Enum.ToObject(track.GetType().GetField("timeUnit").FieldType, 2));
         Set(component, "welcomeBack", track);
         Set(component, "suppressCurve", AnimationCurve.Linear(0, 1, 1, 1));
@@ -179,9 +178,43 @@ public class PennyTests : GameTest
         Signals.localQueue.listeners += SerializedEventsQueue.SendEvents;
         Signals.sceneLoaded.Dispatch("World");
         Signals.localQueue.Flush();
+    }
 
-        Assert.True(Engine.StepUntil(() => Subtitle() == "Welcome back!" || Subtitle() == "Good to see you again!", 600));
-        Assert.InRange(DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString(key)), TimeSpan.FromSeconds(-1), TimeSpan.FromSeconds(30));
+    static bool WelcomedBack()
+    {
+        return Engine.StepUntil(() => Subtitle() == "Welcome back!" || Subtitle() == "Good to see you again!", 600);
+    }
+
+    [Fact]
+    public void After_hours_away_a_welcome_back_is_chosen_and_its_time_saved()
+    {
+        if (Isolate()) return;
+        const string key = "SporadicPennyLastAppearanceWelcomeBack";
+        PlayerPrefs.SetString(key, DateTime.UtcNow.AddHours(-3).ToString(CultureInfo.InvariantCulture));
+        SporadicWelcomeBack(0);
+
+        Assert.True(WelcomedBack());
+        Assert.InRange(DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString(key), CultureInfo.InvariantCulture), TimeSpan.FromSeconds(-1), TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public void Appearance_times_saved_under_one_locale_read_back_under_another()
+    {
+        if (Isolate()) return;
+        InCulture("th-TH", () =>
+        {
+            new GameObject("Progression").AddComponent<Progression>();
+            new GameObject("SporadicPenny").AddComponent<SporadicPenny>();
+            Engine.Step();
+        });
+        Restart(nameof(Welcome_back_from_just_now));
+    }
+
+    public void Welcome_back_from_just_now()
+    {
+        if (Isolate()) return;
+        SporadicWelcomeBack(-1);
+        Assert.True(WelcomedBack());
     }
 
     [Fact]
