@@ -21,6 +21,7 @@ public class TicketPickup : MonoBehaviour
     Animator visuals;
     bool visible;
     Action<TicketPickup, bool> onPickup;
+    Coroutine disableAnimator;
 
     void Start()
     {
@@ -42,6 +43,10 @@ public class TicketPickup : MonoBehaviour
 
     public void Show(Action<TicketPickup, bool> newOnPickup)
     {
+        if (disableAnimator != null)
+        {
+            StopCoroutine(disableAnimator);
+        }
         visible = true;
         visuals.enabled = true;
         visuals.SetBool("Visible", visible);
@@ -91,7 +96,7 @@ public class TicketPickup : MonoBehaviour
         visuals.SetBool("Visible", false);
 
         // Note: In play build .Play() doesn't get triggered for some reason if the GameObject is being set inactive. Therefore we instead disable the Animator component - that works fine!
-        StartCoroutine(DisableAnimatorAfterDelay(3));
+        disableAnimator = StartCoroutine(DisableAnimatorAfterDelay(3));
     }
 
     IEnumerator DisableAnimatorAfterDelay(float delay)

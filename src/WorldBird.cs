@@ -33,7 +33,8 @@ public class WorldBird : MonoBehaviour
 		landingPositions = new List<Vector3>();
 		GameObject landingPositionsHolder = Find.ChildByName(this, "LandingPositions");
 		Transform[] componentsInChildren = landingPositionsHolder.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		// The first entry is the holder's own transform, not a landing position.
+		for (int i = 1; i < componentsInChildren.Length; i++)
 		{
 			landingPositions.Add(componentsInChildren[i].position);
 		}

@@ -258,6 +258,22 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void A_ticket_shown_again_soon_after_it_was_hidden_stays_animated()
+    {
+        if (Isolate()) return;
+        var ticket = Obj("Ticket");
+        var visuals = ticket.AddComponent<Animator>();
+        var pickup = ticket.AddComponent<TicketPickup>();
+        Engine.Step();
+        pickup.Show(null);
+        pickup.Hide();
+        Engine.StepSeconds(1f);
+        pickup.Show(null);
+        Engine.StepSeconds(2.5f);
+        Assert.True(visuals.enabled);
+    }
+
+    [Fact]
     public void A_finished_V1_save_reads_back_as_the_final_state()
     {
         if (Isolate()) return;
