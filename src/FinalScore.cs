@@ -166,7 +166,7 @@ public class FinalScore : IComparable
 			return Mathf.LerpUnclamped(bonusTiers[tierInt].scoreLimit, bonusTiers[tierInt + 1].scoreLimit, tierLerp);
 		}
 
-		var tierLerp2 = tier - tierInt + 1;
+		var tierLerp2 = tier - (lastIndex - 1);
 		return Mathf.LerpUnclamped(bonusTiers[lastIndex - 1].scoreLimit, bonusTiers[lastIndex].scoreLimit, tierLerp2);
 	}
 

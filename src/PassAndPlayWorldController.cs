@@ -67,6 +67,10 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
     GameObject unavailableRoot;
 
     State currentState;
+    /// <summary>
+    /// The delayed unlock still pending from the last closed board, cancelled when a board locks again.
+    /// </summary>
+    LTDescr pendingUnlock;
 
     /// <summary>
     /// Boards are found by child path under menuHolder, so renaming those children breaks setup;
@@ -229,7 +233,7 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
     /// <summary>
     /// Confirm runs the full quit. Refuse returns to PickAttraction, whose board stays visible
     /// because it was never hidden. In both cases the confirm board closes and movement returns
-    /// after a delay.
+    /// after a delay; a click on any other button leaves the board open.
     /// </summary>
     void OnConfirmQuitClick()
     {
@@ -243,6 +247,10 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
             {
                 currentState = State.PickAttraction;
                 MasterAudio.PlaySound3DAtTransformAndForget("UiSoundHoover", transform);
+            }
+            else
+            {
+                return;
             }
 
             HideControllerUnlockAvatar();
@@ -305,7 +313,7 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
     {
         var scoreboardObject = Instantiate(scoreboard.gameObject);
         scoreboardObject.transform.parent = oldScoreboardOffset;
-        scoreboardObject.transform.position = Vector3.one;
+        scoreboardObject.transform.localPosition = Vector3.zero;
         scoreboardObject.transform.localScale = Vector3.one;
 
         var board = EvbeDex.Find.ComponentOnGameObject<UIBoard>(this, scoreboardObject);
@@ -382,6 +390,10 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
     /// </summary>
     void ShowControllerLockAvatar()
     {
+        if (pendingUnlock != null)
+        {
+            LeanTween.cancel(pendingUnlock.id);
+        }
         EvbeDex.SingleInstanceBehavior<ControllerPointer>.Instance.ChangeState(ControllerPointer.ControllerState.UI);
         playerAvatar.DisablePlayerAvatarMovement();
     }
@@ -390,7 +402,7 @@ public class PassAndPlayWorldController : EvbeDex.SingletonBehavior<PassAndPlayW
     {
         // Runs 0.5 s later on a LeanTween tied to this gameObject, so the cancel in OnDestroy
         // drops it if the object is destroyed first.
-        LeanTween.delayedCall(gameObject, 0.5f, ()=>
+        pendingUnlock = LeanTween.delayedCall(gameObject, 0.5f, ()=>
             {
                 playerAvatar.EnablePlayerAvatarMovement();
                 EvbeDex.SingleInstanceBehavior<ControllerPointer>.Instance.ChangeState(ControllerPointer.ControllerState.World);

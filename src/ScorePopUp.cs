@@ -25,7 +25,7 @@ public class ScorePopUp : MonoBehaviour
 
         transform.localScale = Vector3.zero;
         LeanTween.scale(gameObject, Vector3.one, 0.8f).setEase(LeanTweenType.easeOutElastic).setOnComplete(OnPopUpComplete);
-        LeanTween.move(gameObject
+        LeanTween.moveLocal(gameObject
             , new Vector3(Random.Range(startPos.x - 0.7f, startPos.x + 0.7f), Random.Range(startPos.y, startPos.y + 0.5f),
                 startPos.z - 1), 0.8f)
             .setEase(LeanTweenType.easeOutElastic);

@@ -234,7 +234,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
         //image list
         List<FinalScore.ImageListEntry> imageList = score.ImageList;
         int imageCount = imageList.Count;
-        if (imageCount > 0)
+        if (imageCount > 0 && imageListEntryTemplate)
         {
             WaitForSeconds pauseBetweenImagesWait = new WaitForSeconds(pauseBetweenImages * Time.timeScale);
 
@@ -458,7 +458,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
         Transform spawnTransform = spawn.transform;
         spawnTransform.parent = ticketGroup[tier - 1].transform;
         spawnTransform.localPosition = Vector3.zero;
-        spawnTransform.localScale = Vector2.one;
+        spawnTransform.localScale = Vector3.one;
         spawnTransform.localRotation = Quaternion.identity;
 
         ticketGroupIcon[tier - 1].SetActive(false);

@@ -45,18 +45,7 @@ public class ScoringTests : GameTest
     public void A_two_player_session_from_the_lever_ends_on_the_board_sorted_best_first()
     {
         if (Isolate()) return;
-        Park();
-        Universe.ShowWorld();
-        Reach("World");
-
-        Click();
-        var world = GameObject.Find("PassAndPlay");
-        Assert.True(Engine.StepUntil(() => Shown(world, "Menus/PlayerNumberPick"), 300));
-        Engine.StepSeconds(0.5f);
-        Click();
-        Assert.Equal(2, PassAndPlay.Instance.GetAmountOfPlayers());
-        Assert.True(Shown(world, "Menus/SelectAttractionOffset/SelectAttraction"));
-        Engine.StepSeconds(1f);
+        StartTwoPlayerSession();
         Click();
 
         foreach (var score in new[] { 3000f, 8000f })
@@ -79,7 +68,75 @@ public class ScoringTests : GameTest
         Assert.False(PassAndPlay.Instance.PassAndPlayModeActive);
     }
 
+    [Fact]
+    public void A_stray_click_in_the_quit_confirmation_leaves_it_open()
+    {
+        if (Isolate()) return;
+        var world = StartTwoPlayerSession();
+        GvrControllerInput.SetAppButton(true);
+        Engine.Step();
+        GvrControllerInput.SetAppButton(false);
+        Engine.StepFrames(2);
+        Assert.True(Shown(world, "Menus/PassAndPlayConfirmQuit"));
+
+        Click(); // the pointer rests on the player-count board's "2"
+        Assert.True(Shown(world, "Menus/PassAndPlayConfirmQuit"));
+    }
+
+    [Fact]
+    public void The_closed_end_of_session_board_stands_copied_at_its_offset()
+    {
+        if (Isolate()) return;
+        Park();
+        Universe.ShowWorld();
+        Reach("World");
+        var menus = Obj(GameObject.Find("PassAndPlay"), "Menus");
+        Obj(menus, "PlayerNumberPick/Two").SetActive(false);
+        var offset = Obj(menus, "PassAndPlayOldScoreboardOffset").transform;
+        offset.position = new Vector3(3f, 2f, 6f);
+        PassAndPlayWorldController.Instance.DisplayEndOfSessionScore(new[] { Score(3000f), Score(8000f) });
+        Engine.StepFrames(2);
+        Click();
+        Engine.StepSeconds(0.5f);
+        Assert.Equal(offset.position, offset.GetChild(0).position);
+    }
+
+    [Fact]
+    public void A_board_without_an_image_entry_template_still_shows_the_total_and_the_prompt()
+    {
+        if (Isolate()) return;
+        Park();
+        Engine.OnSceneLoad("Basket", () => UnityEngine.Object.DestroyImmediate(BuildMinigame().transform.Find("Canvas/DynamicContent/ImageListEntry").gameObject));
+        var board = EndGame(3500f, true, new FinalScore.ImageListEntry());
+        Assert.Equal("3500", Text(board, "Canvas/DynamicContent/TotalRow/Score"));
+    }
+
+    [Fact]
+    public void Tiers_past_the_last_extrapolate_from_the_last_two()
+    {
+        if (Isolate()) return;
+        Assert.Equal(19000f, Score(0f).GetScoreForTier(4.5f));
+    }
+
     static string loaded;
+
+    /// <summary>Pulls the lever in World and picks two players; the attraction board is shown.</summary>
+    static GameObject StartTwoPlayerSession()
+    {
+        Park();
+        Universe.ShowWorld();
+        Reach("World");
+
+        Click();
+        var world = GameObject.Find("PassAndPlay");
+        Assert.True(Engine.StepUntil(() => Shown(world, "Menus/PlayerNumberPick"), 300));
+        Engine.StepSeconds(0.5f);
+        Click();
+        Assert.Equal(2, PassAndPlay.Instance.GetAmountOfPlayers());
+        Assert.True(Shown(world, "Menus/SelectAttractionOffset/SelectAttraction"));
+        Engine.StepSeconds(1f);
+        return world;
+    }
 
     /// <summary>Waits for the next load of the scene and its fade-in.</summary>
     static void Reach(string scene)
@@ -106,25 +163,21 @@ public class ScoringTests : GameTest
         new GameObject("Progression").AddComponent<Progression>();
         new GameObject("PassAndPlayMode").AddComponent<PassAndPlay>();
         SceneSwitcher.MakePermanent(SceneManager.GetActiveScene().name);
-        Engine.OnSceneLoad("Basket", BuildMinigame);
+        Engine.OnSceneLoad("Basket", () => BuildMinigame());
         Engine.OnSceneLoad("World", BuildWorld);
         Signals.sceneLoaded.Dispatched += name => loaded = name;
     }
 
     /// <summary>Loads the minigame (unless in it), ends it with a score and waits for the board to finish.</summary>
-    static GameObject EndGame(float total, bool load = true)
+    static GameObject EndGame(float total, bool load = true, FinalScore.ImageListEntry image = null)
     {
         if (load)
         {
             Universe.LoadScene("Basket");
             Reach("Basket");
         }
-        var score = new FinalScore { TotalScore = total, TicketsCollected = 9 };
-        int[] tiers = { 0, 0, 3000, 1, 4000, 4, 10000, 9 };
-        for (int i = 0; i < tiers.Length; i += 2)
-        {
-            score.BonusTiers.Add(new FinalScore.BonusTier { scoreLimit = tiers[i], bonusTickets = tiers[i + 1] });
-        }
+        var score = Score(total);
+        if (image != null) score.ImageList.Add(image);
         score.Scores.Add(new FinalScore.ScoreEntry { heading = "Hits", score = "42" });
         var board = Scoreboard.Instance.gameObject;
         Scoring.CalculateAndShowFinalScore(score, Minigame.Name.Basket, 1);
@@ -133,7 +186,20 @@ public class ScoringTests : GameTest
         return board;
     }
 
-    internal static void BuildMinigame()
+    /// <summary>A basket score with 9 tickets collected and the bonus tiers 0, 3000, 4000 and 10000.</summary>
+    static FinalScore Score(float total)
+    {
+        var score = new FinalScore { TotalScore = total, TicketsCollected = 9 };
+        int[] tiers = { 0, 0, 3000, 1, 4000, 4, 10000, 9 };
+        for (int i = 0; i < tiers.Length; i += 2)
+        {
+            score.BonusTiers.Add(new FinalScore.BonusTier { scoreLimit = tiers[i], bonusTickets = tiers[i + 1] });
+        }
+        return score;
+    }
+
+    /// <summary>The minigame UI and the scoreboard, which it returns.</summary>
+    internal static GameObject BuildMinigame()
     {
         var ui = new GameObject("MinigameUI");
         UIBoard(ui, "ConfirmQuit");
@@ -142,7 +208,7 @@ public class ScoringTests : GameTest
         Add<Text>(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer");
         Set(Add<LocalizedText>(ui, "PassAndPlayReadyOffset/PassAndPlayReady/Canvas/ReadyPlayer"), "stringID", "Player {0}");
         ui.AddComponent<MinigameUI>();
-        BuildScoreboard();
+        return BuildScoreboard();
     }
 
     static void BuildWorld()
@@ -174,6 +240,8 @@ public class ScoringTests : GameTest
         Obj(menus, "PassAndPlayOldScoreboardOffset");
         Obj(menus, "PlayerNumberPick/Two/VisualRoot");
         Clickable<UIButton>(menus, "PlayerNumberPick/Two", 2f, "UI").functionality = "2";
+        Obj(menus, SmallBoard + "/UIButtonCheck/VisualRoot");
+        Clickable<UIButton>(menus, SmallBoard + "/UIButtonCheck", 2.5f, "UI").functionality = "Done";
         Obj(pap, "UnavailableRoot").SetActive(false);
         Add<UnlockButton>(pap, "UnavailableRoot/UnlockButton");
         Add<Animator>(pap, "AvailableRoot/Lever/LeverPivot");
