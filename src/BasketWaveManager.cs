@@ -105,6 +105,7 @@ public class BasketWaveManager : SingleInstanceBehavior<BasketWaveManager> {
 			RemoveHoop(hoop);
 
 			if(hoop.Type == BasketHoop.HoopType.Multishot) {
+				multiHoopActive = false;
 				LeanTween.delayedCall(this.gameObject, timeBetweenMultiHoops, ShowNextMultiHoop);
 			} else {
 				LeanTween.delayedCall(this.gameObject, 1f, ShowNextHoop);
@@ -210,7 +211,7 @@ public class BasketWaveManager : SingleInstanceBehavior<BasketWaveManager> {
 		BasketHoop hoop = GetRandomNonActiveHoopFromList(currentWave.hoops);
 
 		if(hoop == null) {
-			ShowNextHoop();
+			currentHoopCount--;
 			return;
 		}
 

@@ -118,6 +118,8 @@ public class ThrowBallController : MonoBehaviour
         if (preparingToThrow)
         {
             ball.gameObject.SetActive(false);
+            isHoldingBall = false;
+            preparingToThrow = false;
         }
         gazeReticle.SetActive(false);
 
@@ -227,7 +229,7 @@ public class ThrowBallController : MonoBehaviour
 
         if (!isAiming)
         {
-            lockOnTarget = cameraTransform.forward * 4.5f;
+            lockOnTarget = cameraTransform.position + cameraTransform.forward * 4.5f;
         }
 
         float angleToUse = useHardCodedAngle ? hardCodedAngle : aimAngle; 

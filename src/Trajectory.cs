@@ -9,7 +9,7 @@ public class Trajectory : MonoBehaviour {
 		float  rangeXZ = deltaPosXZ.magnitude;
 		Vector3 deltaHeight = new Vector3(0, deltaFullPos.y, 0);
 		
-		float rangeY = deltaHeight.magnitude;
+		float rangeY = deltaHeight.y;
 		float angleCos = Mathf.Cos(Mathf.Deg2Rad*angle);
 		float angleSin = Mathf.Sin(Mathf.Deg2Rad*angle);
 		float gravMag = Mathf.Abs(gravity.y);

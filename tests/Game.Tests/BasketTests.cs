@@ -7,8 +7,8 @@ public class BasketTests : GameTest
 {
     internal static GameObject scoreboard;
 
-    /// <summary>What the Basket scene holds: court, one hoop, throwing arc, boards and the services the game reaches.</summary>
-    static void BuildBasket()
+    /// <summary>What the Basket scene holds: court, one hoop in a one-at-a-time wave, throwing arc, boards and the services the game reaches.</summary>
+    static BasketWaveConfig BuildBasket()
     {
         var cam = Make(null, "Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
@@ -82,6 +82,7 @@ public class BasketTests : GameTest
         Make(null, "HamsterAnnouncer", typeof(Animator), typeof(HamsterAnnouncer));
         Make(null, "BasketGame", typeof(BasketGame), typeof(ThrowBallController));
         scoreboard = BuildScoreboard();
+        return wave;
     }
 
     /// <summary>Holding the touchpad, the player flicks the controller up (about 200 degrees a second) and lets go.</summary>
@@ -99,10 +100,9 @@ public class BasketTests : GameTest
         Engine.Step();
     }
 
-    [Fact]
-    public void Two_scored_throws_and_a_caught_ticket_end_on_the_scoreboard_with_tickets_and_progression()
+    /// <summary>Boots into the Basket scene made by build, holds the touchpad and clicks Start; the game starts a second later.</summary>
+    static void Play(System.Action build)
     {
-        if (Isolate()) return;
         PlayerPrefs.SetInt("ProgressionState", (int)Progression.GameState.BasketEnterExplain);
         Boot.Prepare();
         var ball = Engine.NewPrefab("Ball");
@@ -110,13 +110,20 @@ public class BasketTests : GameTest
         ball.AddComponent<SphereCollider>().radius = 0.12f;
         ball.AddComponent<BasketBall>();
         Engine.RegisterPrefab("BasketBalls/BasketStandard", ball);
-        Engine.OnSceneLoad("Basket", BuildBasket);
+        Engine.OnSceneLoad("Basket", build);
         ZangiefStartup.StartWithScene("Basket");
         Assert.True(Engine.StepUntil(() => BasketGame.GetInstance() != null, 1200));
         Engine.StepSeconds(2f);
 
         GvrControllerInput.SetTouch(true, Vector2.zero);
         Click();
+    }
+
+    [Fact]
+    public void Two_scored_throws_and_a_caught_ticket_end_on_the_scoreboard_with_tickets_and_progression()
+    {
+        if (Isolate()) return;
+        Play(() => BuildBasket());
         Engine.StepSeconds(1.5f);
         Throw();
         Engine.StepSeconds(6f);
@@ -127,5 +134,67 @@ public class BasketTests : GameTest
         Assert.Equal("1", scoreboard.transform.Find("Canvas/CollectedTicketCount/Text").GetComponent<Text>().text);
         Assert.Equal(31, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
         Assert.Equal(Progression.GameState.GolfatchuLockedExplain, Progression.Instance.currentState);
+    }
+
+    [Fact]
+    public void A_wave_allowing_more_hoops_than_it_has_shows_its_hoop_again_after_it_expires()
+    {
+        if (Isolate()) return;
+        Play(() =>
+        {
+            var wave = BuildBasket();
+            wave.maxConcurrentHoops = 2;
+            wave.hoops[0].overrideTimeToLive = 2f;
+        });
+        var hoop = GameObject.Find("Hoop").GetComponent<BasketHoop>();
+        Engine.StepSeconds(2.5f);
+        Assert.True(hoop.IsActiveInGame());
+        Engine.StepSeconds(1f);
+        Assert.False(hoop.IsActiveInGame());
+        Engine.StepSeconds(1.5f);
+        Assert.True(hoop.IsActiveInGame());
+        Assert.Equal(0, BasketWaveManager.Instance.GetWaveNumber());
+    }
+
+    [Fact]
+    public void A_throw_with_the_gaze_off_the_hoops_flies_to_the_point_ahead_of_the_camera()
+    {
+        if (Isolate()) return;
+        Play(() => BuildBasket());
+        var controller = Object.FindObjectOfType<ThrowBallController>();
+        controller.userForceMixedIn = 0f;
+        var cam = Camera.main.transform;
+        cam.LookAt(new Vector3(4f, 1.6f, 0f));
+        Engine.StepSeconds(1.5f);
+        Throw();
+        var ball = controller.GetComponentInChildren<BasketBall>().transform;
+        Assert.True(Engine.StepUntil(() => ball.position.x >= 4.5f, 300));
+        Assert.InRange(ball.position.y, 1.2f, 2f);
+    }
+
+    [Fact]
+    public void Throwing_disabled_and_enabled_again_while_holding_a_ball_hands_over_a_new_ball()
+    {
+        if (Isolate()) return;
+        Play(() => BuildBasket());
+        Engine.StepSeconds(1.5f);
+        var controller = Object.FindObjectOfType<ThrowBallController>();
+        var arc = GameObject.Find("ThrowingArc");
+        Assert.NotNull(arc.GetComponentInChildren<BasketBall>());
+        controller.DisableThrowing();
+        controller.EnableThrowing();
+        Engine.StepSeconds(0.5f);
+        Assert.NotNull(arc.GetComponentInChildren<BasketBall>());
+    }
+
+    [Fact]
+    public void The_launch_solved_toward_a_lower_target_comes_down_on_it()
+    {
+        if (Isolate()) return;
+        var start = new Vector3(0f, 2f, 0f);
+        var target = new Vector3(0f, 0.5f, 3f);
+        var launch = Trajectory.SolveForLaunchForceGivenAngle(start, target, 45f);
+        float time = (target.z - start.z) / launch.z;
+        Assert.InRange(start.y + launch.y * time - 4.9f * time * time, 0.49f, 0.51f);
     }
 }
