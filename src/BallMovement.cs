@@ -140,7 +140,7 @@ public class BallMovement : MonoBehaviour
         // Clamp max velocity
         if (ballBody.velocity.magnitude > 0.5f)
         {
-            ballBody.velocity = new Vector3(Mathf.Min(ballBody.velocity.x, maxVelocity), Mathf.Min(ballBody.velocity.y, maxVelocity), Mathf.Min(ballBody.velocity.z, maxVelocity));
+            ballBody.velocity = new Vector3(Mathf.Clamp(ballBody.velocity.x, -maxVelocity, maxVelocity), Mathf.Clamp(ballBody.velocity.y, -maxVelocity, maxVelocity), Mathf.Clamp(ballBody.velocity.z, -maxVelocity, maxVelocity));
         }
 
         if (transform.position.y < -5f)
@@ -190,7 +190,7 @@ public class BallMovement : MonoBehaviour
             else
             {
                 soundName = soundNameWallHitSoft;
-                volume = wallHitSoftSoundGraph.Evaluate(Mathf.Max(hitForce * 2, 1));
+                volume = wallHitSoftSoundGraph.Evaluate(Mathf.Min(hitForce * 2, 1));
             }
 
             MasterAudio.PlaySound3DAtTransform(soundName, transform, volume);

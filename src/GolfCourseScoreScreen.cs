@@ -141,6 +141,8 @@ public class GolfCourseScoreScreen : MonoBehaviour {
 
 	protected void Show()
 	{
+		// Cancel a pending move out of view from the last removal.
+		LeanTween.cancel(gameObject);
 		// Moving the board back into view.
 		transform.position = startPosition;
 		isShowing = true;
@@ -243,6 +245,7 @@ public class GolfCourseScoreScreen : MonoBehaviour {
 
 	private void OnDestroy()
 	{
+		Signals.handednessSettingsUpdated.Dispatched -= OnHandednessUpdated;
 		BallMovement.InHoleSignal.Dispatched -= OnBallInHole;
 	}
 }

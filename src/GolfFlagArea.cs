@@ -36,10 +36,10 @@ public class GolfFlagArea : MonoBehaviour {
 		ownCollider.isTrigger = true;
 	}
 
-	// Save the starting position of the flag when something enters the flag area.
+	// Save the starting position of the flag when the ball enters the flag area.
 	private void OnTriggerEnter(Collider other)
 	{
-		if (active)
+		if (active && other.CompareTag("Ball"))
 		{
 			flagStartingPosition = flagObject.position;
 		}
@@ -48,7 +48,7 @@ public class GolfFlagArea : MonoBehaviour {
 	// Raise the flag while the ball is in the flag area
 	private void OnTriggerStay(Collider other)
 	{
-		if (active)
+		if (active && other.CompareTag("Ball"))
 		{
 			// Calculate the distance of the ball to the centre of your bounding box.
 			float distanceFromBallToFlagArea = Vector3.Distance(transform.position, other.transform.position);
@@ -57,13 +57,13 @@ public class GolfFlagArea : MonoBehaviour {
 			float factorDistanceToFlagRaise = distanceFromBallToFlagArea / ownCollider.bounds.extents.magnitude;
 
 			// Raise the flag more the closer the ball is.
-			flagObject.transform.position = flagStartingPosition + new Vector3(0f, maxRaiseFlag - factorDistanceToFlagRaise, 0f);
+			flagObject.transform.position = flagStartingPosition + new Vector3(0f, Mathf.Max(0f, maxRaiseFlag - factorDistanceToFlagRaise), 0f);
 		}
 	}
 
 	private void OnTriggerExit(Collider other)
 	{
-		if (active)
+		if (active && other.CompareTag("Ball"))
 		{
 			// Flag returns to its original position.
 			flagObject.transform.position = flagStartingPosition;

@@ -28,7 +28,9 @@ public class GolfatchuPickupCluster : MonoBehaviour {
 
     public void SetStatus(bool active) {
         this.active = active;
+        StopAllCoroutines();
         if (this.active) {
+            removePickups();
             StartCoroutine(Activate());
         } else {
             removePickups();

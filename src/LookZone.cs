@@ -23,6 +23,9 @@ public class LookZone : MonoBehaviour {
 
     private void OnDrawGizmos() {
         DebugExtension.DrawLocalCube(transform, Vector3.one, Color.blue);
+        if (lookTarget == null) {
+            return;
+        }
         DebugExtension.DrawArrow(transform.position, lookTarget.position - transform.position, Color.cyan);
         DebugExtension.DrawPoint(lookTarget.position, 1);
     }

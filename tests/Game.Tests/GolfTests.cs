@@ -187,4 +187,63 @@ public class GolfTests : GameTest
         Assert.False(Locked(18000));
         Assert.Equal(tickets + 4, Inventory.Instance.GetNumItems(ItemID.UniverseCurrencyA));
     }
+
+    /// <summary>A body with a small sphere collider, tagged, at a position; kinematic ones are moved by hand.</summary>
+    static Rigidbody Body(string name, string tag, Vector3 position, bool kinematic)
+    {
+        var obj = At(new GameObject(name), position);
+        Sphere<SphereCollider>(obj, 0.05f, tag);
+        var body = obj.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.isKinematic = kinematic;
+        return body;
+    }
+
+    [Fact]
+    public void A_ball_moving_fast_along_a_negative_axis_is_held_to_the_maximum_speed()
+    {
+        if (Isolate()) return;
+        var body = Body("Ball", "Ball", Vector3.zero, false);
+        var ball = body.gameObject.AddComponent<BallMovement>();
+        Engine.Step();
+        body.isKinematic = false;
+        body.velocity = new Vector3(-30f, 0f, 0f);
+        Engine.Step();
+        Assert.Equal(-ball.maxVelocity, body.velocity.x, 3);
+    }
+
+    /// <summary>An active two-metre flag area whose flag starts at height 0.</summary>
+    static Transform FlagArea()
+    {
+        var area = Box(null, "FlagArea", Vector3.zero, new Vector3(2f, 1f, 2f), true);
+        var flagArea = area.AddComponent<GolfFlagArea>();
+        flagArea.flagObject = Make(area, "Flag").transform;
+        flagArea.active = true;
+        return flagArea.flagObject;
+    }
+
+    [Fact]
+    public void A_ball_far_from_the_centre_of_the_flag_area_leaves_the_flag_at_or_above_rest()
+    {
+        if (Isolate()) return;
+        var flag = FlagArea();
+        Body("Ball", "Ball", new Vector3(0.9f, 0f, 0.9f), true);
+        Engine.StepFrames(3);
+        Assert.Equal(0f, flag.position.y, 3);
+    }
+
+    [Fact]
+    public void A_club_entering_beside_the_raising_ball_leaves_the_flag_at_rest_once_both_leave()
+    {
+        if (Isolate()) return;
+        var flag = FlagArea();
+        var ball = Body("Ball", "Ball", Vector3.zero, true).transform;
+        Engine.StepFrames(3);
+        Assert.Equal(0.5f, flag.position.y, 3);
+        var club = Body("Club", "Untagged", Vector3.zero, true).transform;
+        Engine.StepFrames(3);
+        club.position = ball.position = new Vector3(5f, 0f, 0f);
+        Engine.StepFrames(3);
+        Assert.Equal(0f, flag.position.y, 3);
+    }
 }
