@@ -113,7 +113,7 @@ public class GameState : SingleInstanceBehavior<GameState>
         GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
         gameStateVisualiser = null;
         GameObject instructionsGameObject = GameObject.Find("Instructions");
-        instructions = Find.ComponentOnGameObject<UIBoard>(this, instructionsGameObject);
+        instructions = instructionsGameObject ? Find.ComponentOnGameObject<UIBoard>(this, instructionsGameObject) : null;
         pickupSpawner = Find.ComponentOnGameObject<PickupSpawner>(this);
         edgeBetweenTracks = Find.ComponentOnChild<TiltEdgeBetweenTracks>(this, "EdgeBetweenTracks");
         lapLimit = Find.ComponentOnChild<Laplimit>(this, "Laps");
@@ -372,7 +372,10 @@ public class GameState : SingleInstanceBehavior<GameState>
 
     private void LeaveInstructions()
     {
-        instructions.Hide();
+        if (instructions)
+        {
+            instructions.Hide();
+        }
 
         PidgeySignals.TrackSetupComplete.Dispatch();
         this.GotoCountdownState();

@@ -96,7 +96,7 @@ public class Laplimit : MonoBehaviour {
 
     private void OnCheckpointHit(Checkpoint hitCheckpoint)
     {
-        if (hitCheckpoint.index == nextCheckpoint)
+        if (running && hitCheckpoint.index == nextCheckpoint)
         {
             nextCheckpoint++;
 
@@ -107,6 +107,7 @@ public class Laplimit : MonoBehaviour {
 
                 if (lapsLeft == 0)
                 {
+                    running = false;
                     if (raceDoneCallback != null)
                     {
                         raceDoneCallback();

@@ -73,7 +73,7 @@ public class PickupSpawner : MonoBehaviour
 
         canSpawnPickup = false;
 
-        indexToSpawn++;
+        indexToSpawn = (indexToSpawn + 1) % pickups.Length;
     }
 
     IEnumerator SpawnPickupWithDelay(int index)

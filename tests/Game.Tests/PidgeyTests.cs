@@ -57,8 +57,8 @@ public class PidgeyTests : GameTest
         ghosts.SetActive(true);
     }
 
-    /// <summary>The race attraction: minigame UI, scoreboard, the car list, instructions and the game state with two laps.</summary>
-    static void Race()
+    /// <summary>The race attraction: minigame UI, scoreboard, the car list, instructions (if wanted) and the game state with two laps.</summary>
+    static void Race(bool instructions)
     {
         var events = new GameObject("EventsConfiguration").AddComponent<BelvaNia.EventsConfiguration>();
         events.SetQueues(Signals.localQueue, Signals.remoteQueue);
@@ -66,7 +66,7 @@ public class PidgeyTests : GameTest
         foreach (var type in new[] { typeof(GarteTro), typeof(Progression), typeof(PassAndPlay), typeof(TweakData), typeof(GlobalFading), typeof(MinigameTracking), typeof(TCInput) })
             new GameObject(type.Name, type);
         ScoringTests.BuildMinigame();
-        Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
+        if (instructions) Make(null, "Instructions", typeof(Animator), typeof(UIBoard));
         Board();
 
         var pool = Engine.NewPrefab("Particles");
@@ -111,20 +111,32 @@ public class PidgeyTests : GameTest
         Assert.True(Engine.StepUntil(() => reached(ball.position.z), 1200));
     }
 
+    /// <summary>Opens the race attraction made by race, with track 0 made by track, and waits a second.</summary>
+    static void Load(System.Action race, System.Action track)
+    {
+        Engine.OnSceneLoad("PidgeyEmpty", () => new GameObject("Tiltroot").AddComponent<TiltWorld>());
+        Engine.OnSceneLoad("PidgeyRaceTrack00", track);
+        Engine.OnSceneLoad("Pidgey", race);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Pidgey");
+        Engine.StepSeconds(1f);
+    }
+
+    /// <summary>Picks track 0 on the board and waits until it has spun up.</summary>
+    static void SelectTrack0()
+    {
+        GameObject.Find("Track0").GetComponent<PidgeySelectTrackItem>().Select();
+        Engine.StepSeconds(3f);
+    }
+
     [Fact]
     public void Checkpoints_in_order_make_laps_and_a_win_over_the_ghost_saves_the_challenge_and_unlocks_the_next_track()
     {
         if (Isolate()) return;
-        Engine.OnSceneLoad("PidgeyEmpty", () => new GameObject("Tiltroot").AddComponent<TiltWorld>());
-        Engine.OnSceneLoad("PidgeyRaceTrack00", Track);
-        Engine.OnSceneLoad("Pidgey", Race);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Pidgey");
-        Engine.StepSeconds(1f);
+        Load(() => Race(true), Track);
         Assert.False(Locked(0));
         Assert.True(Locked(1));
 
-        GameObject.Find("Track0").GetComponent<PidgeySelectTrackItem>().Select();
-        Engine.StepSeconds(3f);
+        SelectTrack0();
         Assert.True(GameObject.Find("Instructions").GetComponent<UIBoard>().IsShowing());
         Click();
         Engine.StepSeconds(1f);
@@ -144,6 +156,36 @@ public class PidgeyTests : GameTest
         Assert.Matches(@"^00:0\d\.\d\d$", total);
         Assert.Equal("You beat the ghost!", GameObject.Find("BannerText").GetComponent<Text>().text);
         Restart(nameof(Board_after_a_win));
+    }
+
+    [Fact]
+    public void A_race_without_an_instructions_board_goes_straight_on_to_the_race()
+    {
+        if (Isolate()) return;
+        Load(() => Race(false), Track);
+        SelectTrack0();
+        Engine.StepSeconds(1f);
+        Assert.True(Object.FindObjectOfType<Laplimit>().IsRunning);
+    }
+
+    [Fact]
+    public void A_track_with_fewer_tickets_than_a_race_spawns_keeps_showing_them_again()
+    {
+        if (Isolate()) return;
+        Load(() => Race(true), () =>
+        {
+            Track();
+            Make(null, "Ticket", typeof(Animator), typeof(TicketPickup)).transform.position = new Vector3(3f, 0f, 3f);
+        });
+        SelectTrack0();
+        Click();
+        var ticket = Object.FindObjectOfType<TicketPickup>();
+        for (int i = 0; i < 2; i++)
+        {
+            Engine.StepSeconds(8.5f);
+            Assert.True(ticket.GetComponent<Animator>().GetBool("Visible"));
+            ticket.OnPickup(true);
+        }
     }
 
     public void Board_after_a_win()
