@@ -113,7 +113,7 @@ public class GameState : SingleInstanceBehavior<GameState>
         GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
         gameStateVisualiser = null;
         GameObject instructionsGameObject = GameObject.Find("Instructions");
-        instructions = instructionsGameObject ? Find.ComponentOnGameObject<UIBoard>(this, instructionsGameObject) : null;
+        instructions = Find.ComponentOnGameObject<UIBoard>(this, instructionsGameObject);
         pickupSpawner = Find.ComponentOnGameObject<PickupSpawner>(this);
         edgeBetweenTracks = Find.ComponentOnChild<TiltEdgeBetweenTracks>(this, "EdgeBetweenTracks");
         lapLimit = Find.ComponentOnChild<Laplimit>(this, "Laps");

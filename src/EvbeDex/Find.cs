@@ -93,7 +93,7 @@ namespace EvbeDex
 
 		public static T ComponentOnGameObject<T>(Object caller, Object target)
 		{
-			var found = GameObjectOf(target).GetComponent<T>();
+			var found = target == null ? default(T) : GameObjectOf(target).GetComponent<T>();
 			if (found == null)
 			{
 				Debug.LogErrorFormat("{0}: no {1} on {2}", caller, typeof(T).Name, target);
