@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 #if PLATFORM_ANDROID || UNITY_ANDROID
-using UnityEngine;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Firebase;
 using Firebase.Analytics;
