@@ -30,7 +30,7 @@ namespace BelvaNia {
       // the same broadcast port, key and version to receive it.
       var payload = Encoding.UTF8.GetBytes(SystemInfo.deviceModel + " " + SystemInfo.operatingSystem);
       byte error;
-      NetworkTransport.StartBroadcastDiscovery(hostId, 10002, 1000, 1, 0,
+      NetworkTransport.StartBroadcastDiscovery(hostId, ServerDiscovery.broadcastPort, ServerDiscovery.key, ServerDiscovery.version, ServerDiscovery.subversion,
           payload, payload.Length, broadcastInterval, out error);
       if (error != (byte)UnityEngine.Networking.NetworkError.Ok) {
         // A failure here aborts construction, so StartServer throws before any queue listener is
