@@ -456,13 +456,13 @@ namespace Psyduck {
                 }
             }
 
-            var success = Inventory.Instance.TryRemoveItem(InventoryCatalogue.ItemID.UniverseCurrencyA, 30);
+            var success = Inventory.Instance.TryRemoveItem(InventoryCatalogue.ItemID.UniverseCurrencyA, PsyduckAttraction.TicketsRequiredToSpin);
             if (!success) {
                 Debug.LogFormat(
                     "Warning: could not remove the needed currency for the spin, this should only happen during development!");
                 return;
             }
-            PsyduckAttraction.RemoveDoorTickets(30);
+            PsyduckAttraction.RemoveDoorTickets(PsyduckAttraction.TicketsRequiredToSpin);
             EvbeDex.SingletonBehavior<CollectionTracking>.Instance
                 .WinItem(winPrize.itemID, winPrize.displayName, isDuplicate);
 
@@ -540,7 +540,7 @@ namespace Psyduck {
 
             if (currentState == State.WaitingForWheel) {
 
-                bool isWinPrize = Mathf.Floor(numberOfPrizeSwitchesOnSpin) - numOfPrizesSwitched == 5;
+                bool isWinPrize = Mathf.Floor(numberOfPrizeSwitchesOnSpin) - numOfPrizesSwitched == slotsToReachTopPositionFromBottom;
                 if (isWinPrize) {
                     Debug.LogFormat("WHEEL: Win slot should be {0}, setting new win prize to {1}.", slot.slotIndex, winPrize.name);
                     slot.SetPrize(winPrize);
