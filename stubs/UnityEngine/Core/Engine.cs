@@ -36,7 +36,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<float, Object>> pendingDestroys = new List<KeyValuePair<float, Object>>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         internal static bool buildingAsset;
-        static int buildingFrame = -1;
 
         class InvokeEntry
         {
