@@ -179,10 +179,7 @@ namespace UnityEngine
     {
         public static int vSyncCount { get; set; }
     }
-}
 
-namespace UnityEngine
-{
     public class UnityException : System.Exception
     {
         public UnityException(string message) : base(message)
