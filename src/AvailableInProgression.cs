@@ -49,27 +49,27 @@ public class AvailableInProgression : MonoBehaviour
 
 	private void Evaluate()
 	{
-		bool flag = false;
+		bool active = false;
 		switch (op)
 		{
 		case Op.Equal:
-			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
+			active = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
 			break;
 		case Op.NotEqual:
-			flag = !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
+			active = !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState == state);
 			break;
 		case Op.Greater:
-			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state);
+			active = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state);
 			break;
 		case Op.Less:
-			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState < state);
+			active = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState < state);
 			break;
 		// The range is inclusive at both ends: with state 2 and state2 4, current states 2, 3 and
 		// 4 enable the object and 5 hides it.
 		case Op.InRange:
-			flag = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState >= state && !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state2));
+			active = (EvbeDex.SingletonBehavior<Progression>.Instance.currentState >= state && !(EvbeDex.SingletonBehavior<Progression>.Instance.currentState > state2));
 			break;
 		}
-		base.gameObject.SetActive(flag);
+		base.gameObject.SetActive(active);
 	}
 }
