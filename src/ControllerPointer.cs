@@ -326,10 +326,10 @@ public class ControllerPointer : EvbeDex.SingleInstanceBehavior<ControllerPointe
         // Hits are not sorted by distance, so the loop keeps the nearest one that has a
         // ClickInteraction, is allowed by Progression and is not marked NO. A nearer hit that
         // fails these checks is skipped rather than blocking the ones behind it.
-        int hashCount = Physics.RaycastNonAlloc(pointerRay, raycastHits, rayCastLengthClick, layerMaskClick);
+        int hitCount = Physics.RaycastNonAlloc(pointerRay, raycastHits, rayCastLengthClick, layerMaskClick);
         ClickInteraction pointedAt = null;
         float closestDistance = float.PositiveInfinity;
-        for (int i = 0; i < hashCount; i++)
+        for (int i = 0; i < hitCount; i++)
         {
             var c = raycastHits[i].transform.GetComponent<ClickInteraction>();
             if (c != null && raycastHits[i].distance < closestDistance && Progression.Instance.IsClickInteractionAllowed(c) && c.CanInteract() != ClickInteraction.NOINTERACTION)
@@ -349,10 +349,10 @@ public class ControllerPointer : EvbeDex.SingleInstanceBehavior<ControllerPointe
 
     public UIButton GetPointedAtButton()
     {
-        int hashCount = Physics.RaycastNonAlloc(pointerRay, raycastHits, rayCastLengthButton, layerMaskButton);
+        int hitCount = Physics.RaycastNonAlloc(pointerRay, raycastHits, rayCastLengthButton, layerMaskButton);
         UIButton pointedAt = null;
         float closestDistance = float.PositiveInfinity;
-        for (int i = 0; i < hashCount; i++)
+        for (int i = 0; i < hitCount; i++)
         {
             // Searching parents lets a collider on any child of a button count as that button.
             var b = raycastHits[i].transform.GetComponentInParent<UIButton>();
