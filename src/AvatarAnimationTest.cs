@@ -14,7 +14,7 @@ public class AvatarAnimationTest : MonoBehaviour
 	private float moveVelocity;
 	private Transform myTransform;
 	private Vector3 pos;
-	private float tt;
+	private float sliderTimeScale;
 
 	void Start()
 	{
@@ -22,7 +22,7 @@ public class AvatarAnimationTest : MonoBehaviour
 		pos = myTransform.position;
 		// Wrap limit: starting at x = 3, min is -7, so reaching -7.2 jumps back to 2.8.
 		min = pos.x - 10;
-		tt = 1;
+		sliderTimeScale = 1;
 		moveVelocity = 0;
 	}
 
@@ -45,13 +45,13 @@ public class AvatarAnimationTest : MonoBehaviour
 		float w = 600f;
 		GUILayout.BeginHorizontal(GUILayout.Width(w));
 		GUILayout.Label("Time scale:", GUILayout.Width(75f));
-		tt = GUILayout.HorizontalSlider(tt, 0f, 2f);
-		Time.timeScale = tt;
+		sliderTimeScale = GUILayout.HorizontalSlider(sliderTimeScale, 0f, 2f);
+		Time.timeScale = sliderTimeScale;
 		
-		// Reset changes only tt, and Time.timeScale picks it up on the next OnGUI pass.
+		// Reset changes only sliderTimeScale, and Time.timeScale picks it up on the next OnGUI pass.
 		if (GUILayout.Button("Reset", GUILayout.Width(50f)))
 		{
-			tt = 1f;
+			sliderTimeScale = 1f;
 		}
 		GUILayout.EndHorizontal();
 		
@@ -62,7 +62,7 @@ public class AvatarAnimationTest : MonoBehaviour
 		avatarAnimationController.SetVelocity(moveVelocity, maxVelocity);
 
 		GUILayout.BeginHorizontal(GUILayout.Width(w));
-		GUILayout.Label(tt.ToString("Time scale: 0.0000"), GUILayout.Width(w/3));
+		GUILayout.Label(sliderTimeScale.ToString("Time scale: 0.0000"), GUILayout.Width(w/3));
 		GUILayout.Label(string.Format("Move velocity: {0:0.0000}", moveVelocity), GUILayout.Width(w/3));
 		GUILayout.Label(string.Format("Animation velocity: {0:0.0}", avatarAnimationController.animationSpeedPercentage), GUILayout.Width(w/3));
 		GUILayout.EndHorizontal();
