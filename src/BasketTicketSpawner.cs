@@ -18,7 +18,7 @@ public class BasketTicketSpawner : SingleInstanceBehavior<BasketTicketSpawner> {
 	private BasketHoop hoopWithTicket = null;
 
 	private void Start() {
-		GameObject ticketObject = (GameObject)Instantiate(ticketPrefab);
+		GameObject ticketObject = Instantiate(ticketPrefab);
 		ticketObject.transform.parent = transform;
 		ticketObject.transform.localPosition = Vector3.zero;
 
