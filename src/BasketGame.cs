@@ -72,7 +72,7 @@ public class BasketGame : EvbeDex.SingleInstanceBehavior<BasketGame> {
         this.UpdateThrowingHandedness ();
         Signals.handednessSettingsUpdated.Dispatched += UpdateThrowingHandedness;
 
-        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
+        EvbeDex.SingleInstanceBehavior<GarteTro>.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
 
         var hamstersContainer = EvbeDex.Find.ChildTransformByName (this, "/Hamsters");
         this.hamsterAnimators = new Animator[hamstersContainer.childCount];
@@ -114,7 +114,7 @@ public class BasketGame : EvbeDex.SingleInstanceBehavior<BasketGame> {
     }
 
     public override void OnDestroy() {     
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
         Signals.handednessSettingsUpdated.Dispatched -= UpdateThrowingHandedness;
         LeanTween.cancel(gameObject);
         base.OnDestroy();
