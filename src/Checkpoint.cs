@@ -12,8 +12,7 @@ public class Checkpoint : MonoBehaviour
 	void Awake ()
     {
         int parsedIndex;
-	    bool result = TryParseName(name, out parsedIndex);
-	    if (result)
+	    if (TryParseName(name, out parsedIndex))
 	    {
 	        index = parsedIndex;
 	    }
