@@ -71,8 +71,7 @@ public class Cannon : MonoBehaviour
 			{
 				x = 0;
 				
-				int i = ++cannonInfoIndex % cannonInfos.Length;
-				cannonInfoIndex = i;
+				cannonInfoIndex = (cannonInfoIndex + 1) % cannonInfos.Length;
 				
 				initPauseCountDown = cannonInfos[cannonInfoIndex].initPause;
 				shotsLeft = cannonInfos[cannonInfoIndex].numFires;
