@@ -168,9 +168,7 @@ public class GarteTro : SingleInstanceBehavior<GarteTro> {
     }
 
     public bool IsRecentering() {
-        bool result = false;
-        result = GvrControllerInput.HomeButtonDown;
-        return result;
+        return GvrControllerInput.HomeButtonDown;
     }
     public RGConnectionState GetStatus() {
         if (IsPlayback())
@@ -270,21 +268,15 @@ public class GarteTro : SingleInstanceBehavior<GarteTro> {
     #region GVRWrapper Functions
 
     bool GetClick() {
-        bool result = false;
-        result = GvrControllerInput.ClickButton;
-        return result;
+        return GvrControllerInput.ClickButton;
     }
 
     bool GetIsTouching() {
-        bool result = false;
-        result = GvrControllerInput.IsTouching;
-        return result;
+        return GvrControllerInput.IsTouching;
     }
 
     bool GetAppButton() {
-        bool result = false;
-        result = GvrControllerInput.AppButton;
-        return result;
+        return GvrControllerInput.AppButton;
     }
 
     public enum Handedness : byte {
@@ -294,21 +286,15 @@ public class GarteTro : SingleInstanceBehavior<GarteTro> {
     }
 
     public static RGConnectionState GetConnectionState() {
-        RGConnectionState a = RGConnectionState.Disconnected;
-        a = (RGConnectionState)GvrControllerInput.State;
-        return a;
+        return (RGConnectionState)GvrControllerInput.State;
     }
 
     Vector2 GetCurrentTouchPosition() {
-        Vector2 result = Vector2.zero;
-            result = GvrControllerInput.TouchPos;
-        return result;
+        return GvrControllerInput.TouchPos;
     }
 
     Quaternion GetCurrentOrientation() {
-        Quaternion result = Quaternion.identity;
-            result = GvrControllerInput.Orientation;
-        return result;
+        return GvrControllerInput.Orientation;
     }
 
     #endregion
