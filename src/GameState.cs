@@ -90,7 +90,7 @@ public class GameState : SingleInstanceBehavior<GameState>
             minigameUI.isBackButtonEnabled -= IsBackButtonEnabled;
         }
 
-        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
+        GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
 
         Time.fixedDeltaTime = previousFixedDeltaTime;
         LeanTween.cancel(gameObject);
@@ -110,7 +110,7 @@ public class GameState : SingleInstanceBehavior<GameState>
         }
 
         MinigameUI.Instance.isBackButtonEnabled += IsBackButtonEnabled;
-        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, 2, OnClickButtonPressed);
+        GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameInstructions, OnClickButtonPressed);
         gameStateVisualiser = null;
         GameObject instructionsGameObject = GameObject.Find("Instructions");
         instructions = Find.ComponentOnGameObject<UIBoard>(this, instructionsGameObject);
