@@ -479,9 +479,8 @@ public class GameState : SingleInstanceBehavior<GameState>
     {
         var replayController = raceTrackInfo.replayController;
 
-        int result = replayController.GetCheckpointWinDelta().Value;
+        checkpointWinDelta = replayController.GetCheckpointWinDelta().Value;
 
-        checkpointWinDelta = result;
         if (checkpointWinDelta >= 0)
         {
             playerWonChallenge            = false;
