@@ -7,7 +7,6 @@ using DarkTonic.MasterAudio;
 using EvbeDex;
 using BelvaNia;
 
-using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 
