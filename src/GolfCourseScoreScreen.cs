@@ -103,10 +103,10 @@ public class GolfCourseScoreScreen : MonoBehaviour {
 	{
 		clickToContinueObject.SetActive(false);
 		boardAnim.SetBool("UIBoardShow", false);
-		LeanTween.delayedCall(gameObject, 2.0f, (System.Action)(() =>
+		LeanTween.delayedCall(gameObject, 2.0f, () =>
 		{
 			MoveOutOfView();
-		}));
+		});
 		scoreAnimationDone = false;
 	}
 
@@ -210,17 +210,17 @@ public class GolfCourseScoreScreen : MonoBehaviour {
 
 	private void updateParScoreTarget(float newValue)
 	{
-		parScore.text = (((int)newValue)).ToString();
+		parScore.text = ((int)newValue).ToString();
 	}
 
 	private void updateSmallPickupScoreTarget(float newValue)
 	{
-		smallPickupScore.text = (((int)newValue)).ToString();
+		smallPickupScore.text = ((int)newValue).ToString();
 	}
 
 	private void updateTotalScoreTarget(float newValue)
 	{
-		totalScore.text = (((int)newValue)).ToString();
+		totalScore.text = ((int)newValue).ToString();
 	}
 
 	private void setParScoreTarget()
