@@ -47,8 +47,7 @@ public class GolfatchuPickupCluster : MonoBehaviour {
     IEnumerator Activate() {
         yield return new WaitForEndOfFrame();
         for (int i = 0; i < spawnPositions.Count; i++) {
-            GameObject pickUp;
-            pickUp = Instantiate(smallPickupPrefab, spawnPositions[i].transform.position, Quaternion.identity) as GameObject;
+            GameObject pickUp = Instantiate(smallPickupPrefab, spawnPositions[i].transform.position, Quaternion.identity);
 
             if (spawnPositions[i].adjustToFloor) {
                 var ray = new Ray(pickUp.transform.position, Vector3.down);
