@@ -43,7 +43,7 @@ void Start () {
         {
             //First this lerps the target line transform to the target, by i/4.0f. So every new set 
             //it moves it 1/4th closer to the target
-            Vector3 startPoint = Vector3.Lerp(transform.position, targetObject.transform.position, i / (float)4.0f);
+            Vector3 startPoint = Vector3.Lerp(transform.position, targetObject.transform.position, i / 4.0f);
             //We then assign the above information to startPoint
 
             //Then we start using the random function to shift the starting line points from its straight path
