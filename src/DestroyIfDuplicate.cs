@@ -43,7 +43,7 @@ public class DestroyIfDuplicate : MonoBehaviour
         if (isAllowedInstance)
         {
             Debug.LogFormat("Removed the one and only instance of {0}", this);
-            bool exists = existingObjects.Remove(uniqueKey);
+            existingObjects.Remove(uniqueKey);
         }
     }
 
