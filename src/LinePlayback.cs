@@ -38,45 +38,45 @@ public class LinePlayback : MonoBehaviour
 		lastLineFromGroup = new Dictionary<string, int>();
 		// The subtitles copy is parented under the "SubtitlesRoot" child, and its local transform
 		// is reset so it sits exactly at that child's origin.
-		Transform transform = Find.ChildTransformByName(this, "SubtitlesRoot");
+		Transform subtitlesRoot = Find.ChildTransformByName(this, "SubtitlesRoot");
 		subtitlesInstance = UnityEngine.Object.Instantiate<Subtitles>(SubtitlesPrefab);
-		Transform transform2 = subtitlesInstance.transform;
-		transform2.parent = transform;
-		transform2.localPosition = Vector3.zero;
-		transform2.localScale = Vector3.one;
-		transform2.localRotation = Quaternion.identity;
+		Transform subtitlesTransform = subtitlesInstance.transform;
+		subtitlesTransform.parent = subtitlesRoot;
+		subtitlesTransform.localPosition = Vector3.zero;
+		subtitlesTransform.localScale = Vector3.one;
+		subtitlesTransform.localRotation = Quaternion.identity;
 	}
 
 	private void LoadLineDefinitions()
 	{
 		lines = new Dictionary<string, LineDefinition>();
 		groups = new Dictionary<string, List<string>>();
-		CSVTable cSVTable = new CSVTable();
+		CSVTable table = new CSVTable();
 		// If loading throws, the exception is logged and the rows read before the failure stay
 		// loaded.
 		try
 		{
-			cSVTable.LoadFromResources("Dialog/LineDefinitions");
-			for (int i = 0; i < cSVTable.NumRows; i++)
+			table.LoadFromResources("Dialog/LineDefinitions");
+			for (int i = 0; i < table.NumRows; i++)
 			{
-				CSVTable.Row row = cSVTable.GetRow(i);
-				string text = row.GetColumn("LineID");
-				if (!string.IsNullOrEmpty(text))
+				CSVTable.Row row = table.GetRow(i);
+				string lineID = row.GetColumn("LineID");
+				if (!string.IsNullOrEmpty(lineID))
 				{
 					LineDefinition lineDefinition = new LineDefinition();
 					lineDefinition.BodyAnimationName = row.GetColumn("OverloadedBodyAnimationName");
 					lineDefinition.NumAudioVariations = row.GetColumnInt("NumAudioVariations");
-					string column = row.GetColumn("GroupID");
-					if (!string.IsNullOrEmpty(column))
+					string groupID = row.GetColumn("GroupID");
+					if (!string.IsNullOrEmpty(groupID))
 					{
-						if (!groups.ContainsKey(column))
+						if (!groups.ContainsKey(groupID))
 						{
-							groups.Add(column, new List<string>());
+							groups.Add(groupID, new List<string>());
 						}
-						groups[column].Add(text);
+						groups[groupID].Add(lineID);
 					}
 					// A repeated LineID replaces the earlier definition.
-					lines[text] = lineDefinition;
+					lines[lineID] = lineDefinition;
 				}
 			}
 		}
@@ -91,7 +91,7 @@ public class LinePlayback : MonoBehaviour
 		if (lines.ContainsKey(lineID))
 		{
 			LineDefinition lineDefinition = lines[lineID];
-			if ((bool)speechPlayback)
+			if (speechPlayback)
 			{
 				subtitlesInstance.Show(lineID);
 				speechPlayback.speed = speed;
@@ -141,21 +141,21 @@ public class LinePlayback : MonoBehaviour
 		// The upper bound of the integer Range is exclusive, so take numbers run from 1 to
 		// numVariations, padded to two digits, e.g. "L1" with 3 takes and a roll of 1 gives
 		// "L1_02".
-		int num = UnityEngine.Random.Range(0, numVariations) + 1;
-		return string.Format("{0}_{1:00}", baseIdentifier, num);
+		int takeNumber = UnityEngine.Random.Range(0, numVariations) + 1;
+		return string.Format("{0}_{1:00}", baseIdentifier, takeNumber);
 	}
 
 	private string GetRandomLineFromGroup(string groupID)
 	{
-		List<string> list = groups[groupID];
-		int num = UnityEngine.Random.Range(0, list.Count);
-		if (lastLineFromGroup.ContainsKey(groupID) && num == lastLineFromGroup[groupID])
+		List<string> groupLines = groups[groupID];
+		int lineIndex = UnityEngine.Random.Range(0, groupLines.Count);
+		if (lastLineFromGroup.ContainsKey(groupID) && lineIndex == lastLineFromGroup[groupID])
 		{
 			// This only avoids an immediate repeat. With 3 lines, last 2 and a roll of 2, the pick
 			// becomes 0. A one-line group always returns 0.
-			num = (num + 1) % list.Count;
+			lineIndex = (lineIndex + 1) % groupLines.Count;
 		}
-		lastLineFromGroup[groupID] = num;
-		return list[num];
+		lastLineFromGroup[groupID] = lineIndex;
+		return groupLines[lineIndex];
 	}
 }
