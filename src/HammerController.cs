@@ -123,7 +123,7 @@ public class HammerController : MonoBehaviour
     {
         minigameUI = MinigameUI.Instance;
 
-        Vector3 point0 = new Vector3(0f, 0f, .63f);
+        Vector3 point0 = new Vector3(0f, 0f, HammerWaveManager.distToHammer);
         Vector3 point1 = point0 + new Vector3(0f, .01f, 0f);
         float angleDif = Vector3.Angle(point0, point1);
         anglesPerUnit = angleDif * 100;
@@ -233,8 +233,8 @@ public class HammerController : MonoBehaviour
         // The height of where the colider intersects the highest out of the three becomes the vertical position of the visual hammer
         for (int i = 0; i < raycastOffsets.Length; i++)
         {
-            float posX = Mathf.Sin(rayCastingAngle + raycastOffsets[i]) * 0.63f;
-            float posZ = Mathf.Cos(rayCastingAngle + raycastOffsets[i]) * 0.63f;
+            float posX = Mathf.Sin(rayCastingAngle + raycastOffsets[i]) * HammerWaveManager.distToHammer;
+            float posZ = Mathf.Cos(rayCastingAngle + raycastOffsets[i]) * HammerWaveManager.distToHammer;
 
             Vector3 raycastPos = new Vector3(posX, 0.27f, posZ) + transform.position;
 
@@ -375,9 +375,9 @@ public class HammerController : MonoBehaviour
             float rotation_Y_RAD = hammerRotation.eulerAngles.y * Mathf.Deg2Rad;
 
             hammerShadow.localPosition = new Vector3(
-                Mathf.Sin(rotation_Y_RAD) * 0.63f,
+                Mathf.Sin(rotation_Y_RAD) * HammerWaveManager.distToHammer,
                 hammerShadow.localPosition.y,
-                Mathf.Cos(rotation_Y_RAD) * 0.63f
+                Mathf.Cos(rotation_Y_RAD) * HammerWaveManager.distToHammer
             );
 
             float rot_x = WrapAngle(hammerRotation.eulerAngles.x);
