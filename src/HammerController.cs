@@ -318,7 +318,7 @@ public class HammerController : MonoBehaviour
 
             hammerEulerRotation = hammerRotation.eulerAngles;
 
-            float newHammerSpinZ = hammerEulerRotation.y;
+            float newHammerRotY = hammerEulerRotation.y;
             float newHammerRotX = hammerEulerRotation.x;
             if(HammerGame.Instance.useHooverAngle)
             {
@@ -353,7 +353,7 @@ public class HammerController : MonoBehaviour
             }
 
             hammerEulerRotation.x = newHammerRotX;
-            hammerEulerRotation.y = newHammerSpinZ;
+            hammerEulerRotation.y = newHammerRotY;
             hammerEulerRotation.z = LerpAngle(targetRotation.eulerAngles.z, 0f, freezeHammerZRotationTimer );
 
             hammerRotation = Quaternion.Euler(hammerEulerRotation);
