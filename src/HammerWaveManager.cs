@@ -238,8 +238,8 @@ public class HammerWaveManager : MonoBehaviour
 
 	private string GetRandomObjectNameFromList(GameObject[] list)
 	{
-		var data = list[Random.Range(0, list.Length)];
-		return EvbeDex.SingleInstanceBehavior<HammerGame>.Instance.DataFromGameObject (data).itemName;
+		var item = list[Random.Range(0, list.Length)];
+		return EvbeDex.SingleInstanceBehavior<HammerGame>.Instance.DataFromGameObject (item).itemName;
 	}
 
     public void SpawnBonusObject(HammerHitObject fromItem)
@@ -253,10 +253,10 @@ public class HammerWaveManager : MonoBehaviour
         var i = Random.Range(0, currentWaveConfig.rewardItems.Length);
         var fullName = currentWaveConfig.rewardItems[i].name;
         var itemName = EvbeDex.SingleInstanceBehavior<HammerGame>.Instance.DataFromFullName(fullName).itemName;
-        var ii = spawner.SpawnItem(itemName, currentWaveHolder.transform, fromItem.transform.position, EvbeDex.SingleInstanceBehavior<HammerGame>.Instance.spawnedItemsHittableDelay);
+        var bonusItem = spawner.SpawnItem(itemName, currentWaveHolder.transform, fromItem.transform.position, EvbeDex.SingleInstanceBehavior<HammerGame>.Instance.spawnedItemsHittableDelay);
 
-        ii.transform.localScale = Vector3.zero;
-        LeanTween.scale(ii, Vector3.one, 0.5f).setEase(LeanTweenType.easeOutBounce);
+        bonusItem.transform.localScale = Vector3.zero;
+        LeanTween.scale(bonusItem, Vector3.one, 0.5f).setEase(LeanTweenType.easeOutBounce);
     }
 
 	private void RegisterItemSpawnedToChefController(float angle, string itemName)
