@@ -91,8 +91,7 @@ public class LaunchSettings : MonoBehaviour
 
         for (int i = 0; i < frames; ++i)
         {
-            Vector3 kDrag = gravity;
-            velocity += kDrag * dt;
+            velocity += gravity * dt;
             velocity *= 1f - dt * drag;
 
             var newPosition = position + velocity * dt;
