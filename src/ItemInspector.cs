@@ -167,8 +167,7 @@ public class ItemInspector : EvbeDex.SingleInstanceBehavior<ItemInspector>
 	float GetTimeSpentInInspector()
 	{
 		var currentTime = Time.realtimeSinceStartup;
-		var timeSpentInInspector = currentTime - inspectStartTime;
-		return timeSpentInInspector;
+		return currentTime - inspectStartTime;
 	}
 
 	void OnInventoryItemChanged(InventoryCatalogue.ItemID itemID)
