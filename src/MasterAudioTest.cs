@@ -18,7 +18,7 @@ public class MasterAudioTest : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				instance = (MasterAudioGroup)Instantiate(newGroupPrefab);
+				instance = Instantiate(newGroupPrefab);
 				// Copying the prefab name drops the "(Clone)" suffix that Instantiate adds.
 				instance.name = newGroupPrefab.name;;
 				instance.transform.parent = masterAudioRoot;

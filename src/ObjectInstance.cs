@@ -16,7 +16,7 @@ public class ObjectInstance : MonoBehaviour
             return;
         }
 
-        GameObject instance = (GameObject) Instantiate(objectToInstantiate);
+        GameObject instance = Instantiate(objectToInstantiate);
         Transform instanceTransform = instance.transform;
         Transform parentTransform = transform;
 

@@ -87,7 +87,7 @@ public class ObjectPool : MonoBehaviour {
       throw new Exception(String.Format("Object with name '{0}' already exists in objectPool", nameInPool));
     }
 
-    GameObject localPrefab = (GameObject) Instantiate(obj);
+    GameObject localPrefab = Instantiate(obj);
     localPrefab.name = nameInPool;
     localPrefab.SetActive(false);
     localPrefab.transform.SetParent(containerObject.transform);
@@ -100,7 +100,7 @@ public class ObjectPool : MonoBehaviour {
     }
 
     for (int i = 0; i < amountToBuffer.Value; ++i) {
-      GameObject pooledObject = (GameObject) Instantiate(localPrefab);
+      GameObject pooledObject = Instantiate(localPrefab);
       pooledObject.name = nameInPool;
       PoolObject(pooledObject);
     }

@@ -72,7 +72,7 @@ public class PennyController : EvbeDex.SingletonBehavior<PennyController>
         base.Awake();
 
         // Starts hidden so Penny is invisible until the first AppearAt activates her.
-        pennyInstance = GameObject.Instantiate(pennyPrefab) as GameObject;
+        pennyInstance = GameObject.Instantiate(pennyPrefab);
         pennyInstance.SetActive(false);
         // Parenting makes the instance a child of this object, so Start adds it to
         // transformsLookup under its instance name along with the authored spots.
