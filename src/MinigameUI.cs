@@ -47,8 +47,8 @@ public class MinigameUI : SingleInstanceBehavior<MinigameUI> {
   void Start() {
     paused = false;
     controllerPointer = SingleInstanceBehavior<ControllerPointer>.Instance;
-    GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, 1, OnClickButtonPressed);
-    GarteTro.Instance.AddInputEventListener(GarteTro.Button.App, 5, OnAppButtonPressed);
+    GarteTro.Instance.AddInputEventListener(GarteTro.Button.Click, InputPriorities.minigameUIConfirmQuit, OnClickButtonPressed);
+    GarteTro.Instance.AddInputEventListener(GarteTro.Button.App, InputPriorities.minigameUIBack, OnAppButtonPressed);
   }
 
   void ShowConfirmQuit() {
@@ -254,8 +254,8 @@ public class MinigameUI : SingleInstanceBehavior<MinigameUI> {
     paused = false;
     minigameTimeScale = 1f;
     SetTimeParameters();
-    GarteTro.RemoveInputEventListener(GarteTro.Button.Click, 1, OnClickButtonPressed);
-    GarteTro.RemoveInputEventListener(GarteTro.Button.App, 5, OnAppButtonPressed);
+    GarteTro.RemoveInputEventListener(GarteTro.Button.Click, InputPriorities.minigameUIConfirmQuit, OnClickButtonPressed);
+    GarteTro.RemoveInputEventListener(GarteTro.Button.App, InputPriorities.minigameUIBack, OnAppButtonPressed);
   }
 
   bool IsBackButtonEnabled() {

@@ -58,7 +58,7 @@ public class PidgeyChallengeTracker : SingleInstanceBehavior<PidgeyChallengeTrac
             prefKey = GeneratePlayerPrefKey(i);
             if (!PlayerPrefs.HasKey(prefKey))
             {
-                PlayerPrefs.SetInt(prefKey, -1);
+                PlayerPrefs.SetInt(prefKey, lockedTrack);
             }
         }
     }
