@@ -619,8 +619,8 @@ public class Progression : SingletonBehavior<Progression>
 
 		loadedState = currentState;
 
-		if (loadedState == GameState.PsyduckExplain && Inventory.Instance.GetNumItems(InventoryCatalogue.ItemID.UniverseCurrencyA) < 30) {
-			Inventory.Instance.AddItem(InventoryCatalogue.ItemID.UniverseCurrencyA, 30);
+		if (loadedState == GameState.PsyduckExplain && Inventory.Instance.GetNumItems(InventoryCatalogue.ItemID.UniverseCurrencyA) < PsyduckAttraction.TicketsRequiredToSpin) {
+			Inventory.Instance.AddItem(InventoryCatalogue.ItemID.UniverseCurrencyA, PsyduckAttraction.TicketsRequiredToSpin);
 		}
 	}
 
