@@ -70,8 +70,7 @@ public class PidgeyChallengeTracker : SingleInstanceBehavior<PidgeyChallengeTrac
 
     string GetPlayerPrefKey(int trackIndex)
     {
-        string key = GeneratePlayerPrefKey(trackIndex);
-        return key;
+        return GeneratePlayerPrefKey(trackIndex);
     }
 
     public bool IsTrackUnlocked(int trackIndex)
