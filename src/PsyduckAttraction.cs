@@ -207,9 +207,9 @@ public class PsyduckAttraction : Attraction
         int numTicketsAfterProcessingOfDoorTickets = totalTickets - numDoorTickets;
         float convertToSpinAmount = numTicketsAfterProcessingOfDoorTickets;
         convertToSpinAmount /= TicketsRequiredToSpin;
-        float wholeJuicy = Mathf.Floor(convertToSpinAmount);
-        countingNumSpins = (int)wholeJuicy;
-        currentFillFraction = convertToSpinAmount - wholeJuicy;
+        float wholeSpins = Mathf.Floor(convertToSpinAmount);
+        countingNumSpins = (int)wholeSpins;
+        currentFillFraction = convertToSpinAmount - wholeSpins;
         targetFillFraction = currentFillFraction;
         SetNumberOfTicketsToDisplay(numTicketsAfterProcessingOfDoorTickets);
         RefreshProgression();
