@@ -58,7 +58,7 @@ public class PidgeyChallengeTracker : SingleInstanceBehavior<PidgeyChallengeTrac
             prefKey = GeneratePlayerPrefKey(i);
             if (!PlayerPrefs.HasKey(prefKey))
             {
-                PlayerPrefs.SetInt(prefKey, -1);
+                PlayerPrefs.SetInt(prefKey, lockedTrack);
             }
         }
     }
@@ -70,8 +70,7 @@ public class PidgeyChallengeTracker : SingleInstanceBehavior<PidgeyChallengeTrac
 
     string GetPlayerPrefKey(int trackIndex)
     {
-        string key = GeneratePlayerPrefKey(trackIndex);
-        return key;
+        return GeneratePlayerPrefKey(trackIndex);
     }
 
     public bool IsTrackUnlocked(int trackIndex)
