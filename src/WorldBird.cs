@@ -32,11 +32,11 @@ public class WorldBird : MonoBehaviour
 		inFlight = false;
 		landingPositions = new List<Vector3>();
 		GameObject landingPositionsHolder = Find.ChildByName(this, "LandingPositions");
-		Transform[] componentsInChildren = landingPositionsHolder.GetComponentsInChildren<Transform>();
+		Transform[] landingPositionTransforms = landingPositionsHolder.GetComponentsInChildren<Transform>();
 		// The first entry is the holder's own transform, not a landing position.
-		for (int i = 1; i < componentsInChildren.Length; i++)
+		for (int i = 1; i < landingPositionTransforms.Length; i++)
 		{
-			landingPositions.Add(componentsInChildren[i].position);
+			landingPositions.Add(landingPositionTransforms[i].position);
 		}
 		currentLandingPosition = GetRandomPosition();
 		base.transform.position = currentLandingPosition;
@@ -65,8 +65,7 @@ public class WorldBird : MonoBehaviour
 		float flightTime = flightPath.length / flightSpeed;
 		Vector3 flatDirection = newLandingPosition - base.transform.position;
 		flatDirection.y = 0f;
-		Quaternion rotation = Quaternion.LookRotation(flatDirection);
-		base.transform.rotation = rotation;
+		base.transform.rotation = Quaternion.LookRotation(flatDirection);
 		LeanTween.move(base.gameObject, flightPath, flightTime).setEase(LeanTweenType.easeOutSine).setOnComplete((System.Action)delegate
 		{
 			inFlight = false;
