@@ -37,10 +37,10 @@ public class UIButton : MonoBehaviour
 
 	private void Awake()
 	{
-		Transform transform = base.transform.Find("VisualRoot");
-		if (transform != null)
+		Transform visualRootTransform = base.transform.Find("VisualRoot");
+		if (visualRootTransform != null)
 		{
-			this.visualRoot = transform.gameObject;
+			this.visualRoot = visualRootTransform.gameObject;
 			// The originals are stored only when a feedback type is set, which is the only case
 			// that reads them.
 			if (this.highlightFeedbackType != UIButton.HighlightFeedback.None)
