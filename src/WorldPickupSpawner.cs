@@ -54,7 +54,7 @@ public class WorldPickupSpawner : SingleInstanceBehavior<WorldPickupSpawner>
 
 	private void SpawnPickup()
 	{
-		if (!(currentPickup != null) && isSpawningAllowed)
+		if (currentPickup == null && isSpawningAllowed)
 		{
 			TicketPickup ticketPickup = allPickups[Random.Range(0, allPickups.Length)];
 			int attempts = 0;
