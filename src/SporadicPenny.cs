@@ -58,9 +58,7 @@ public class SporadicPenny : MonoBehaviour
             float dice = UnityEngine.Random.value;
 
             // Clipp
-            bool result = dice <= localProbabilitySuppressed;
-
-            return result;
+            return dice <= localProbabilitySuppressed;
         }
     }
 
