@@ -54,9 +54,7 @@ public class VelocityToSound : MonoBehaviour {
             return rangeValue;
 
         float evaluatedCurve = (curve.Evaluate(rangeValue));
-        float returnValue = outMin + (evaluatedCurve * soundRange);
-
-        return returnValue;
+        return outMin + (evaluatedCurve * soundRange);
     }
 
     private void SmoothSamples(float newSample) {
