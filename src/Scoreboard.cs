@@ -83,7 +83,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
         {
             Transform parent = Find.ChildTransformByName(this, string.Format("TicketGroup{0}/Ticket{1}/Position/Rotation", (index + 1), (groupSpot + 1)));
 
-            GameObject tickObj = GameObject.Instantiate(ticketPrefab) as GameObject;
+            GameObject tickObj = GameObject.Instantiate(ticketPrefab);
             Transform tickTransform = tickObj.transform;
             tickTransform.parent = parent;
             tickTransform.localPosition = Vector3.zero;
@@ -256,7 +256,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
             //Do actual spawning and animation
             for (int i = 0; i < imageCount; ++i)
             {
-                GameObject newEntry = GameObject.Instantiate(imageListEntryTemplate) as GameObject;
+                GameObject newEntry = GameObject.Instantiate(imageListEntryTemplate);
                 newEntry.transform.SetParent(scoreEntryTemplate.transform.parent, false);
                 RectTransform newRectTransform = Find.ComponentOnGameObject<RectTransform>(this, newEntry);
                 newRectTransform.anchoredPosition3D = entryStartPosition;
@@ -296,7 +296,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
         List<FinalScore.ScoreEntry> scores = score.Scores;
         for (int i = 0; i < scores.Count; ++i)
         {
-            GameObject newScore = GameObject.Instantiate(scoreEntryTemplate) as GameObject;
+            GameObject newScore = GameObject.Instantiate(scoreEntryTemplate);
             newScore.transform.SetParent(scoreEntryTemplate.transform.parent, false);
 
             Find.ComponentOnGameObject<RectTransform>(this, newScore).anchoredPosition3D = positionOffset;
@@ -454,7 +454,7 @@ public class Scoreboard : SingleInstanceBehavior<Scoreboard>
         if (tier <= 0)
             return;
 
-        GameObject spawn = (GameObject)GameObject.Instantiate(ticketSpawnEffectPrefab);
+        GameObject spawn = GameObject.Instantiate(ticketSpawnEffectPrefab);
         Transform spawnTransform = spawn.transform;
         spawnTransform.parent = ticketGroup[tier - 1].transform;
         spawnTransform.localPosition = Vector3.zero;
