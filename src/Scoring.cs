@@ -13,7 +13,7 @@ public class Scoring
         if (progression.ShouldForcePsyduckSpinAvailable())
         {
             int itemCount = Inventory.Instance.GetNumItems(InventoryCatalogue.ItemID.UniverseCurrencyA);
-            int difference = 30 - itemCount;
+            int difference = PsyduckAttraction.TicketsRequiredToSpin - itemCount;
             if (difference > 0)
             {
                 Inventory.Instance.AddItem(InventoryCatalogue.ItemID.UniverseCurrencyA, difference);
