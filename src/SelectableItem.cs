@@ -47,10 +47,10 @@ public abstract class SelectableItem : MonoBehaviour
 
         feedbacks = GetComponentsInChildren<SelectionFeedback>(true);
 
-        Transform availableIndicatorT = transform.Find("SelectionAnimation/Visuals/UnavailableIndicator");
-        if (availableIndicatorT != null)
+        Transform unavailableIndicatorT = transform.Find("SelectionAnimation/Visuals/UnavailableIndicator");
+        if (unavailableIndicatorT != null)
         {
-            unavailableIndicator = availableIndicatorT.gameObject;
+            unavailableIndicator = unavailableIndicatorT.gameObject;
         }
 
         // Rest point for SwipeAway and SwipeBack, taken once so later tweens do not shift it.
