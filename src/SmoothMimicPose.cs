@@ -41,11 +41,11 @@ public class SmoothMimicPose : MonoBehaviour
         }
 
         Vector3 currentRotation = transform.rotation.eulerAngles;
-        Vector3 origin = transformToMimic.rotation.eulerAngles;
-        Vector3 targetRotation = new Vector3(Mathf.SmoothDampAngle(currentRotation.x, origin.x, ref rotationVelocityX, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime),
-                                             Mathf.SmoothDampAngle(currentRotation.y, origin.y, ref rotationVelocityY, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime),
-                                             Mathf.SmoothDampAngle(currentRotation.z, origin.z, ref rotationVelocityZ, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime));
-        Debug.LogFormat("Setting from " + currentRotation + " moving to " + origin + " to " + targetRotation + " vel " + rotationVelocityX + "," + rotationVelocityY + "," + rotationVelocityZ);
+        Vector3 mimicRotation = transformToMimic.rotation.eulerAngles;
+        Vector3 targetRotation = new Vector3(Mathf.SmoothDampAngle(currentRotation.x, mimicRotation.x, ref rotationVelocityX, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime),
+                                             Mathf.SmoothDampAngle(currentRotation.y, mimicRotation.y, ref rotationVelocityY, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime),
+                                             Mathf.SmoothDampAngle(currentRotation.z, mimicRotation.z, ref rotationVelocityZ, smoothTime, Mathf.Infinity, Time.unscaledDeltaTime));
+        Debug.LogFormat("Setting from " + currentRotation + " moving to " + mimicRotation + " to " + targetRotation + " vel " + rotationVelocityX + "," + rotationVelocityY + "," + rotationVelocityZ);
         transform.rotation = Quaternion.Euler(targetRotation);
     }
 }
