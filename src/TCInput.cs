@@ -80,8 +80,8 @@ public class TCInput : SingleInstanceBehavior<TCInput>
         normal.y = 0;
 
         // Scale so that the horizontal part of the normal at maximum tilt has a length of one.
-        float min = Mathf.Sin(maxTilt * Mathf.Deg2Rad);
-        normal /= min;
+        float maxHorizontalLength = Mathf.Sin(maxTilt * Mathf.Deg2Rad);
+        normal /= maxHorizontalLength;
 
         return WorldTilt * normal;
     }
