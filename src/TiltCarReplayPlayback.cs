@@ -29,10 +29,10 @@ public class TiltCarReplayPlayback : MonoBehaviour
     {
         replayData = newReplayData;
         PidgeyCarDefinition car = PidgeyCarList.Instance.GetCarDefinition(replayData.equippedItem);
-        GameObject physicsThing = Instantiate(car.visualGhostPrefab);
-        physicsThing.transform.parent = carBall.transform;
-        physicsThing.transform.localPosition = Vector3.zero;
-        physicsThing.transform.localRotation = Quaternion.identity;
+        GameObject ghostVisual = Instantiate(car.visualGhostPrefab);
+        ghostVisual.transform.parent = carBall.transform;
+        ghostVisual.transform.localPosition = Vector3.zero;
+        ghostVisual.transform.localRotation = Quaternion.identity;
  
         transform.localPosition = replayData.rootLocalPosition;
         transform.localRotation = replayData.rootLocalRotation;
